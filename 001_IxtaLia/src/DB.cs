@@ -57,7 +57,9 @@ namespace IxtaLia
 
 			try
 			{
-				sConnectString = sProvider;
+				// Built through OleDbConnectionStringBuilder so that, where OleDb is not implemented
+				// (Mono), this throws before an OleDbConnection exists whose finalizer would throw too.
+				sConnectString = new OleDbConnectionStringBuilder(sProvider).ConnectionString;
 
 				m_oCon = new OleDbConnection(sConnectString);
 				// Opening and closing at once only checks that the provider and file work. The

@@ -64,6 +64,20 @@ namespace IxtaLia
 
         #endregion
 
+        #region Constructor
+
+        /// <summary>
+        /// Every control and form starts visible and enabled, with no border.
+        /// </summary>
+        protected DSBaseControl()
+        {
+            m_bVisible = true;
+            m_bEnabled = true;
+            m_sGobBorderKey = "";
+        }
+
+        #endregion
+
         #region Events
 
         public event EventHandler MouseWheelMove;
@@ -567,6 +581,39 @@ namespace IxtaLia
                 
             return sString;
         } // End of Serialize
+
+        /// <summary>
+        /// Reads back what Serialize wrote, and returns the fields that follow the base ones, joined
+        /// by the separator, for the derived control to read.
+        /// </summary>
+        public virtual string DeSerialize(string sRecord)
+        {
+            string sResult = "";
+            string[] oTokens = DSMisc.Split(sRecord, m_cSEP);
+
+            m_sName = oTokens[1];
+            m_vSize = new Vector2(System.Convert.ToSingle(oTokens[2]), System.Convert.ToSingle(oTokens[3]));
+            m_vPos = new Vector2(System.Convert.ToSingle(oTokens[4]), System.Convert.ToSingle(oTokens[5]));
+            m_bVisible = System.Convert.ToBoolean(oTokens[6]);
+            m_bEnabled = System.Convert.ToBoolean(oTokens[7]);
+            m_nAnchorStyle = (AnchorStyles)System.Convert.ToInt32(oTokens[8]);
+            m_sGobBorderKey = oTokens[9];
+            m_nTimeMouseHasToHover = System.Convert.ToDouble(oTokens[10]);
+            // A colour never set was written as 0; it is skipped so the control keeps its own.
+            if (System.Convert.ToInt32(oTokens[11]) != 0)
+                FontColor = Color.FromArgb(System.Convert.ToInt32(oTokens[11]));
+            if (oTokens[12].Length > 0)
+                m_oFont = new System.Drawing.Font(oTokens[12], System.Convert.ToSingle(oTokens[13]), (FontStyle)System.Convert.ToInt32(oTokens[14]));
+
+            for (int i = 15; i < oTokens.Length; i++)
+            {
+                sResult += oTokens[i];
+                if (i < oTokens.Length - 1)
+                    sResult += m_cSEP;
+            }
+
+            return sResult;
+        } // End of DeSerialize
 
         /// <summary>
         /// A copy is a new instance of the same runtime type, round-tripped through Serialize and

@@ -65,7 +65,7 @@ namespace IxtaLia
 
 		public BitArray GetInternalBitArray() //used for serializing
 		{
-			BitArray nArray = GetBitArray(m_nMaxIndexUsed); //just need to use the pieces of array that we need
+			BitArray nArray = GetBitArray(m_nMaxIndexUsed + 1); //just need to use the pieces of array that we need
 			return nArray;
 		}
 		#endregion

@@ -73,7 +73,25 @@ namespace IxtaLia
         #endregion
 
         #region CONSTRUCTOR
+        /// <summary>
+        /// The back layer is the button face; the fill layer shows only under the mouse and while
+        /// pressed.
+        /// </summary>
+        public DSButton(DSForms oForms, DSForm oForm) : base(oForms, oForm)
+        {
+            m_oBackLayer_TextureRect = new System.Drawing.Rectangle(0, 0, 128, 32);
+            m_oFillLayer_TextureRect = new System.Drawing.Rectangle(128, 0, 128, 32);
 
+            m_oBackLayer_TextureState.Initialize(new ColorValue(1.0f, 1.0f, 1.0f, 0.6f));
+            m_oBackLayer_TextureState.States[(int)ControlState.Pressed] = DSForm.WhiteColorValue;
+            m_oFillLayer_TextureState.Initialize(new ColorValue(1.0f, 1.0f, 1.0f, 0.0f));
+            m_oFillLayer_TextureState.States[(int)ControlState.MouseOver] = new ColorValue(1.0f, 1.0f, 1.0f, 0.6f);
+            m_oFillLayer_TextureState.States[(int)ControlState.Pressed] = new ColorValue(1.0f, 1.0f, 1.0f, 0.3f);
+
+            m_oBackLayer_FontColor.Initialize(DSForm.WhiteColorValue);
+            m_oFillLayer_FontColor.Initialize(new ColorValue(1.0f, 1.0f, 1.0f, 0.0f));
+            m_oFontFormat = DrawTextFormat.Center | DrawTextFormat.VerticalCenter;
+        }
         #endregion
 
         #region METHODS

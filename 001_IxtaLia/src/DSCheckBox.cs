@@ -84,7 +84,17 @@ namespace IxtaLia
         #endregion
 
         #region CONSTRUCTOR
+        public DSCheckBox(DSForms oForms, DSForm oForm) : base(oForms, oForm)
+        {
+            m_oBoxLayer_TextureRect = new System.Drawing.Rectangle(0, 32, 24, 24);
+            m_oCheckLayer_TextureRect = new System.Drawing.Rectangle(24, 32, 24, 24);
 
+            m_oBoxLayer_TextureState.Initialize(new ColorValue(1.0f, 1.0f, 1.0f, 0.6f));
+            m_oBoxLayer_TextureState.States[(int)ControlState.MouseOver] = DSForm.WhiteColorValue;
+            m_oBoxLayer_FontColor.Initialize(DSForm.WhiteColorValue);
+            m_oCheckLayer_TextureState.Initialize(DSForm.WhiteColorValue);
+            m_oTextFormat = DrawTextFormat.Left | DrawTextFormat.VerticalCenter;
+        }
         #endregion
 
         #region METHODS
@@ -93,7 +103,7 @@ namespace IxtaLia
             String sRecord = "";
 
             sRecord = base.Serialize() + m_cSEP +
-                      this.m_bBoxIsChecked.ToString() + m_cSEP;
+                      this.m_bBoxIsChecked.ToString();
 
             return sRecord;
         }
@@ -259,6 +269,16 @@ namespace IxtaLia
         {
             m_bBoxIsChecked = !m_bBoxIsChecked;
             RaiseChangedEvent(this, true);
+        }
+
+        /// <summary>
+        /// The box is a square as high as the control at its left; the text takes the rest. Both
+        /// are in form space.
+        /// </summary>
+        override public void OnResize()
+        {
+            m_oButtonRect = new Rectangle(Location.X, Location.Y, (int)Size.Y, (int)Size.Y);
+            m_oTextRect = new Rectangle(m_oButtonRect.Right + 4, Location.Y, (int)Size.X - m_oButtonRect.Width - 4, (int)Size.Y);
         }
         #endregion
     }

@@ -175,7 +175,7 @@ namespace IxtaLia
 			try
 			{
 				m_oCurrentCode = (Script)m_oScripts.GetByKey(sCodeKey);
-				bReturn = this.Execute(oInstance, oInstance.GetType().Name, sFunctionCall, oaFunctionArguments);
+				bReturn = this.Execute(oInstance, oInstance.GetType().FullName, sFunctionCall, oaFunctionArguments);
 			}
 			catch (Exception exp){throw new Exception("IxtaLia.DSCompiler.ExecuteMethod", exp);}
 			return bReturn; 
@@ -186,7 +186,7 @@ namespace IxtaLia
 			bool bReturn = true;
 			try
 			{
-				bReturn = this.Execute(oInstance, oInstance.GetType().Name, sFunctionCall, oaFunctionArguments);
+				bReturn = this.Execute(oInstance, oInstance.GetType().FullName, sFunctionCall, oaFunctionArguments);
 			}
 			catch (Exception exp){throw new Exception("IxtaLia.DSCompiler.ExecuteMethod", exp);}
 			return bReturn; 
@@ -198,7 +198,7 @@ namespace IxtaLia
 			try
 			{
 				m_oCurrentCode = (Script)m_oScripts.GetByKey(sCodeKey);
-				bReturn = this.Execute(oInstance, oInstance.GetType().Name, sFunctionCall, oaFunctionArguments);
+				bReturn = this.Execute(oInstance, oInstance.GetType().FullName, sFunctionCall, oaFunctionArguments);
 			}
 			catch (Exception exp){throw new Exception("IxtaLia.DSCompiler.Execute", exp);}
 			return bReturn;

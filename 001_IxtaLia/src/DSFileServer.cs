@@ -106,7 +106,7 @@ namespace IxtaLia
 				System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(m_oServerChannel);
 			}
 
-			System.Runtime.Remoting.RemotingConfiguration.RegisterWellKnownServiceType(typeof(DSFileServer),"DSFileServer(" + nServerPort.ToString()+ ")",System.Runtime.Remoting.WellKnownObjectMode.Singleton);
+			// Marshal alone publishes this instance; Mono refuses a URI that is also registered as a well-known type.
 			System.Runtime.Remoting.RemotingServices.Marshal(this,"DSFileServer(" + nServerPort.ToString()+ ")");
 		}
 		public void	StopFileServer()

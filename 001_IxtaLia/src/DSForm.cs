@@ -468,15 +468,15 @@ namespace IxtaLia
             for (int nCtrl = 0; nCtrl < m_oControls.Count; nCtrl++)
             {
                 oControl = (DSBaseControl)m_oControls.GetByIndex(nCtrl);                // Calculate width changes
-                if ((oControl.Anchor & eAnchorStyle.Left) == eAnchorStyle.Left          && 
-                    (oControl.Anchor & eAnchorStyle.Right) == eAnchorStyle.Right)       // Anchored to left AND right?
+                if ((oControl.Anchor & AnchorStyles.Left) == AnchorStyles.Left          && 
+                    (oControl.Anchor & AnchorStyles.Right) == AnchorStyles.Right)       // Anchored to left AND right?
                 { 
                                                                                         // ... get the difference then...
                     rightOffset = (oControl.Size.X + (this.Size.X - m_vPreResizeSize.X));
                     newPosX = oControl.Location.X; 
                 }
                 else
-                {                    if ((oControl.Anchor & eAnchorStyle.Right) == eAnchorStyle.Right)
+                {                    if ((oControl.Anchor & AnchorStyles.Right) == AnchorStyles.Right)
                     {                                                                                     // Anchored to right only
                         rightOffset = oControl.Size.X;
                         newPosX = oControl.Location.X + (this.Size.X - m_vPreResizeSize.X); 
@@ -487,14 +487,14 @@ namespace IxtaLia
                     }
                 }
                 // Calculate height changes
-                if ((oControl.Anchor & eAnchorStyle.Top) == eAnchorStyle.Top            && 
-                    (oControl.Anchor & eAnchorStyle.Bottom) == eAnchorStyle.Bottom)       // Anchored to Top AND Bottom?
+                if ((oControl.Anchor & AnchorStyles.Top) == AnchorStyles.Top            && 
+                    (oControl.Anchor & AnchorStyles.Bottom) == AnchorStyles.Bottom)       // Anchored to Top AND Bottom?
                 {                                                                       // ... get the difference then...
                     bottomOffset = (oControl.Size.Y + (this.Size.Y - m_vPreResizeSize.Y));
                     newPosY = oControl.Location.Y;                }
                 else
                 {
-                    if ((oControl.Anchor & eAnchorStyle.Bottom) == eAnchorStyle.Bottom) // Anchored to bottom only
+                    if ((oControl.Anchor & AnchorStyles.Bottom) == AnchorStyles.Bottom) // Anchored to bottom only
                     {
                         bottomOffset = oControl.Size.Y;                        newPosY = oControl.Location.Y + (this.Size.Y - m_vPreResizeSize.Y);
                     }
@@ -809,6 +809,32 @@ namespace IxtaLia
             sReturnStr += this.Location.Y.ToString() + m_cFORMSEP;            sReturnStr += this.GobBorderKey + m_cFORMSEP;
             sReturnStr += sControlDataList;
             return sReturnStr;
+        }
+        /// <summary>
+        /// Reads back what Serialize wrote: the form's own fields, then each control, created by
+        /// its type and namespace with the (Forms, Form) constructor and added to this form.
+        /// </summary>
+        public override string DeSerialize(string sRecord)
+        {
+            string[] oTokens    = DSMisc.Split(sRecord, m_cFORMSEP);
+            string[] oCtrlData  = null;
+            DSBaseControl oCtrl = null;
+            Type oCtrlType      = null;
+
+            this.Name = oTokens[1];
+            m_vSize = new Vector2(Convert.ToSingle(oTokens[2]), Convert.ToSingle(oTokens[3]));
+            m_vPos = new Vector2(Convert.ToSingle(oTokens[4]), Convert.ToSingle(oTokens[5]));
+            this.GobBorderKey = oTokens[6];
+            oCtrlData = DSMisc.Split(oTokens[7], m_cCTRLSEP);
+            // Three fields per control; the list ends with a separator, so the last token is empty.
+            for (int nCtrl = 0; nCtrl + 2 < oCtrlData.Length; nCtrl += 3)
+            {
+                oCtrlType = System.Reflection.Assembly.LoadWithPartialName(oCtrlData[nCtrl + 1]).GetType(oCtrlData[nCtrl + 1] + "." + oCtrlData[nCtrl]);
+                oCtrl = (DSBaseControl)Activator.CreateInstance(oCtrlType, new object[] { m_oForms, this });
+                oCtrl.DeSerialize(oCtrlData[nCtrl + 2]);
+                AddControl(oCtrl);
+            }
+            return "";
         }
         #endregion
 

@@ -12,9 +12,6 @@ namespace IxtaLia
     /// </summary>
     public class DSGameEngine : DSGraphicsWrapper
     {
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern int GetDeviceCaps(IntPtr hdc, int cap);
-        private const int m_cLOGPIXELSY = 90;
         private const string m_cPARTICLESYSTEM_STATEBLOCKKEY = "Particle System State Block Key";
         private const string m_cMOUSECURSOR_VERTEXBUFFERKEY = "SYS_MouseCursor_VertexBuffer";
         public const string m_cMOUSECURSORNAME = "System_MouseCursor_";
@@ -57,7 +54,7 @@ namespace IxtaLia
         private RenderMode m_oRenderMode;
         private System.Drawing.Color m_oBackgroundClearColor;
         private bool m_bDebugMode;
-        private string m_sDebugPath;
+        private string m_sDebugPath = "";
 
         #region Event Handlers
 
@@ -70,6 +67,19 @@ namespace IxtaLia
         public event EventHandler Dispose;
 
         #endregion Event Handlers
+
+        /// <summary>
+        /// Creates the input, network and state block holders that Constructor and Run use,
+        /// then sets the engine up on the given control.
+        /// </summary>
+        public DSGameEngine(System.Windows.Forms.Control oForm, RenderMode oMode, bool bDebugMode)
+        {
+            m_oInput = new DSGameEngineInput();
+            m_oNetwork = new DSNetworkBuffered();
+            m_oLoadedStateBlocks = new DSSortedList();
+
+            Constructor(oForm, oMode, bDebugMode);
+        }
 
         /// <summary>
         /// Order matters here. The device must exist before the resource manager is told about it
@@ -343,7 +353,7 @@ namespace IxtaLia
                     vSkyBoxFrom = DSMath.FromVectorFromALHViewMatrix(Direct3DDevice.Transform.View);
                     oWorldTransform = Microsoft.DirectX.Matrix.Translation((float)vSkyBoxFrom.X, (float)vSkyBoxFrom.Y, (float)vSkyBoxFrom.Z);
 
-                    DSResourceManager.GetGlobalInstance().GetMesh("SkyBox").Render(oWorldTransform);
+                    m_oSkyBox.Render(oWorldTransform);
                 }
 
                 RaiseRender3DEvent(m_dElapsedTime, m_dAppTime);
@@ -577,13 +587,10 @@ namespace IxtaLia
         {
             int nReturn = 0;
             int iLogPels = 0;
-            IntPtr hdc = IntPtr.Zero;
             System.Drawing.Graphics oGraph = null;
 
             oGraph = Form.CreateGraphics();
-            hdc = oGraph.GetHdc();
-            iLogPels = GetDeviceCaps(hdc, m_cLOGPIXELSY);
-            oGraph.ReleaseHdc(hdc);
+            iLogPels = (int)oGraph.DpiY;
 
             nReturn = (-nFontSize * iLogPels) / 72;
 

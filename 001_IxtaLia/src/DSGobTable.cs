@@ -102,9 +102,9 @@ namespace IxtaLia
 				throw new Exception( "Column <" + nColIndex.ToString() + "> does not exist." );
 			}
 
-			if (nRowIndex > m_oDataTable.Rows.Count ) 
+			if (nRowIndex >= m_oDataTable.Rows.Count ) 
 			{
-				while (nRowIndex > m_oDataTable.Rows.Count ) 
+				while (nRowIndex >= m_oDataTable.Rows.Count ) 
 				{
 					row = m_oDataTable.NewRow();
 					m_oDataTable.Rows.Add( row );

@@ -280,6 +280,17 @@ namespace IxtaLia
 				m_oStartingMousePt = oCurPoint;
 		}
 		/// <summary>
+		/// Lays out the caption and lines, then starts fading in and watching the mouse from
+		/// where it is now.
+		/// </summary>
+		private void DSHoverForm_Load(object sender, System.EventArgs e)
+		{
+			m_oStartingMousePt = Control.MousePosition;
+			InitScreen();
+			timerFadeIn.Enabled = true;
+			timerMouseMonitor.Enabled = true;
+		}
+		/// <summary>
 		/// Catches clicks in mid air and makes sure that we hold on for a couple
 		/// fractions of time.
 		/// </summary>

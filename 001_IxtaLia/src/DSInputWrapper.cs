@@ -248,14 +248,15 @@ namespace IxtaLia
 			// Store the start position of our mouse cursor...
 			m_oMouseCursorLocation = ConvertWinMousePointToOurMousePoint();
 
+			// Create an Aquire Thread Event Handler
+			// (before the thread starts, whose loop runs only while the event exists)
+			m_oMouseEventFire = new AutoResetEvent(false);
+
 			// Launch our MouseEvent Thread
 			m_oMouseThreadData = new Thread(new ThreadStart(this.MouseEvent));
 			// Background, so the thread's infinite wait never blocks process exit.
 			m_oMouseThreadData.IsBackground = true;
 			m_oMouseThreadData.Start();
-
-			// Create an Aquire Thread Event Handler
-			m_oMouseEventFire = new AutoResetEvent(false);
 
 			// Create the Mouse Device
 			try
@@ -302,14 +303,15 @@ namespace IxtaLia
 		// Sets up our Keyboard device.
 		private void InitKeyboard()
 		{
+			// Create an Aquire Thread Event Handler
+			// (before the thread starts, whose loop runs only while the event exists)
+			m_oKBEventFire = new AutoResetEvent(false);
+
 			// Launch our KB_KeyboardEvent Thread
 			m_oKBThreadData		= new Thread(new ThreadStart(this.KeyboardEvent));
 			// Background, so the thread's infinite wait never blocks process exit.
 			m_oKBThreadData.IsBackground = true;
 			m_oKBThreadData.Start();
-
-			// Create an Aquire Thread Event Handler
-			m_oKBEventFire = new AutoResetEvent(false);
 
 			// Set the Cooperative Level
 			CooperativeLevelFlags dwCoopFlags;
@@ -915,34 +917,12 @@ namespace IxtaLia
 		// Our Windows Cursor Point to our Client Space......
 		private Vector2 ConvertWinMousePointToOurMousePoint()
 		{
-			// Fixed pixel offsets are used for the frame and title bar, and 19 for a menu; they
-			// are constants and are not read from the window. Example: cursor at (500, 300) with
-			// the form at Left 100, Top 50 and no menu gives (397, 227); with a menu Y becomes
-			// 208.
-			int BorderWidth						= 3;
-			int ButtomBorder					= 23;
-			Vector2 vLocalPoint;
-
-			// Do we have a target form? -
-			if (Form != TopmostForm)
-			{
-				// Create new coordinates -
-				vLocalPoint				=	new Vector2(	(Control.MousePosition.X - TopmostForm.Left - Form.Left - BorderWidth),
-					(Control.MousePosition.Y - TopmostForm.Top - Form.Top - ButtomBorder));
-			}
-			else
-			{
-				// Create new coordinates -
-				vLocalPoint				=	new Vector2(	(Control.MousePosition.X - Form.Left - BorderWidth),
-					(Control.MousePosition.Y - Form.Top - ButtomBorder));
-			}
-
-			// Correct y for our menu if necessary
-			if (null != TopmostForm.Menu)
-				vLocalPoint.Y					-= 19;
-
+			// The window maps the screen point into its client space itself, so frame, title bar
+			// and menu sizes need not be known. Example: cursor at (500, 300) over a client area
+			// whose top left corner is at (103, 73) on screen gives (397, 227).
+			System.Drawing.Point oLocalPoint					= Form.PointToClient(Control.MousePosition);
 			
-			return vLocalPoint;
+			return new Vector2(oLocalPoint.X, oLocalPoint.Y);
 		}
 		
 		// Event Callback Processing Section 

@@ -55,7 +55,14 @@ namespace IxtaLia
         #endregion
 
         #region CONSTRUCTOR
-
+        public DSLabel(DSForms oForms, DSForm oForm)
+        {
+            m_oForms = oForms;
+            m_oForm = oForm;
+            m_sLabel = "";
+            m_oFontColor.Initialize(DSForm.WhiteColorValue);
+            m_oTextFormat = DrawTextFormat.Left | DrawTextFormat.VerticalCenter;
+        }
         #endregion
 
         #region METHODS

@@ -65,6 +65,13 @@ namespace IxtaLia {
 		private object[]						m_oaProperties;
 
 		/// <summary>
+		/// Creates an empty mesh that builds, loads and renders through the given device.
+		/// </summary>
+		public DSMesh(Device oDevice) {
+			m_oDevice = oDevice;
+		} // DSMesh
+
+		/// <summary>
 		/// Call OnResetDevice after you call the Device.Reset method.  This call will reset the
 		/// mesh created with this instance.
 		/// </summary>
@@ -428,13 +435,13 @@ namespace IxtaLia {
 		/// <param name="nFontSize">The point size for the generated text.</param>
 		/// <param name="nThickness">The thickness of the text mesh.</param>
 		public void CreateMeshText(string sText, int nFontSize, float nThickness, Color oColor) {
-			Font						oFont = null;
+			System.Drawing.Font			oFont = null;
 			GlyphMetricsFloat[]			oaMeshGlyphMetrics;
 
 			m_nType = enumMeshType.Text;
 			m_oaProperties = new object[] {sText, nFontSize, nThickness, oColor};
 
-			oFont = new Font("Arial", (float)nFontSize);
+			oFont = new System.Drawing.Font("Arial", (float)nFontSize);
 			// The 0.001 deviation bounds how far the curved glyph outlines may stray from the
 			// font; smaller values give more triangles. nThickness is the extrusion depth.
 			m_oMesh = Mesh.TextFromFont(m_oDevice, oFont, sText, 0.001f, nThickness, out oaMeshGlyphMetrics);
@@ -503,6 +510,36 @@ namespace IxtaLia {
 		public void CreateMeshRectangle(double nWidth, double nHeight, Color cColor) {
 			try {
 				CreateMeshRectangle(nWidth, nHeight, cColor, "");
+			}
+			catch(Exception excep) {
+				throw new Exception("IxtaLia.DSMesh.CreateMeshRectangle Failed.", excep);
+			}
+		} // CreateMeshRectangle
+
+		/// <summary>
+		/// Creates a flat rectangular mesh (a box of no depth) with the specified width, height,
+		/// color and texture.  The mesh can be rendered at any time using the Render method.
+		/// </summary>
+		/// <param name="nWidth">The width of the rectangle.</param>
+		/// <param name="nHeight">The height of the rectangle.</param>
+		/// <param name="cColor">The color of the rectangle mesh.</param>
+		/// <param name="sTextureFileName">The file name of the texture to apply to the
+		/// rectangle mesh.</param>
+		public void CreateMeshRectangle(double nWidth, double nHeight, Color cColor, string sTextureFileName) {
+			try {
+				m_nType = enumMeshType.Rectangle;
+				m_oaProperties = new object[] {nWidth, nHeight, cColor, sTextureFileName};
+
+				m_oMesh = Mesh.Box(m_oDevice, (float)nWidth, (float)nHeight, 0f);
+				m_oMeshMaterials = new Material[1];
+				m_oMeshMaterials[0] = CreateMaterial(cColor);
+
+				if(sTextureFileName.Length>0) {
+					m_oMeshTextures = new Texture[1];
+					m_oMeshTextures[0] = TextureLoader.FromFile(m_oDevice, sTextureFileName);
+				} else {
+					m_oMeshTextures = null;
+				}
 			}
 			catch(Exception excep) {
 				throw new Exception("IxtaLia.DSMesh.CreateMeshRectangle Failed.", excep);

@@ -16,13 +16,10 @@ namespace IxtaLia
 	public class DSMisc
 	{
 		
-		[DllImport("kernel32")]
-		[SuppressUnmanagedCodeSecurity]
-		public static extern bool QueryPerformanceCounter(ref long nPerformanceCount);
+		// The managed high-resolution counter in place of kernel32's, which Mono on Linux lacks.
+		public static bool QueryPerformanceCounter(ref long nPerformanceCount) { nPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp(); return true; }
 		
-		[DllImport("kernel32")]
-		[SuppressUnmanagedCodeSecurity]
-		public static extern bool QueryPerformanceFrequency(ref long nPerformanceFrequency);
+		public static bool QueryPerformanceFrequency(ref long nPerformanceFrequency) { nPerformanceFrequency = System.Diagnostics.Stopwatch.Frequency; return true; }
 		
 		static Random m_oRand = null;
 		
@@ -524,20 +521,20 @@ namespace IxtaLia
 			{
 				oCommandLineArgs = Environment.GetCommandLineArgs();
 				sRet = oCommandLineArgs[0];
-				nLength = sRet.LastIndexOf("\\");
+				nLength = sRet.LastIndexOf(Path.DirectorySeparatorChar);
 				if (nLength > -1)
 				{
 					sRet = sRet.Substring(0, nLength);
 				}
 				if (System.Diagnostics.Debugger.IsAttached)
 				{
-					nLength = sRet.LastIndexOf("\\bin\\");
+					nLength = sRet.LastIndexOf(Path.DirectorySeparatorChar + "bin" + Path.DirectorySeparatorChar);
 					if (nLength > -1)
 					{
 						sRet = sRet.Substring(0, nLength);
 					}
 				}
-				sRet += "\\";
+				sRet += Path.DirectorySeparatorChar;
 			}
 			catch(System.Exception oErr)
     		{

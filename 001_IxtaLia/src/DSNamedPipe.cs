@@ -57,8 +57,7 @@ namespace IxtaLia
                 {
                     ChannelServices.RegisterChannel(oChannel);
                 }
-                RemotingConfiguration.RegisterWellKnownServiceType(
-                    oObjectToHost.GetType(), sPipeName, WellKnownObjectMode.Singleton);
+                // Marshal alone publishes this instance; Mono refuses a URI that is also registered as a well-known type.
                 RemotingServices.Marshal(oObjectToHost, sPipeName);
             }
             catch (Exception oException)

@@ -161,6 +161,9 @@ namespace IxtaLia
             m_oPeerObject.HostMigrated       += new HostMigratedEventHandler(HostMigrated);
             m_oPeerObject.Receive            += new ReceiveEventHandler(DataReceived);
             m_oPeerObject.SessionTerminated  += new SessionTerminatedEventHandler(SessionTerminated);
+            m_oPeerObject.FindHostResponse   += new FindHostResponseEventHandler(FindHostResponseMessage);
+            m_oPeerObject.AsyncOperationComplete += new AsyncOperationCompleteEventHandler(CancelAsync);
+            m_oPeerObject.ConnectComplete    += new ConnectCompleteEventHandler(ConnectResult);
 
 
 
@@ -246,6 +249,42 @@ namespace IxtaLia
           // Polls every 100 ms. It stops itself only once m_bConnected becomes true.
           m_oConnectingTimer.Elapsed += new ElapsedEventHandler(this.ConnectingTimer);
           m_oConnectingTimer.Start();
+      }
+
+
+      /// <summary>
+      /// Sets our name before hosting so our own join carries it, then starts the session on nPort.
+      /// </summary>
+      public virtual void HostGame(Microsoft.DirectX.DirectPlay.ServiceProviderInformation oServiceProvider, System.Guid oAppGuid, string sSessionName, string sMyPlayerName, int nPort)
+      {
+          PlayerInformation player             = new PlayerInformation();
+          player.Name                = sMyPlayerName;
+          m_oPeerObject.SetPeerInformation(player, SyncFlags.PeerInformation);
+
+          m_oAppDesc                 = new ApplicationDescription();
+          m_oAppDesc.GuidApplication = oAppGuid;
+          m_oAppDesc.SessionName     = sSessionName;
+          m_oOurAddress              = new Address();
+          m_oOurAddress.ServiceProvider = oServiceProvider.Guid;
+          m_oOurAddress.Port         = nPort;
+          m_oPeerObject.Host(m_oAppDesc, m_oOurAddress);
+      }
+
+      /// <summary>
+      /// Searches for games of our application on nPort until CancelGameSearch. Every answer goes to
+      /// GameListUpdate.
+      /// </summary>
+      public void FindGames(Microsoft.DirectX.DirectPlay.ServiceProviderInformation oServiceProvider, int nPort)
+      {
+          ApplicationDescription oAppDesc  = new ApplicationDescription();
+          oAppDesc.GuidApplication   = m_oAppGUID;
+          m_oOurAddress              = new Address();
+          m_oOurAddress.ServiceProvider = oServiceProvider.Guid;
+          m_oSearchingHostAddress    = new Address();
+          m_oSearchingHostAddress.ServiceProvider = oServiceProvider.Guid;
+          m_oSearchingHostAddress.Port = nPort;
+          m_oPeerObject.FindHosts(oAppDesc, m_oSearchingHostAddress, m_oOurAddress, out m_nFindHostHandle);
+          m_bSearchingForGames       = true;
       }
 
 

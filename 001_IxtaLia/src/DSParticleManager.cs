@@ -56,6 +56,35 @@ namespace IxtaLia
 		private string m_sParticleTexture;
 
 		/// <summary>
+		/// Draws through the device in chunks of nNumFlush vertices from a buffer of nNumDiscard,
+		/// and holds at most nNumDiscard live particles. Emission starts switched on.
+		/// </summary>
+		public DSParticleManager(Device oDevice, int nNumFlush, int nNumDiscard)
+		{
+			flush = nNumFlush;
+			discard = nNumDiscard;
+			m_nParticlesLimit = nNumDiscard;
+			m_bEmitParticles = true;
+			m_sGUID = DSMisc.GetGUID();
+			particlesList = new ArrayList();
+			freeParticles = new ArrayList();
+			rand = new Random();
+
+			RestoreDeviceObjects(oDevice);
+		}
+
+		public DSParticleManager(Device oDevice, int nNumFlush, int nNumDiscard, System.Drawing.Color clrEmitColor, System.Drawing.Color clrFadeColor, float fEmitVel, double nNumParticlesToEmit, Vector3 vEmitterPosition, Vector3 vEmitterDirection)
+			: this(oDevice, nNumFlush, nNumDiscard)
+		{
+			m_clrEmitColor = clrEmitColor;
+			m_clrFadeColor = clrFadeColor;
+			m_fEmitVel = fEmitVel;
+			m_nNumParticlesToEmit = nNumParticlesToEmit;
+			m_vEmitterPosition = vEmitterPosition;
+			m_vEmitterDirection = vEmitterDirection;
+		}
+
+		/// <summary>
 		/// The buffer is in Pool.Default, so it has to be rebuilt after every device reset. It
 		/// holds `discard` vertices, and Dynamic|WriteOnly allows the Discard/NoOverwrite locks
 		/// used by both render methods. One/One blending is additive, so particle draw order does

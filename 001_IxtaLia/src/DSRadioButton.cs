@@ -37,7 +37,11 @@ namespace IxtaLia
         #endregion
 
         #region CONSTRUCTOR
-
+        public DSRadioButton(DSForms oForms, DSForm oForm) : base(oForms, oForm)
+        {
+            m_oBoxLayer_TextureRect = new System.Drawing.Rectangle(48, 32, 24, 24);
+            m_oCheckLayer_TextureRect = new System.Drawing.Rectangle(72, 32, 24, 24);
+        }
         #endregion
 
         #region METHODS

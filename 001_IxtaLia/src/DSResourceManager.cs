@@ -686,7 +686,7 @@ namespace IxtaLia
             for (int nIndex = 0; nIndex < oGobFile.Tables.Count; nIndex++)
             {
                 oCurrTable = (DSGobTable)oGobFile.Tables.GetByIndex(nIndex);
-                if (oCurrTable.TableType == enumTableType.Texture)
+                if (oCurrTable.TableType == enumTableType.Graphic)
                 {
                     oLoadedTexture  = LoadTexture(oCurrTable.TableName, (System.IO.Stream)oCurrTable.File, 
                                             Color.FromArgb(oCurrTable.AlphaColor));

@@ -145,7 +145,7 @@ namespace IxtaLia
 				DSBitArray.ConvertIntToBitArray(oSerializedValues, nPos, m_cINTLONG_INTSIZESTORAGE_NUMOFBITS, nNumOfBitsUsed);
 				nPos = nPos + m_cINTLONG_INTSIZESTORAGE_NUMOFBITS;
 
-				DSBitArray.ConvertIntToBitArray(oSerializedValues, nPos, nNumOfBitsUsed, lRealNumber);
+				DSBitArray.ConvertIntToBitArray(oSerializedValues, nPos, nNumOfBitsUsed, Math.Abs(lRealNumber));
 				nPos = nPos + nNumOfBitsUsed;
 			}
 			else if ( (aType == enumType.Double) || (aType == enumType.Float) )
@@ -173,7 +173,7 @@ namespace IxtaLia
 				DSBitArray.ConvertIntToBitArray(oSerializedValues, nPos, m_cDOUBLE_INTSIZESTORAGE_NUMOFBITS, nNumOfBitsUsed);
 				nPos = nPos + m_cDOUBLE_INTSIZESTORAGE_NUMOFBITS;
 				
-				DSBitArray.ConvertIntToBitArray(oSerializedValues, nPos, nNumOfBitsUsed, lIntPart);
+				DSBitArray.ConvertIntToBitArray(oSerializedValues, nPos, nNumOfBitsUsed, Math.Abs(lIntPart));
 				nPos += nNumOfBitsUsed;
 
 				nNumOfBitsUsed = DSBitArray.GetNumberOfBitsUsedIn(Math.Abs(lDecPart));

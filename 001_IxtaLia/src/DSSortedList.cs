@@ -77,9 +77,9 @@ namespace IxtaLia
 			{
 				foreach (DictionaryEntry oEnt in this)
 				{
-					// Each entry adds three fields, each followed by the separator: type name,
-					// key, value.
-					sRet  += String.Concat(oEnt.Value.GetType().ToString(), m_cSEP, oEnt.Key.ToString(), m_cSEP, DSMisc.Serialize(oEnt.Value), m_cSEP);
+					// Each entry adds three fields, each followed by the separator: type name (empty
+					// for a key-only entry), key, value.
+					sRet  += String.Concat((oEnt.Value == null ? "" : oEnt.Value.GetType().ToString()), m_cSEP, oEnt.Key.ToString(), m_cSEP, DSMisc.Serialize(oEnt.Value), m_cSEP);
 				}
 			}
 			catch (Exception ex)

@@ -127,7 +127,25 @@ namespace IxtaLia
         #endregion
 
         #region CONSTRUCTOR
+        public DSVertScrollBar(DSForms oForms, DSForm oForm)
+        {
+            m_oForms = oForms;
+            m_oForm = oForm;
 
+            m_oTrackLayer_TextureRect = new Rectangle(160, 32, 16, 32);
+            m_oUpArrowLayer_TextureRect = new Rectangle(176, 32, 16, 16);
+            m_oDownArrowLayer_TextureRect = new Rectangle(192, 32, 16, 16);
+            m_oThumbLayer_TextureRect = new Rectangle(208, 32, 16, 32);
+
+            m_oTrackLayer_TextureState.Initialize(DSForm.WhiteColorValue);
+            m_oUpArrowLayer_TextureState.Initialize(DSForm.WhiteColorValue);
+            m_oDownArrowLayer_TextureState.Initialize(DSForm.WhiteColorValue);
+            m_oThumbLayer_TextureState.Initialize(DSForm.WhiteColorValue);
+
+            m_nPageSize = 1;
+            m_nSmallChange = 1;
+            m_nLargeChange = 1;
+        }
         #endregion
 
         #region METHODS
@@ -163,9 +181,9 @@ namespace IxtaLia
             this.m_nPageSize = Convert.ToInt32(oTokens[2]);
             this.m_nStart = Convert.ToInt32(oTokens[3]);
             this.m_nEnd = Convert.ToInt32(oTokens[4]);
-            // Records with more than 13 tokens after the base part carry the small and large step
+            // Records with 7 or more tokens after the base part carry the small and large step
             // values; shorter ones keep the current steps and the trailing data starts at index 5.
-            if (oTokens.Length > 13)
+            if (oTokens.Length > 6)
             {
                 this.m_nSmallChange = Convert.ToInt32(oTokens[5]);
                 this.m_nLargeChange = Convert.ToInt32(oTokens[6]);
@@ -410,6 +428,20 @@ namespace IxtaLia
             }
 
             return bResult;
+        }
+
+        /// <summary>
+        /// The arrows are squares as wide as the bar at its ends; the track lies between them. All
+        /// the rectangles are in form space.
+        /// </summary>
+        override public void OnResize()
+        {
+            m_oUpButtonRect = new Rectangle(Location.X, Location.Y, (int)Size.X, (int)Size.X);
+            m_oDownButtonRect = new Rectangle(Location.X, Location.Y + (int)Size.Y - (int)Size.X, (int)Size.X, (int)Size.X);
+            m_oTrackRect = new Rectangle(Location.X, m_oUpButtonRect.Bottom, (int)Size.X, m_oDownButtonRect.Top - m_oUpButtonRect.Bottom);
+            m_oThumbRect.X = Location.X;
+            m_oThumbRect.Width = (int)Size.X;
+            UpdateThumbRectangle();
         }
 
         override public bool OnMouseUp(Vector2 vMousePosInControlSpace, long nButton)

@@ -50,7 +50,10 @@ namespace IxtaLia
 			catch (Exception ex)
 			{
 				m_sFailureMessage = ex.Message;
-				if ((ex.Message == "A connection attempt failed because the connected party did not properly respond after a period of time, or established connection failed because connected host has failed to respond") ||
+				// The texts below are Windows' English ones. Elsewhere (Mono) an unreachable peer comes as a
+				// SocketException or a RemotingException such as "Connection refused".
+				if ((ex is SocketException) || (ex is System.Runtime.Remoting.RemotingException) ||
+					(ex.Message == "A connection attempt failed because the connected party did not properly respond after a period of time, or established connection failed because connected host has failed to respond") ||
 					(ex.Message == "No connection could be made because the target machine actively refused it") ||
 					(ex.Message == "Thread was being aborted.") ||
 					(ex.Message == "Underlying socket was closed.") ||

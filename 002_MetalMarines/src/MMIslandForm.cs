@@ -90,6 +90,9 @@ namespace MetalMarines
 		/// </summary>
 		private Vector2 m_oOrigSize						= Vector2.Empty;
 
+		public MMIslandForm(DSForms oForms) : base(oForms)
+		{
+		}
 
 		public override void Render()
 		{

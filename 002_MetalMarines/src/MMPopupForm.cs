@@ -137,7 +137,7 @@ namespace MetalMarines
 			m_oGameEngine.Forms.Remove( Game.m_cFRM_POPUP );
 		}
 		/// <summary>
-		/// When bBulldoze is false this only counts; each selected square that is not Unbuilt adds
+		/// When bBulldoze is false this only counts; each selected square that is not Empty adds
 		/// 5, e.g. three built squares cost 15.
 		/// </summary>
 		private bool CanBulldoze( bool bBulldoze, ref long nBulldozeCost )
@@ -154,7 +154,7 @@ namespace MetalMarines
 				// Bulldoze time...Go through each square in the selected list
 				ptLoop = (Point)m_oSquaresClickedOn.GetByIndex(i);
 				oSqrTarget = m_oIslandClickedOn.GetSquare( ptLoop.X, ptLoop.Y );
-				if( oSqrTarget.SquareStatus != enumSquareStatus.Unbuilt )
+				if( oSqrTarget.SquareStatus != enumSquareStatus.Empty )
 				{
 					// Set our return value
 					bSomethingToBulldoze = true;

@@ -135,7 +135,7 @@ namespace MetalMarines
         public override void OnResize()
         {
             base.OnResize();
-			if (m_oApp.GameState == MetalMarines.enumStates.MapEditor)
+			if (m_oApp.GameState == enumStates.MapEditor)
 			{
 				// The map editor shows seven rows of buildings and normal play shows four;
 				// GetBldKeyForMousePosInFormSpace uses the same row limits.
@@ -181,7 +181,7 @@ namespace MetalMarines
 			{
 				//Inside the form, make sure it's inside the BLD icon also
 
-				if (this.m_oApp.GameState == MetalMarines.enumStates.InGame)
+				if (this.m_oApp.GameState == enumStates.InGame)
 				{
 					oMyIsland = m_oApp.GetMyIsland();
 					if (oMyIsland != null)
@@ -282,7 +282,7 @@ namespace MetalMarines
 			// between -1 and 0 gives column or row 0.
 			if (nX >= 0 && nY >= 0 && nCol >= 0 && nCol < 3 && nRow >=0 )
 			{
-				if (nRow < 4 || (m_oApp.GameState == MetalMarines.enumStates.MapEditor && nRow < 7))
+				if (nRow < 4 || (m_oApp.GameState == enumStates.MapEditor && nRow < 7))
 				{
 					nToReturn = GetBldKeyForRowCol(nCol, nRow);
 				}

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using IxtaLia;
+using Xunit;
+
+namespace Tests
+{
+    public class EngineTests
+    {
+        private class EngineForm : DSWinForm
+        {
+            public DSGameEngine m_oEngine;
+            public List<string> m_oEvents = new List<string>();
+            public List<double> m_oAppTimes = new List<double>();
+
+            public EngineForm()
+            {
+                TestSupport.FreshResourceManager();
+                m_oEngine = new DSGameEngine(this, RenderMode.TwoD, false);
+                m_oEngine.OneTimeSceneInitialization += (s, e) => m_oEvents.Add("Init");
+                m_oEngine.SetDeviceStates += (s, e) => m_oEvents.Add("States");
+                m_oEngine.Render2DBeforeForms += (s, e) => m_oEvents.Add("2DBefore");
+                m_oEngine.Render2DAfterForms += (s, e) => m_oEvents.Add("2DAfter");
+                m_oEngine.Render3D += (s, e) => m_oEvents.Add("3D");
+                m_oEngine.FrameMove += OnFrameMove;
+            }
+
+            private void OnFrameMove(object sender, EventArgs e)
+            {
+                m_oEvents.Add("Move");
+                m_oAppTimes.Add(((DSGameEngineArgs)e).AppTime);
+                if (m_oAppTimes.Count == 4)
+                    Close();
+            }
+        }
+
+        [Fact]
+        public void EngineOnWinFormRunsFramesUntilTheFormCloses()
+        {
+            EngineForm oForm = new EngineForm();
+
+            oForm.m_oEngine.Run();
+
+            Assert.Equal(new[] { "Init", "States", "2DBefore", "2DAfter", "3D", "Move", "2DBefore" }, oForm.m_oEvents.GetRange(0, 7));
+            Assert.Equal(4, oForm.m_oAppTimes.Count);
+            for (int i = 1; i < 4; i++)
+                Assert.True(oForm.m_oAppTimes[i] > oForm.m_oAppTimes[i - 1]);
+        }
+
+        [Fact]
+        public void SavedGobLoadsBackWithTablesTexturesAndSounds()
+        {
+            string sFile = Path.GetTempFileName();
+            MemoryStream oPng = new MemoryStream();
+            new Bitmap(20, 10).Save(oPng, System.Drawing.Imaging.ImageFormat.Png);
+            byte[] baWav = Wav();
+
+            DSGobTable oData = new DSGobTable();
+            oData.TableName = "EngineTests Stats";
+            oData.TableType = enumTableType.DataTable;
+            oData.AddColumn("BldKey", typeof(long));
+            oData.AddColumn("Name");
+            oData.SetData("BldKey", 0, 3L);
+            oData.SetData("Name", 0, "Wall");
+            oData.SetData("BldKey", 1, 7L);
+            oData.SetData("Name", 1, "Tower");
+            DSGobTable oTex = new DSGobTable();
+            oTex.TableName = "EngineTests Tex";
+            oTex.RealPic_Left = 2;
+            oTex.AddFile(oPng);
+            DSGobTable oSnd = new DSGobTable();
+            oSnd.TableName = "EngineTests Snd";
+            oSnd.TableType = enumTableType.Sound;
+            oSnd.SecondsBetweenPlays = 60;
+            oSnd.AddFile(new MemoryStream(baWav));
+            DSGobFile oOut = new DSGobFile();
+            oOut.AddTable(oData);
+            oOut.AddTable(oTex);
+            oOut.AddTable(oSnd);
+            oOut.Save(sFile);
+
+            DSGobFile oGob = new DSGobFile(sFile);
+            DSResourceManager.GetGlobalInstance().LoadGob(oGob);
+            File.Delete(sFile);
+
+            Assert.Equal("Tower", oGob.FindValue("EngineTests Stats", "Name", 7L, "BldKey", true));
+            Assert.Equal("Wall", oGob.FindValue("EngineTests Stats", 0, "Name"));
+            Assert.Null(oGob.GetTable("EngineTests None"));
+            Assert.Same(oGob.GetTable("EngineTests Stats"), DSResourceManager.GetGlobalInstance().GetGobTable("EngineTests Stats"));
+            Assert.Equal(2, DSResourceManager.GetGlobalInstance().GetLoadedTexture("EngineTests Tex").m_nRealPicLeft);
+            Assert.Equal(baWav.Length, DSResourceManager.GetGlobalInstance().GetLoadedSound("EngineTests Snd").oStream.Length);
+
+            // The sound plays once, then the 60 s gap blocks a second play.
+            DSSoundWrapper oSound = new DSSoundWrapper(new System.Windows.Forms.Form());
+            Assert.Equal(0, oSound.PlaySound("EngineTests Snd"));
+            Assert.Equal(-1, oSound.PlaySound("EngineTests Snd"));
+        }
+
+        [Fact]
+        public void GobTableSetDataAddsTheRowItNames()
+        {
+            DSGobTable oTable = new DSGobTable();
+            oTable.AddColumn("Name");
+
+            oTable.SetData("Name", 0, "a");
+            oTable.SetData("Name", 2, "c");
+
+            Assert.Equal(3, oTable.RowCount);
+            Assert.Equal("a", oTable.GetData("Name", 0));
+            Assert.Equal(DBNull.Value, oTable.GetData("Name", 1));
+            Assert.Equal("c", oTable.GetData("Name", 2));
+        }
+
+        private static byte[] Wav()
+        {
+            MemoryStream oStream = new MemoryStream();
+            BinaryWriter oWriter = new BinaryWriter(oStream);
+            oWriter.Write(new[] { 'R', 'I', 'F', 'F' }); oWriter.Write(36 + 8);
+            oWriter.Write(new[] { 'W', 'A', 'V', 'E', 'f', 'm', 't', ' ' }); oWriter.Write(16);
+            oWriter.Write((short)1); oWriter.Write((short)1); oWriter.Write(8000); oWriter.Write(16000);
+            oWriter.Write((short)2); oWriter.Write((short)16);
+            oWriter.Write(new[] { 'd', 'a', 't', 'a' }); oWriter.Write(8); oWriter.Write(new byte[8]);
+            return oStream.ToArray();
+        }
+    }
+}
