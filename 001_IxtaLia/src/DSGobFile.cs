@@ -55,12 +55,18 @@ namespace IxtaLia
 
 		public object FindValue(string sTableName, int nRowIndex, string sColNameToReturn)
 		{
-			return GetTable(sTableName).FindValue(nRowIndex, sColNameToReturn);
+			return EmptyAsNull(GetTable(sTableName).FindValue(nRowIndex, sColNameToReturn));
 		}
 
 		public object FindValue(string sTableName, string sColNameToReturn, long nValueToFind, string sColNameToSearch, bool bThrowErrorIfNotFound)
 		{
-			return GetTable(sTableName).FindValue(sColNameToSearch, nValueToFind, sColNameToReturn, bThrowErrorIfNotFound);
+			return EmptyAsNull(GetTable(sTableName).FindValue(sColNameToSearch, nValueToFind, sColNameToReturn, bThrowErrorIfNotFound));
+		}
+
+		// An empty cell reads as DBNull; the callers test for null where a row has no value.
+		private static object EmptyAsNull(object oValue)
+		{
+			return oValue is DBNull ? null : oValue;
 		}
 
 		public string FileName

@@ -2206,9 +2206,6 @@ namespace MetalMarines
 				// Lookup errors are shown and null is returned. Callers that cast the result must
 				// expect that null.
 				oRet = GobFile.FindValue(m_cGOB_BLDSTATS_TABLE, (int)nGobBuildingKey, sColumnName);
-				// An empty cell reads as DBNull; callers test for null when a building has no value.
-				if(oRet is DBNull)
-					oRet = null;
 			}
 			catch(System.Exception thrown)
 			{

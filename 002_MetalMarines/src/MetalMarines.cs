@@ -14,7 +14,7 @@ namespace MetalMarines
 	/// top-level states from the engine's events, and holds what the game's forms and Game call on
 	/// the application: the current state, the player's island, the selection and the senders.
 	/// </summary>
-	public class MetalMarines : DSWinForm
+	public partial class MetalMarines : DSWinForm
 	{
 		/// <summary>
 		/// Data files, read from the Data folder beside the program. Menu.gob holds the splash and
@@ -26,7 +26,6 @@ namespace MetalMarines
 		private const string m_cGAMEGOBFILE = "MetalMarines.gob";
 		private const string m_cCAMPAIGNISLANDFILE = "Campaign.islands";
 		private const string m_cINIFILE = "MetalMarines.ini";
-		private const string m_cMENU_INTROTEXTURE = "DS Intro Metal BMP";
 
 		private const string m_cFRM_MAINMENU = "MainMenuForm";
 		private const string m_cFRM_RESUMEMENU = "ResumeMenuForm";
@@ -86,14 +85,12 @@ namespace MetalMarines
 		#region Engine events
 		/// <summary>
 		/// Reads the window positions and the menu GOB (splash and menu art), then starts the
-		/// splash. The GOBs go into the engine's shared resource manager once per process.
+		/// splash.
 		/// </summary>
 		public void OnOneTimeSceneInitialization(object sender, EventArgs e)
 		{
 			m_oINIFile.OpenINIFile(m_sINIFileName, true);
-
-			if (DSResourceManager.GetGlobalInstance().GetGobTable(m_cMENU_INTROTEXTURE) == null)
-				DSResourceManager.GetGlobalInstance().LoadGob(new DSGobFile(Path.Combine(m_sDataPath, m_cMENUGOBFILE)));
+			DSResourceManager.GetGlobalInstance().LoadGob(new DSGobFile(Path.Combine(m_sDataPath, m_cMENUGOBFILE)));
 
 			m_oIntro = new BribeBexIntro(m_oGameEngine);
 			SetState(enumStates.SplashScreen);
@@ -110,7 +107,7 @@ namespace MetalMarines
 				if (m_oIntro.DoneWithIntro)
 					SetState(enumStates.WaitingToLoadMenuGOB);
 			}
-			else if (m_nGameState == enumStates.WaitingToLoadMenuGOB || m_nGameState == enumStates.LoadingGOBForGame)
+			else if (m_nGameState == enumStates.WaitingToLoadMenuGOB || m_nGameState == enumStates.LoadingGOBForGame || m_nGameState == enumStates.LoadingGOBForMapEditor)
 			{
 				m_oLoadingText.Advance(nElapsedTime);
 				if (m_nFramesInState > 1)
@@ -120,6 +117,8 @@ namespace MetalMarines
 						LoadGameGob();
 						ShowMainMenu();
 					}
+					else if (m_nGameState == enumStates.LoadingGOBForMapEditor)
+						StartMapEditor();
 					else
 						StartCampaignLevel(m_nLevelToLoad);
 				}
@@ -142,7 +141,7 @@ namespace MetalMarines
 		{
 			if (m_nGameState == enumStates.SplashScreen)
 				m_oIntro.Render3D();
-			else if (m_nGameState == enumStates.WaitingToLoadMenuGOB || m_nGameState == enumStates.LoadingGOBForGame)
+			else if (m_nGameState == enumStates.WaitingToLoadMenuGOB || m_nGameState == enumStates.LoadingGOBForGame || m_nGameState == enumStates.LoadingGOBForMapEditor)
 				m_oLoadingText.Render3D();
 		}
 
@@ -200,7 +199,7 @@ namespace MetalMarines
 		{
 			m_nGameState = nState;
 			m_nFramesInState = 0;
-			if (nState == enumStates.WaitingToLoadMenuGOB || nState == enumStates.LoadingGOBForGame)
+			if (nState == enumStates.WaitingToLoadMenuGOB || nState == enumStates.LoadingGOBForGame || nState == enumStates.LoadingGOBForMapEditor)
 				m_oLoadingText = new DSBouncingText(m_oGameEngine, Color.White, "Loading...");
 		}
 
@@ -210,11 +209,8 @@ namespace MetalMarines
 		/// </summary>
 		private void LoadGameGob()
 		{
-			if (Game.GobFile == null)
-			{
-				Game.GobFile = new DSGobFile(Path.Combine(m_sDataPath, m_cGAMEGOBFILE));
-				DSResourceManager.GetGlobalInstance().LoadGob(Game.GobFile);
-			}
+			Game.GobFile = new DSGobFile(Path.Combine(m_sDataPath, m_cGAMEGOBFILE));
+			DSResourceManager.GetGlobalInstance().LoadGob(Game.GobFile);
 		}
 
 		/// <summary>
@@ -254,21 +250,20 @@ namespace MetalMarines
 		}
 
 		/// <summary>
-		/// Hosting or joining a network game is issue 9's work (the lobby on DSNetworkBuffered);
-		/// until then this path only says so on the menu.
+		/// Hosting or joining a network game (MetalMarinesNetwork.cs).
 		/// </summary>
 		private void NetworkGame_Click(object sender, EventArgs e)
 		{
-			((DSLabel)m_oGameEngine.Forms.GetForm(m_cFRM_MAINMENU).GetControl(m_cLBL_MENUNOTICE)).Label = "Network play is not ready yet.";
+			ShowNetworkMenu();
 		}
 
 		/// <summary>
-		/// The map editor (LoadingGOBForMapEditor, then MapEditor) is issue 10's work; until then
-		/// this path only says so on the menu.
+		/// The map editor: LoadingGOBForMapEditor, then MapEditor (MetalMarinesEditor.cs).
 		/// </summary>
 		private void MapEditor_Click(object sender, EventArgs e)
 		{
-			((DSLabel)m_oGameEngine.Forms.GetForm(m_cFRM_MAINMENU).GetControl(m_cLBL_MENUNOTICE)).Label = "The map editor is not ready yet.";
+			m_oGameEngine.Forms.Remove(m_cFRM_MAINMENU);
+			SetState(enumStates.LoadingGOBForMapEditor);
 		}
 
 		private void Quit_Click(object sender, EventArgs e)
@@ -479,12 +474,15 @@ namespace MetalMarines
 		}
 
 		/// <summary>
-		/// Hides the form sFromForm and shows sToForm ("" for none). What bRemember keeps for the
-		/// team screens is issue 9's.
+		/// Hides the form sFromForm and shows sToForm ("" for none). With bRemember, a team sub-form
+		/// opened from sFromForm goes back to it when it closes.
 		/// </summary>
 		public void SwitchMenus(string sFromForm, string sToForm, bool bRemember)
 		{
 			DSForm oForm = m_oGameEngine.Forms.GetForm(sFromForm);
+
+			if (bRemember)
+				m_sMenuToReturnTo = sFromForm;
 
 			if (oForm != null)
 				oForm.Visible = false;
@@ -497,55 +495,70 @@ namespace MetalMarines
 		}
 
 		/// <summary>
-		/// The team forms "frmNewTeam" and "frmGiveResources" (designs in the GOB table "Forms File")
-		/// are issue 9's.
+		/// The team forms "frmNewTeam" and "frmGiveResources", from their designs in the GOB table
+		/// "Forms File" (MetalMarinesNetwork.cs).
 		/// </summary>
 		public void StartCreateTeamForm(bool bShow)
 		{
+			BuildCreateTeamForm(bShow);
 		}
 
 		public void StartGiveResourcesForm(bool bShow, Island oTargetIsland)
 		{
+			BuildGiveResourcesForm(bShow, oTargetIsland);
 		}
 		#endregion
 
 		#region Network senders
-		// Without a network session these send nothing. The network game (issue 9) fills them in
-		// and adds the receiving side.
+		// Without a network game these send nothing; OnNetworkDataReceived (MetalMarinesNetwork.cs)
+		// applies them on the other machines. The team changes apply here too, since a machine
+		// does not receive its own messages.
 		public void SendIslandUpdate(Island oIsland)
 		{
+			SendNetMsg(enumNetMsg.IslandRefresh, oIsland.GlobalID, oIsland.Serialize(true));
 		}
 
 		public void SendIslandUpdate(Island oIsland, MissleAttack oMissleAttack)
 		{
+			SendNetMsg(enumNetMsg.IslandRefresh, oIsland.GlobalID, oIsland.Serialize(true), oMissleAttack.Serialize());
 		}
 
 		public void SendMMMsg(enumNetMsg nMsg, string sParam)
 		{
+			SendNetMsg(nMsg, sParam);
 		}
 
 		public void SendMMAttackUpdate(MMAttack oAttack)
 		{
+			SendNetMsg(enumNetMsg.MMAttack, oAttack.Serialize());
 		}
 
 		public void SendMMHome(MMAttack oAttack, bool bSurvived)
 		{
+			SendNetMsg(enumNetMsg.MMReturnHome, oAttack.GlobalID, bSurvived.ToString());
 		}
 
 		public void SendTakingResources(Island oFromIsland, double nCredits, double nFuel)
 		{
+			SendNetMsg(enumNetMsg.TakingResources, oFromIsland.GlobalID, nCredits.ToString(), nFuel.ToString());
 		}
 
 		public void SendTeamKick(Island oKickedIsland)
 		{
+			ApplyLeaveTeam(oKickedIsland);
+			SendNetMsg(enumNetMsg.KickFromTeam, oKickedIsland.GlobalID);
 		}
 
 		public void SendTeamDisband(Island oLeaderIsland)
 		{
+			ApplyTeamDisband(oLeaderIsland);
+			SendNetMsg(enumNetMsg.DisbandTeam, oLeaderIsland.GlobalID);
 		}
 
 		public void SendPlayerApprove(Island oMemberIsland)
 		{
+			ApplyPlayerApprove(oMemberIsland);
+			SendNetMsg(enumNetMsg.ApprovePlayer, oMemberIsland.GlobalID);
 		}
 		#endregion
 
