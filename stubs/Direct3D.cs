@@ -425,7 +425,8 @@ namespace Microsoft.DirectX.Direct3D
         public Font(Device device, int height, int width, FontWeight weight, int miplevels, bool italic, CharacterSet charset, Precision outputPrecision, FontQuality quality, PitchAndFamily pitchFamily, string faceName)
         {
             FontStyle oStyle = (weight >= FontWeight.Bold ? FontStyle.Bold : FontStyle.Regular) | (italic ? FontStyle.Italic : FontStyle.Regular);
-            m_oFont = new System.Drawing.Font(faceName, height, oStyle, GraphicsUnit.Pixel);
+            // A negative height (the callers' -points * dpi / 72) asks for that character height.
+            m_oFont = new System.Drawing.Font(faceName, Math.Abs(height), oStyle, GraphicsUnit.Pixel);
         }
 
         public Font(Device device, System.Drawing.Font font) { m_oFont = font; }

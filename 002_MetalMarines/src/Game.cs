@@ -1212,9 +1212,9 @@ namespace MetalMarines
 					(oTrgtIsland.AIOwnerGlobalID != "" && oTrgtIslandsAI != null && oTrgtIslandsAI.ManagerGlobalID == m_oApp.MyIslandsGlobalID))
 				{
 					//Send every two seconds, or if they got destroyed
-					if(oMetalMarineAttack.LastSent + 2 <= m_oGameEngine.ElapsedTime || oMetalMarineAttack.MMStrength <= 0)
+					if(oMetalMarineAttack.LastSent + 2 <= m_oGameEngine.AppTime || oMetalMarineAttack.MMStrength <= 0)
 					{
-						oMetalMarineAttack.LastSent = m_oGameEngine.ElapsedTime;
+						oMetalMarineAttack.LastSent = m_oGameEngine.AppTime;
 						m_oApp.SendMMAttackUpdate(oMetalMarineAttack);
 						m_oApp.SendIslandUpdate(oTrgtIsland);
 					}

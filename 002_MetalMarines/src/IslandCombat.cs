@@ -205,9 +205,9 @@ namespace MetalMarines
 					}
 
 					//Marines walk toward the closest landed attack near their launcher, or home
-					oClosest = m_oGame.FindClosestMMAttack(GlobalID, nPosX, nPosY, oSquare.MMPosOffsetX, oSquare.MMPosOffsetY);
 					if(bIsMarine == true)
 					{
+						oClosest = m_oGame.FindClosestMMAttack(GlobalID, nPosX, nPosY, oSquare.MMPosOffsetX, oSquare.MMPosOffsetY);
 						nGoalX = x;
 						nGoalY = y;
 						nGoalXOffset = 0;

@@ -89,6 +89,9 @@ namespace MetalMarines
 
 			if(m_oGame == null || m_oGame.Debug_MMNeverReturnHome == false)
 				m_nPercentAlongPath += nElapsedTime * m_cLANDEDPERCENTPERSECOND;
+			//Killed by the defence: Game ends the attack
+			if(m_nMMStrength <= 0)
+				return;
 
 			Fight(nElapsedTime, oTargetIsland);
 
@@ -154,7 +157,8 @@ namespace MetalMarines
 			m_bFiring = false;
 			if(oTarget == null)
 			{
-				m_nPercSinceLastActed += nElapsedTime;
+				if(m_oGame == null || m_oGame.Debug_MMNeverReturnHome == false)
+					m_nPercSinceLastActed += nElapsedTime;
 				return;
 			}
 			m_nPercSinceLastActed = 0;

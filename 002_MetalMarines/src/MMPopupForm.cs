@@ -67,8 +67,8 @@ namespace MetalMarines
 				oButton = AddControl_Button( m_cBULLDOZE_BUTTON_NAME, new Point( 5 + (int)Game.m_cBORDER_GRAY_LEFTWIDTH, nYPos + 5 + (int)Game.m_cBORDER_GRAY_TOPWIDTH ), new Vector2( 100, 20 ), "Bulldoze (-$" + nBulldozeCost + "M)" );
 				oButton.Click += new EventHandler( Bulldoze_Click );
 				// The button is shown whenever there is something to bulldoze, but enabled only
-				// when the island can pay.
-				oButton.Enabled = m_oApp.Game.CanIAffordCredits( m_oIslandClickedOn, nBulldozeCost, ref sMsg );
+				// when the island can pay, or in the map editor.
+				oButton.Enabled = m_oApp.Game.CanIAffordCredits( m_oIslandClickedOn, nBulldozeCost, ref sMsg ) || m_oApp.GameState == enumStates.MapEditor;
 				oButton.FontColor = Color.White;
 				nYPos += 20;
 			}
@@ -78,7 +78,7 @@ namespace MetalMarines
 			{
 				oButton = AddControl_Button( m_cBUILDUP_BUTTON_NAME, new Point( 5 + (int)Game.m_cBORDER_GRAY_LEFTWIDTH, nYPos + 5 + (int)Game.m_cBORDER_GRAY_TOPWIDTH ), new Vector2( 100, 20 ), "Build Up (-$" + nBuildupCost + "M)" );
 				oButton.Click += new EventHandler( BuildUp_Click );
-				oButton.Enabled = m_oApp.Game.CanIAffordCredits( m_oIslandClickedOn, nBuildupCost, ref sMsg );
+				oButton.Enabled = m_oApp.Game.CanIAffordCredits( m_oIslandClickedOn, nBuildupCost, ref sMsg ) || m_oApp.GameState == enumStates.MapEditor;
 				oButton.FontColor = Color.White;
 				nYPos += 20;
 			}
@@ -190,11 +190,13 @@ namespace MetalMarines
 			// Who pays?
 			if( bBulldoze == true )
 			{
-				// Payment is taken even in the map editor; only the island update is held back
-				// there.
-				sMsg = m_oApp.Game.PayCredits( m_oIslandClickedOn, nBulldozeCost );
-				if( sMsg.Length > 0 )
-					m_oApp.UpdateStatus( Game.m_cALERT_MONEY + sMsg );
+				// The map editor takes no payment, as for a build up, and sends no island update.
+				if( m_oApp.GameState != enumStates.MapEditor )
+				{
+					sMsg = m_oApp.Game.PayCredits( m_oIslandClickedOn, nBulldozeCost );
+					if( sMsg.Length > 0 )
+						m_oApp.UpdateStatus( Game.m_cALERT_MONEY + sMsg );
+				}
 
 				m_oGameEngine.DirectSound.PlaySound( Game.m_cGOB_SOUND_BULLDOZE );
 

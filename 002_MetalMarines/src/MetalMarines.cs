@@ -273,10 +273,13 @@ namespace MetalMarines
 
 		private void ShowResumeMenu()
 		{
-			DSForm oMenu = NewMenuForm(m_cFRM_RESUMEMENU, 2);
+			DSForm oMenu = NewMenuForm(m_cFRM_RESUMEMENU, 3);
 
 			oMenu.AddControl_Button("btn1Resume", new Point(20, 20), new Vector2(200, 30), "Resume").Click += new EventHandler(Resume_Click);
 			oMenu.AddControl_Button("btn2MainMenu", new Point(20, 60), new Vector2(200, 30), "Back To Main Menu").Click += new EventHandler(BackToMainMenu_Click);
+			// Teams are a network game's (MetalMarinesNetwork.cs).
+			if (m_bInNetworkGame)
+				oMenu.AddControl_Button("btn3Teams", new Point(20, 100), new Vector2(200, 30), "Teams").Click += new EventHandler(Teams_Click);
 			m_oGameEngine.Forms.Add(oMenu);
 			oMenu.IsModal = true;
 			m_nGameState = enumStates.ResumeMenu;
