@@ -191,9 +191,9 @@ public class AI
                         for (int a = 0; a < 20 && !bFound; a++)
                         {
                             oTargetSquare = PickRandomSquare(oAIsIsland);
-                            if (oTargetSquare.SquareStatus == enumSquareStatus.Empty && (bool)Game.GetTrnStat(oTargetSquare.SquareType, Game.m_cGOB_TRNSTATS_CANBEBUILTON_CLMN) )
+                            if (oAIsIsland.CanBuildOnSquare(nBuildingKeyToBuild, oTargetSquare.X, oTargetSquare.Y))
                             {
-                                oTargetSquare.SetSquare(nBuildingKeyToBuild);
+                                oAIsIsland.SetSquare(nBuildingKeyToBuild, oTargetSquare.X, oTargetSquare.Y);
                                 oAIsIsland.Credits = oAIsIsland.Credits - nPriceOfItem;
                                 bFound = true;
                             }

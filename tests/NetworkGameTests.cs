@@ -1,0 +1,382 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using IxtaLia;
+using MetalMarines;
+using Microsoft.DirectX;
+using Microsoft.DirectX.DirectInput;
+using Xunit;
+
+/// <summary>
+/// Network play (issue 9) on 127.0.0.1: the application on one side, and on the other a plain
+/// engine peer standing in for the second machine, which sends what the game's own classes
+/// serialise. (Game.App is static, so one process holds one application's game.)
+/// </summary>
+public class NetworkGameTests : IDisposable
+{
+	private static readonly Guid m_oAppGuid = new Guid("a1cc4ea3-c89f-4a40-966f-5ee20ffb369b");
+	private static MetalMarines.MetalMarines s_oApp = null;
+	private MetalMarines.MetalMarines m_oApp;
+	private readonly DSNetworkBuffered m_oPeer = new DSNetworkBuffered();
+	private readonly List<DSNetworkPacket> m_oAtPeer = new List<DSNetworkPacket>();
+	private readonly List<FindHostsResponseInformation> m_oGames = new List<FindHostsResponseInformation>();
+	private Game m_oPeerGame = null;
+	private double m_nAppTime = 0;
+
+	public NetworkGameTests()
+	{
+		if (s_oApp == null)
+		{
+			Tests.TestSupport.FreshResourceManager();
+			s_oApp = new MetalMarines.MetalMarines();
+			s_oApp.CreateEngine();
+			s_oApp.Show();
+			Application.DoEvents();
+			s_oApp.INIFileName = Path.GetTempFileName();
+			File.WriteAllText(s_oApp.INIFileName, "IxtaLia INI v1.1\n");
+			s_oApp.OnOneTimeSceneInitialization(s_oApp, EventArgs.Empty);
+			s_oApp.OnKeyboardKeyDown(Key.Space, new bool[256]);
+		}
+		m_oApp = s_oApp;
+		for (int i = 0; i < 3; i++)
+			Frame(2);
+		if (Forms.GetForm("MainMenuForm") == null)
+			m_oApp.ShowMainMenu();
+		m_oApp.DSGameEngine.DirectPlay.DefaultPort = FreePort();
+
+		m_oPeer.Initialize(m_oAppGuid, false);
+		m_oPeer.RegisterDelegate_DataReceived((oFrom, oPacket) => m_oAtPeer.Add(oPacket));
+		m_oPeer.RegisterDelegate_GameListUpdate(oGame => m_oGames.Add(oGame));
+	}
+
+	public void Dispose()
+	{
+		m_oPeer.Dispose();
+		if (m_oApp.GameState == enumStates.InGame)
+			ToMainMenu();
+		m_oApp.OnNetworkFrameMove(m_oApp, EventArgs.Empty);
+		foreach (string sForm in new string[] { "NetworkMenuForm", "LobbyForm" })
+			Forms.Remove(sForm);
+	}
+
+	#region Helpers
+	private static int FreePort()
+	{
+		TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
+		oListener.Start();
+		int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
+		oListener.Stop();
+		return nPort;
+	}
+
+	private DSForms Forms
+	{
+		get { return m_oApp.DSGameEngine.Forms; }
+	}
+
+	// One frame the way DSGameEngine.Run moves it: network events, the forms, then the application.
+	private void Frame(double nElapsedTime)
+	{
+		m_nAppTime += nElapsedTime;
+		m_oApp.DSGameEngine.DirectPlay.ProccessBufferedEvents();
+		Forms.FrameMove(nElapsedTime, m_nAppTime);
+		m_oApp.OnFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
+		m_oApp.OnNetworkFrameMove(m_oApp, EventArgs.Empty);
+	}
+
+	private void Pump(Func<bool> oDone)
+	{
+		DateTime dtGiveUp = DateTime.Now.AddSeconds(10);
+		while (!oDone())
+		{
+			Assert.True(DateTime.Now < dtGiveUp, "timed out");
+			m_oPeer.ProccessBufferedEvents();
+			Frame(0.01);
+			Thread.Sleep(10);
+		}
+	}
+
+	private void ClickButton(string sForm, string sButton)
+	{
+		DSForm oForm = Forms.GetForm(sForm);
+		DSBaseControl oButton = oForm.GetControl(sButton);
+		Vector2 vAt = new Vector2(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5);
+
+		m_oApp.DSGameEngine.DirectInput.MouseCursor = vAt;
+		Forms.OnMouseMove(vAt, new bool[8]);
+		Forms.OnMouseDown(vAt, 0);
+		Forms.OnMouseUp(vAt, 0);
+	}
+
+	private void ToMainMenu()
+	{
+		m_oApp.OnKeyboardKeyDown(Key.Escape, new bool[256]);
+		ClickButton("ResumeMenuForm", "btn2MainMenu");
+	}
+
+	private DSNetworkPacket ArrivedAtPeer(enumNetMsg nMsg)
+	{
+		DSNetworkPacket oFound = null;
+
+		Pump(() => (oFound = m_oAtPeer.Find(o => o.MsgType == (long)nMsg)) != null);
+		return oFound;
+	}
+
+	private void SendFromPeer(enumNetMsg nMsg, params string[] saParams)
+	{
+		int nPending = 0;
+
+		m_oPeer.SendMsg(new DSNetworkPacket((long)nMsg, saParams));
+		// The app's own frame hands the packet over; wait until its buffer is empty again.
+		Thread.Sleep(100);
+		Pump(() => nPending++ > 3);
+	}
+
+	/// <summary>
+	/// The app hosts through its network menu, the peer finds and joins the game, the host
+	/// starts it; the peer builds its copy of the game from what it was sent.
+	/// </summary>
+	private void StartHostedGame()
+	{
+		m_oApp.ShowNetworkMenu();
+		ClickButton("NetworkMenuForm", "btn1Host");
+		m_oPeer.FindGames(m_oPeer.GetServiceProviders()[0], m_oApp.DSGameEngine.DirectPlay.DefaultPort);
+		Pump(() => m_oGames.Count > 0);
+		m_oPeer.CancelGameSearch();
+		m_oPeer.JoinGame(m_oGames[0], "Peer");
+		Pump(() => m_oApp.DSGameEngine.DirectPlay.Players.Count == 2 && m_oPeer.Players.Count == 2);
+		ClickButton("LobbyForm", "btn2Start");
+		m_oPeerGame = new Game();
+		m_oPeerGame.DeSerialize(ArrivedAtPeer(enumNetMsg.FullGameRefresh).GetParamater(0));
+	}
+
+	private Island MyIsland
+	{
+		get { return m_oApp.GetMyIsland().Island; }
+	}
+
+	// The peer's island, as the app holds it and as the peer holds it.
+	private Island PeerIsland
+	{
+		get { return m_oApp.Game.GetIslandBySocketID(m_oPeer.LocalSocketID); }
+	}
+
+	private Island PeersOwnIsland
+	{
+		get { return m_oPeerGame.GetIslandBySocketID(m_oPeer.LocalSocketID); }
+	}
+	#endregion
+
+	[Fact]
+	public void HostJoinStart_EachPlayerGetsAnIslandOwnedByItsSocket()
+	{
+		List<string> oLobby = new List<string>();
+
+		StartHostedGame();
+
+		Assert.Equal((long)enumNetMsg.StartGame, m_oAtPeer[0].MsgType);
+		Assert.Equal(enumStates.InGame, m_oApp.GameState);
+		Assert.Equal(2, m_oPeerGame.Islands.Count);
+		Assert.Equal(MyIsland.GlobalID, m_oPeerGame.GetIslandBySocketID(m_oApp.DSGameEngine.DirectPlay.LocalSocketID).GlobalID);
+		Assert.NotNull(PeersOwnIsland);
+		Assert.NotEqual(MyIsland.GlobalID, PeersOwnIsland.GlobalID);
+		Assert.NotNull(m_oApp.GetIsland(PeerIsland.GlobalID));
+		Assert.NotNull(Forms.GetForm(Game.m_cFRM_BASEPLACE));
+	}
+
+	[Fact]
+	public void Joining_TheAppFindsTheGameJoinsAndTakesTheIslandItsSocketOwns()
+	{
+		Game oHostGame = new Game();
+		DSSortedList oIslands = null;
+
+		m_oPeer.HostGame(m_oPeer.GetServiceProviders()[0], m_oAppGuid, "Peer's game", "Peer", m_oApp.DSGameEngine.DirectPlay.DefaultPort);
+		m_oApp.ShowNetworkMenu();
+		ClickButton("NetworkMenuForm", "btn2Find");
+		Pump(() => Forms.GetForm("NetworkMenuForm").GetControl("btnJoin1") != null);
+		ClickButton("NetworkMenuForm", "btnJoin1");
+		Pump(() => Forms.GetForm("LobbyForm") != null && m_oPeer.Players.Count == 2);
+		Assert.Null(Forms.GetForm("LobbyForm").GetControl("btn2Start"));
+
+		oIslands = Island.LoadIslandFile(oHostGame, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Campaign.islands"));
+		((Island)oIslands.GetByIndex(0)).OwnerSocketID = m_oPeer.LocalSocketID;
+		((Island)oIslands.GetByIndex(1)).OwnerSocketID = m_oApp.DSGameEngine.DirectPlay.LocalSocketID;
+		oHostGame.AddIsland((Island)oIslands.GetByIndex(0));
+		oHostGame.AddIsland((Island)oIslands.GetByIndex(1));
+		SendFromPeer(enumNetMsg.StartGame);
+		SendFromPeer(enumNetMsg.FullGameRefresh, oHostGame.Serialize());
+
+		Assert.Equal(enumStates.InGame, m_oApp.GameState);
+		Assert.Equal(((Island)oIslands.GetByIndex(1)).GlobalID, m_oApp.MyIslandsGlobalID);
+		Assert.Equal(2, m_oApp.Game.Islands.Count);
+	}
+
+	[Fact]
+	public void HostEndsTheSession_TheJoinerGoesBackToTheMenu()
+	{
+		Joining_TheAppFindsTheGameJoinsAndTakesTheIslandItsSocketOwns();
+
+		m_oPeer.Dispose();
+		Pump(() => m_oApp.GameState == enumStates.MainMenu);
+
+		Assert.Null(m_oApp.Game);
+		Assert.False(m_oApp.DSGameEngine.DirectPlay.IsInitialized);
+		Assert.NotNull(Forms.GetForm("MainMenuForm"));
+	}
+
+	[Fact]
+	public void PlayerQuits_TheirIslandIsRemoved()
+	{
+		StartHostedGame();
+		string sPeerIsland = PeerIsland.GlobalID;
+
+		m_oPeer.Dispose();
+		Pump(() => m_oApp.Game.Islands.Count == 1);
+
+		Assert.Null(m_oApp.Game.GetIsland(sPeerIsland));
+		Assert.Null(m_oApp.GetIsland(sPeerIsland));
+	}
+
+	[Fact]
+	public void IslandRefresh_BuildingsTravelBothWays()
+	{
+		StartHostedGame();
+
+		MyIsland.SetSquare(Game.m_cGOB_BASE_KEY, 6, 6);
+		m_oApp.SendIslandUpdate(MyIsland);
+		m_oPeerGame.GetIsland(MyIsland.GlobalID).DeSerialize(ArrivedAtPeer(enumNetMsg.IslandRefresh).GetParamater(1));
+		PeersOwnIsland.SetSquare(Game.m_cGOB_BASE_KEY, 7, 5);
+		SendFromPeer(enumNetMsg.IslandRefresh, PeersOwnIsland.GlobalID, PeersOwnIsland.Serialize(true));
+
+		Assert.Equal(Game.m_cGOB_BASE_KEY, m_oPeerGame.GetIsland(MyIsland.GlobalID).GetSquare(6, 6).GobBuildingKey);
+		Assert.Equal(Game.m_cGOB_BASE_KEY, PeerIsland.GetSquare(7, 5).GobBuildingKey);
+	}
+
+	[Fact]
+	public void MissleAttack_SentAndReceivedGoesIntoTheMissileList()
+	{
+		MissleAttack oMissle = new MissleAttack();
+		StartHostedGame();
+
+		m_oApp.SendMMMsg(enumNetMsg.MissleAttack, oMissle.Serialize());
+		Assert.Equal(oMissle.Serialize(), ArrivedAtPeer(enumNetMsg.MissleAttack).GetParamater(0));
+		oMissle.SourceIslandGlobalID = PeerIsland.GlobalID;
+		oMissle.TargetIslandGlobalID = MyIsland.GlobalID;
+		oMissle.TargetX = 6;
+		oMissle.TargetY = 6;
+		SendFromPeer(enumNetMsg.MissleAttack, oMissle.Serialize());
+
+		Assert.Equal(MyIsland.GlobalID, ((MissleAttack)m_oApp.Game.MissleAttacks.GetByKey(oMissle.GlobalID)).TargetIslandGlobalID);
+	}
+
+	[Fact]
+	public void MMAttackAndMMReturnHome_AddUpdateThenEndTheAttack()
+	{
+		MMAttack oAttack = new MMAttack();
+		StartHostedGame();
+		PeerIsland.SetSquare(Game.m_cGOB_BASE_KEY, 7, 5);
+		oAttack.SourceIslandGlobalID = PeerIsland.GlobalID;
+		oAttack.SourceX = 7;
+		oAttack.SourceY = 5;
+		oAttack.TargetIslandGlobalID = MyIsland.GlobalID;
+		oAttack.MMStrength = 10;
+
+		SendFromPeer(enumNetMsg.MMAttack, oAttack.Serialize());
+		oAttack.MMStrength = 4;
+		SendFromPeer(enumNetMsg.MMAttack, oAttack.Serialize());
+		Assert.Equal(1, m_oApp.Game.MetalMarineAttacks.Count);
+		Assert.Equal(4, ((MMAttack)m_oApp.Game.MetalMarineAttacks.GetByKey(oAttack.GlobalID)).MMStrength);
+		// The target's owner sends its update every two seconds of the game's clock (Game.Advance).
+		typeof(DSGameEngine).GetField("m_dAppTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m_oApp.DSGameEngine, 3d);
+		Frame(0.01);
+		Assert.Equal(oAttack.GlobalID, ArrivedAtPeer(enumNetMsg.MMAttack).GetParamater(0).Substring(0, oAttack.GlobalID.Length));
+
+		m_oApp.SendMMHome(oAttack, true);
+		Assert.Equal(oAttack.GlobalID, ArrivedAtPeer(enumNetMsg.MMReturnHome).GetParamater(0));
+		SendFromPeer(enumNetMsg.MMReturnHome, oAttack.GlobalID, false.ToString());
+		Assert.Equal(0, m_oApp.Game.MetalMarineAttacks.Count);
+		Assert.False(PeerIsland.GetSquare(7, 5).Armed);
+	}
+
+	[Fact]
+	public void CreateTeamThroughItsForm_ThenAJoinIsApprovedAndTheMemberPaysFromTheTeam()
+	{
+		StartHostedGame();
+		m_oApp.ShowTeamScreen();
+		Frame(0.01);
+		ClickButton(Game.m_cFRM_TEAMDERIVED, "cmdCreateTeam");
+		Assert.True(Forms.GetForm(Game.m_cFRM_CREATETEAM).Visible);
+		ClickButton(Game.m_cFRM_CREATETEAM, "cmdCreate");
+		Assert.True(Forms.GetForm(Game.m_cFRM_TEAMDERIVED).Visible);
+		Assert.NotNull(MyIsland.TeamSetup);
+		m_oPeerGame.GetIsland(MyIsland.GlobalID).DeSerialize(ArrivedAtPeer(enumNetMsg.IslandRefresh).GetParamater(1));
+		Assert.NotNull(m_oPeerGame.GetIsland(MyIsland.GlobalID).TeamSetup);
+
+		PeersOwnIsland.GlobalIDOfPlayerWhoseTeamImOn = MyIsland.GlobalID;
+		PeersOwnIsland.CreditsSharedPerMinute = 100;
+		SendFromPeer(enumNetMsg.IslandRefresh, PeersOwnIsland.GlobalID, PeersOwnIsland.Serialize(true));
+		m_oApp.SendPlayerApprove(PeerIsland);
+		Assert.Equal(PeerIsland.GlobalID, ArrivedAtPeer(enumNetMsg.ApprovePlayer).GetParamater(0));
+		Assert.True(PeerIsland.TeamJoinApproved);
+
+		// The team pays what this island lacks, and the teammate hears what it gave.
+		MyIsland.Credits = 0;
+		PeerIsland.Credits = 500;
+		m_oApp.Game.PayCredits(MyIsland, 40);
+		DSNetworkPacket oTaking = ArrivedAtPeer(enumNetMsg.TakingResources);
+		Assert.Equal(PeerIsland.GlobalID, oTaking.GetParamater(0));
+		Assert.Equal(40, Convert.ToDouble(oTaking.GetParamater(1)));
+	}
+
+	[Fact]
+	public void KickFromTeamAndDisbandTeam_TheMemberLeavesAndTellsTheOthers()
+	{
+		StartHostedGame();
+		PeerIsland.TeamSetup = new TeamSetup();
+		MyIsland.GlobalIDOfPlayerWhoseTeamImOn = PeerIsland.GlobalID;
+		MyIsland.TeamJoinApproved = true;
+
+		SendFromPeer(enumNetMsg.KickFromTeam, MyIsland.GlobalID);
+		Assert.Equal("", MyIsland.GlobalIDOfPlayerWhoseTeamImOn);
+		Assert.False(MyIsland.TeamJoinApproved);
+		Assert.Equal(MyIsland.GlobalID, ArrivedAtPeer(enumNetMsg.IslandRefresh).GetParamater(0));
+
+		MyIsland.GlobalIDOfPlayerWhoseTeamImOn = PeerIsland.GlobalID;
+		SendFromPeer(enumNetMsg.DisbandTeam, PeerIsland.GlobalID);
+		Assert.Equal("", MyIsland.GlobalIDOfPlayerWhoseTeamImOn);
+		Assert.Null(PeerIsland.TeamSetup);
+
+		m_oApp.SendTeamKick(PeerIsland);
+		Assert.Equal(PeerIsland.GlobalID, ArrivedAtPeer(enumNetMsg.KickFromTeam).GetParamater(0));
+		m_oApp.SendTeamDisband(MyIsland);
+		Assert.Equal(MyIsland.GlobalID, ArrivedAtPeer(enumNetMsg.DisbandTeam).GetParamater(0));
+	}
+
+	[Fact]
+	public void SendingAndTakingResources_MoveCreditsAndFuel()
+	{
+		StartHostedGame();
+		MyIsland.Credits = 100;
+		MyIsland.Fuel = 50;
+		PeerIsland.Credits = 0;
+
+		m_oApp.StartGiveResourcesForm(true, PeerIsland);
+		((DSEditBox)Forms.GetForm(Game.m_cFRM_GIVERES).GetControl("txtGiveCredits")).Text = "30";
+		ClickButton(Game.m_cFRM_GIVERES, "cmdGive");
+		DSNetworkPacket oSent = ArrivedAtPeer(enumNetMsg.SendingResources);
+		Assert.Equal(new[] { PeerIsland.GlobalID, "30", "0" }, new[] { oSent.GetParamater(0), oSent.GetParamater(1), oSent.GetParamater(2) });
+		Assert.Equal(70, MyIsland.Credits);
+		Assert.Equal(30, PeerIsland.Credits);
+
+		SendFromPeer(enumNetMsg.SendingResources, MyIsland.GlobalID, "5", "7");
+		SendFromPeer(enumNetMsg.TakingResources, MyIsland.GlobalID, "20", "0");
+		Assert.Equal(55, MyIsland.Credits);
+		Assert.Equal(57, MyIsland.Fuel);
+		Assert.Equal(20, MyIsland.CreditsSharedUsed);
+	}
+}
