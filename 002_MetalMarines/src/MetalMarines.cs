@@ -126,6 +126,7 @@ namespace MetalMarines
 			else if (m_nGameState == enumStates.InGame || m_nGameState == enumStates.ResumeMenu)
 			{
 				m_oGame.Advance(nElapsedTime);
+				CheckLevelOver();
 			}
 		}
 
@@ -338,8 +339,7 @@ namespace MetalMarines
 			m_sMyIslandsGlobalID = oPlayer.GlobalID;
 			m_oGame.AddIsland(oPlayer);
 			m_oGame.AddIsland(oComputer);
-			// The computer opponent for oComputer (an AI from the row's "AI Level" and "AI Name",
-			// with oComputer.AIOwnerGlobalID set to it) and the end of the level are issue 8's.
+			m_oGame.AddCampaignAI(oComputer);
 
 			m_oSelectedSquares = new DSSortedList();
 			m_oGroupsOfSelectedSquares = new DSSortedList();
