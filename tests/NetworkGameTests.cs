@@ -59,7 +59,7 @@ public class NetworkGameTests : IDisposable
 		m_oPeer.Dispose();
 		if (m_oApp.GameState == enumStates.InGame)
 			ToMainMenu();
-		m_oApp.OnNetworkFrameMove(m_oApp, EventArgs.Empty);
+		m_oApp.OnNetworkFrameMove(m_oApp, new DSGameEngineArgs(0, m_nAppTime));
 		foreach (string sForm in new string[] { "NetworkMenuForm", "LobbyForm" })
 			Forms.Remove(sForm);
 	}
@@ -86,7 +86,7 @@ public class NetworkGameTests : IDisposable
 		m_oApp.DSGameEngine.DirectPlay.ProccessBufferedEvents();
 		Forms.FrameMove(nElapsedTime, m_nAppTime);
 		m_oApp.OnFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
-		m_oApp.OnNetworkFrameMove(m_oApp, EventArgs.Empty);
+		m_oApp.OnNetworkFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
 	}
 
 	private void Pump(Func<bool> oDone)
@@ -255,6 +255,20 @@ public class NetworkGameTests : IDisposable
 
 		Assert.Equal(Game.m_cGOB_BASE_KEY, m_oPeerGame.GetIsland(MyIsland.GlobalID).GetSquare(6, 6).GobBuildingKey);
 		Assert.Equal(Game.m_cGOB_BASE_KEY, PeerIsland.GetSquare(7, 5).GobBuildingKey);
+	}
+
+	[Fact]
+	public void AFinishedBuilding_ReachesTheOthersWithTheNextRefresh()
+	{
+		StartHostedGame();
+		MyIsland.SetSquare(Game.m_cGOB_BASE_KEY, 6, 6);
+		m_oApp.Game.Debug_InstantBuild = true;
+		m_oAtPeer.Clear();
+
+		Frame(2.5);
+		m_oPeerGame.GetIsland(MyIsland.GlobalID).DeSerialize(ArrivedAtPeer(enumNetMsg.IslandRefresh).GetParamater(1));
+
+		Assert.Equal(enumSquareStatus.Built, m_oPeerGame.GetIsland(MyIsland.GlobalID).GetSquare(6, 6).SquareStatus);
 	}
 
 	[Fact]

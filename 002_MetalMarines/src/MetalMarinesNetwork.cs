@@ -44,6 +44,8 @@ namespace MetalMarines
 		// The team screen a sub-form goes back to (SwitchMenus with bRemember).
 		private string m_sMenuToReturnTo = "";
 		private string m_sGiveResourcesToGlobalID = "";
+		private const double m_cISLANDREFRESHSECONDS = 2;
+		private double m_nTimeSinceIslandRefresh = 0;
 
 		#region Network menu and lobby
 		/// <summary>
@@ -325,12 +327,27 @@ namespace MetalMarines
 
 		/// <summary>
 		/// The resume menu's way back to the main menu drops the game; a network game then ends
-		/// its session too.
+		/// its session too. In a game, the islands managed here are sent to the others every
+		/// m_cISLANDREFRESHSECONDS.
 		/// </summary>
 		public void OnNetworkFrameMove(object sender, EventArgs e)
 		{
 			if (m_bInNetworkGame && m_oGame == null)
 				EndNetworkSession();
+			else if (m_bInNetworkGame)
+			{
+				// Construction, income and rearming run only where an island is managed
+				// (Island.Advance), so that machine refreshes the others with the whole island.
+				m_nTimeSinceIslandRefresh += ((DSGameEngineArgs)e).ElapsedTime;
+				if (m_nTimeSinceIslandRefresh < m_cISLANDREFRESHSECONDS)
+					return;
+				m_nTimeSinceIslandRefresh = 0;
+				foreach (Island oIsland in m_oGame.Islands.GetValueList())
+				{
+					if (oIsland.IsMyIsland() || (oIsland.AIOwnerGlobalID.Length > 0 && m_oGameEngine.DirectPlay.IAmTheHost))
+						SendNetMsg(enumNetMsg.IslandRefresh, oIsland.GlobalID, oIsland.Serialize(false));
+				}
+			}
 		}
 
 		/// <summary>
