@@ -105,8 +105,12 @@ public class NetworkGameTests : IDisposable
 	{
 		DSForm oForm = Forms.GetForm(sForm);
 		DSBaseControl oButton = oForm.GetControl(sButton);
-		Vector2 vAt = new Vector2(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5);
 
+		ClickAt(new Vector2(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5));
+	}
+
+	private void ClickAt(Vector2 vAt)
+	{
 		m_oApp.DSGameEngine.DirectInput.MouseCursor = vAt;
 		Forms.OnMouseMove(vAt, new bool[8]);
 		Forms.OnMouseDown(vAt, 0);
@@ -334,7 +338,12 @@ public class NetworkGameTests : IDisposable
 		PeersOwnIsland.GlobalIDOfPlayerWhoseTeamImOn = MyIsland.GlobalID;
 		PeersOwnIsland.CreditsSharedPerMinute = 100;
 		SendFromPeer(enumNetMsg.IslandRefresh, PeersOwnIsland.GlobalID, PeersOwnIsland.Serialize(true));
-		m_oApp.SendPlayerApprove(PeerIsland);
+		// The leader picks the pending member's row in the team list (its bullet column), then Approve.
+		DSForm oTeamForm = Forms.GetForm(Game.m_cFRM_TEAMDERIVED);
+		for (int nY = 100; nY < 300 && !oTeamForm.GetControl("cmdApprove").Enabled; nY += 5)
+			ClickAt(new Vector2(oTeamForm.Location.X + 172, oTeamForm.Location.Y + nY));
+		Assert.True(oTeamForm.GetControl("cmdApprove").Enabled);
+		ClickButton(Game.m_cFRM_TEAMDERIVED, "cmdApprove");
 		Assert.Equal(PeerIsland.GlobalID, ArrivedAtPeer(enumNetMsg.ApprovePlayer).GetParamater(0));
 		Assert.True(PeerIsland.TeamJoinApproved);
 

@@ -140,7 +140,7 @@ namespace MakeGameData
 			Weapon(Building(oTable, 3, "Missile Silo", "Drag onto an enemy square to fire a missile.", true, 80, 15, 40), 10, 10.0).Set(Game.m_cGOB_BLDSTATS_FIRESMISSLES_CLMN, true).Set(Game.m_cGOB_BLDSTATS_NUMSHOTS_CLMN, 1L).Set(Game.m_cGOB_BLDSTATS_EXPLOSIONRADIUS, 1L).Set(Game.m_cGOB_BLDSTATS_OFFENSIVE_CLMN, 20.0).Set(Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN, 3L).Set(Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN, 19L).Set(Game.m_cGOB_BLDSTATS_BUILDUPCOST_CLMN, 80L);
 			Building(oTable, 4, "Mine Field", "Cheap ground that landed marines must cross.", true, 10, 4, 10);
 			Weapon(Building(oTable, 5, "Anti-Matter Launcher", "Fires an anti-matter bomb that no anti-air can stop.", true, 200, 25, 50), 40, 2.0).Set(Game.m_cGOB_BLDSTATS_FIRESANTIMATTER, true).Set(Game.m_cGOB_BLDSTATS_NUMSHOTS_CLMN, 1L).Set(Game.m_cGOB_BLDSTATS_EXPLOSIONRADIUS, 2L).Set(Game.m_cGOB_BLDSTATS_OFFENSIVE_CLMN, 50.0).Set(Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN, 5L);
-			Weapon(Building(oTable, 6, "Metal Marine Launcher", "Drag onto an enemy island to land a ship of Metal Marines.", true, 100, 15, 50), 15, 5.0).Set(Game.m_cGOB_BLDSTATS_FIRESMM_CLMN, true).Set(Game.m_cGOB_BLDSTATS_MMOFFENSE_CLMN, 5.0).Set(Game.m_cGOB_BLDSTATS_MMSTRENGTH_CLMN, 50.0).Set(Game.m_cGOB_BLDSTATS_MMGRAPHICINDEX_CLMN, 0L).Set(Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN, 7L).Set(Game.m_cGOB_BLDSTATS_MMOFFENSERANGE_CLMN, 3).Set(Game.m_cGOB_BLDSTATS_REPLACECOST_CLMN, 30L);
+			Weapon(Building(oTable, 6, "Metal Marine Launcher", "Drag onto an enemy island to land a ship of Metal Marines.", true, 100, 15, 50), 15, 0).Set(Game.m_cGOB_BLDSTATS_FIRESMM_CLMN, true).Set(Game.m_cGOB_BLDSTATS_MMOFFENSE_CLMN, 5.0).Set(Game.m_cGOB_BLDSTATS_MMSTRENGTH_CLMN, 50.0).Set(Game.m_cGOB_BLDSTATS_MMGRAPHICINDEX_CLMN, 0L).Set(Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN, 7L).Set(Game.m_cGOB_BLDSTATS_MMOFFENSERANGE_CLMN, 3).Set(Game.m_cGOB_BLDSTATS_REPLACECOST_CLMN, 30L);
 			Building(oTable, 7, "Empty Metal Marine Launcher", "", false, 0, 0, 50);
 			Building(oTable, 8, "Anti-Air Gun", "Shoots down missiles and marine ships that pass within 4 squares.", true, 70, 12, 40).Set(Game.m_cGOB_BLDSTATS_FIRESAA_CLMN, true).Set(Game.m_cGOB_BLDSTATS_AARANGE_CLMN, 4).Set(Game.m_cGOB_BLDSTATS_NUMSHOTS_CLMN, 2L).Set(Game.m_cGOB_BLDSTATS_AABASEBOOST_CLMN, 0.6).Set(Game.m_cGOB_BLDSTATS_AALOSSPERSQUARE_CLMN, 0.05).Set(Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN, 20.0).Set(Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN, 8L);
 			Building(oTable, 9, "Radar", "Makes every anti-air gun on the island more accurate. Build up to hide it under camouflage.", true, 50, 10, 20).Set(Game.m_cGOB_BLDSTATS_RADAREFFECT_CLMN, 0.1).Set(Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN, 13L).Set(Game.m_cGOB_BLDSTATS_BUILDUPCOST_CLMN, 30L);
@@ -180,11 +180,12 @@ namespace MakeGameData
 
 		/// <summary>
 		/// A building that fires: selectable and draggable ("AI Will Attack"), with fuel per shot
-		/// and rearming speed.
+		/// and rearming speed (none for one that only its returning marines or the popup re-arm).
 		/// </summary>
 		static RowSetter Weapon(RowSetter oRow, double nFuelToFire, double nRechargePercentPerSecond)
 		{
-			return oRow.Set(Game.m_cGOB_BLDSTATS_AIATTACKS_CLMN, true).Set(Game.m_cGOB_BLDSTATS_FUELTOFIRE_CLMN, nFuelToFire).Set(Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN, nRechargePercentPerSecond);
+			oRow.Set(Game.m_cGOB_BLDSTATS_AIATTACKS_CLMN, true).Set(Game.m_cGOB_BLDSTATS_FUELTOFIRE_CLMN, nFuelToFire);
+			return nRechargePercentPerSecond > 0 ? oRow.Set(Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN, nRechargePercentPerSecond) : oRow;
 		}
 
 		class RowSetter
@@ -259,20 +260,22 @@ namespace MakeGameData
 			long nRow = 0;
 
 			oForm = NewForm(Game.m_cFRM_TEAM, 480, 360);
-			oForm.AddControl_ListBox("lstUnassignedPlayers", new Point(20, 30), new Vector2(200, 200), ListBoxStyle.SingleSelection);
-			oForm.AddControl(new DSVertScrollBar(null, oForm), "scrVertScroll", new Point(440, 30), new Vector2(15, 200));
-			oForm.AddControl_Button("cmdJoin", new Point(240, 30), new Vector2(90, 22), "Join");
-			oForm.AddControl_Button("cmdApprove", new Point(340, 30), new Vector2(90, 22), "Approve");
-			oForm.AddControl_Button("cmdKick", new Point(240, 60), new Vector2(90, 22), "Kick");
-			oForm.AddControl_Button("cmdLeaveTeam", new Point(340, 60), new Vector2(90, 22), "Leave");
-			oForm.AddControl_Button("cmdCreateTeam", new Point(240, 90), new Vector2(90, 22), "Create");
-			oForm.AddControl_Button("cmdDisbandTeam", new Point(340, 90), new Vector2(90, 22), "Disband");
-			oForm.AddControl_Button("cmdGiveResources", new Point(240, 120), new Vector2(190, 22), "Give Resources");
-			oForm.AddControl_Label("lblSharedGold", new Point(20, 250), new Vector2(150, 20), "Credits shared / min");
-			oForm.AddControl_EditBox("txtSharedGold", new Point(180, 250), new Vector2(80, 20), "0");
-			oForm.AddControl_Label("lblSharedFuel", new Point(20, 280), new Vector2(150, 20), "Fuel shared / min");
-			oForm.AddControl_EditBox("txtSharedFuel", new Point(180, 280), new Vector2(80, 20), "0");
-			oForm.AddControl_Button("cmdClose2", new Point(360, 320), new Vector2(90, 22), "Close");
+			// MMTeamForm draws and hit-tests its team list below form Y 90 and right of X 120, so the
+			// controls sit in the top rows and the unassigned players list in the left column.
+			oForm.AddControl_ListBox("lstUnassignedPlayers", new Point(15, 95), new Vector2(100, 250), ListBoxStyle.SingleSelection);
+			oForm.AddControl(new DSVertScrollBar(null, oForm), "scrVertScroll", new Point(445, 95), new Vector2(15, 250));
+			oForm.AddControl_Button("cmdJoin", new Point(15, 12), new Vector2(85, 22), "Join");
+			oForm.AddControl_Button("cmdApprove", new Point(105, 12), new Vector2(85, 22), "Approve");
+			oForm.AddControl_Button("cmdKick", new Point(195, 12), new Vector2(85, 22), "Kick");
+			oForm.AddControl_Button("cmdLeaveTeam", new Point(285, 12), new Vector2(85, 22), "Leave");
+			oForm.AddControl_Button("cmdCreateTeam", new Point(15, 38), new Vector2(85, 22), "Create");
+			oForm.AddControl_Button("cmdDisbandTeam", new Point(105, 38), new Vector2(85, 22), "Disband");
+			oForm.AddControl_Button("cmdGiveResources", new Point(195, 38), new Vector2(175, 22), "Give Resources");
+			oForm.AddControl_Label("lblSharedGold", new Point(15, 64), new Vector2(110, 20), "Credits / min");
+			oForm.AddControl_EditBox("txtSharedGold", new Point(125, 64), new Vector2(60, 20), "0");
+			oForm.AddControl_Label("lblSharedFuel", new Point(195, 64), new Vector2(110, 20), "Fuel / min");
+			oForm.AddControl_EditBox("txtSharedFuel", new Point(305, 64), new Vector2(60, 20), "0");
+			oForm.AddControl_Button("cmdClose2", new Point(375, 12), new Vector2(85, 22), "Close");
 			AddForm(oTable, nRow++, oForm);
 
 			oForm = NewForm(Game.m_cFRM_CREATETEAM, 300, 230);
