@@ -237,15 +237,18 @@ public class GameTests : IDisposable
 		Frame(1);
 		Assert.NotNull(Forms.GetForm("MMPurchaseHoverForm"));
 
-		Forms.Remove("MMPurchaseHoverForm");
-		Drag(ShopCell(0, 0), ScreenOf(MyWindow, 6, 6));
+		// Pressed where it showed, with no move first; the drop must take it away.
+		Forms.OnMouseDown(new Vector2(ShopCell(0, 0).X, ShopCell(0, 0).Y), 0);
+		MouseTo(ScreenOf(MyWindow, 6, 6));
+		Forms.OnMouseUp(new Vector2(ScreenOf(MyWindow, 6, 6).X, ScreenOf(MyWindow, 6, 6).Y), 0);
+		Assert.Null(Forms.GetForm("MMPurchaseHoverForm"));
 		Assert.Equal(Game.m_cGOB_BASE_KEY, MyIsland.GetSquare(6, 6).GobBuildingKey);
 		Assert.Contains("Unable to build on this square", ((Alert)m_oApp.Game.AlertManager.Alerts[0]).Message);
 
 		MyIsland.Credits = 10;
-		Drag(ShopCell(0, 0), ScreenOf(MyWindow, 7, 10));
+		Drag(ShopCell(2, 0), ScreenOf(MyWindow, 7, 10));
 		Assert.Equal(enumSquareStatus.Empty, MyIsland.GetSquare(7, 10).SquareStatus);
-		Assert.Contains("You need 40 credits", ((Alert)m_oApp.Game.AlertManager.Alerts[1]).Message);
+		Assert.Contains("You need 60 credits", ((Alert)m_oApp.Game.AlertManager.Alerts[1]).Message);
 	}
 
 	[Fact]

@@ -42,13 +42,21 @@ namespace IxtaLia
 
 		#region Form collection
 		/// <summary>
-		/// Adds the form on top of the others and draws it through the engine.
+		/// Adds the form on top of the others and draws it through the engine. A form put under the
+		/// still cursor is now what the mouse is over, so the move that takes the cursor off it
+		/// tells it the mouse left (a hover form removes itself then).
 		/// </summary>
 		public void Add(DSForm oForm)
 		{
 			oForm.Forms = this;
 			oForm.DSGraphicsWrapper = m_oGameEngine;
 			m_oForms.Add(oForm);
+			if (GetFormAt(m_oInput.MouseCursor) == oForm)
+			{
+				if (m_oCurrentlyMovingOver != null)
+					m_oCurrentlyMovingOver.OnMouseLeave(m_oInput.MouseCursor, m_oInput.CurrentMouseButtonState);
+				m_oCurrentlyMovingOver = oForm;
+			}
 		}
 
 		public void Remove(string sFormName)
