@@ -6,7 +6,6 @@ using MetalMarines;
 using Microsoft.DirectX;
 using Microsoft.DirectX.DirectInput;
 using Xunit;
-using App = MetalMarines.MetalMarines;
 
 namespace Tests
 {
@@ -15,15 +14,13 @@ namespace Tests
     /// the end of a level, on a campaign level started by the game's own application class with the
     /// shipped data (Data/MetalMarines.gob, Data/Campaign.islands).
     /// </summary>
-    public class CombatTests : IDisposable
+    public class CombatTests : GameDriver, IDisposable
     {
         // Building keys of the shipped "Building Stats".
         private const long SILO = 3, ANTIMATTER = 5, MMLAUNCHER = 6, AAGUN = 8, RADAR = 9, BASE = 11, WALL = 18;
 
-        private App m_oApp;
         private Game m_oGame;
         private Island m_oMe, m_oFoe;
-        private double m_nAppTime = 0;
 
         // The application past its splash, its game data loaded, then the level as it starts it
         // (with the computer opponent). Unless bFoeBases is false, the computer's bases are
@@ -32,19 +29,12 @@ namespace Tests
         private void StartLevel(int nLevelID, bool bFoeBases = true)
         {
             Dispose();
-            TestSupport.FreshResourceManager();
+            string sINIFileName = Path.GetTempFileName();
+
             Game.GobFile = null;
-            m_oApp = new App();
-            m_oApp.INIFileName = Path.GetTempFileName();
-            File.WriteAllText(m_oApp.INIFileName, "IxtaLia INI v1.1\n");
-            m_oApp.CreateEngine();
-            m_oApp.Show();
-            Application.DoEvents();
-            m_oApp.OnOneTimeSceneInitialization(m_oApp, EventArgs.Empty);
-            m_oApp.OnKeyboardKeyDown(Key.Space, new bool[256]);
-            Frame(2);
-            Frame(0.01);
-            Frame(0.01);
+            File.WriteAllText(sINIFileName, "IxtaLia INI v1.1\n");
+            m_oApp = NewApp(sINIFileName);
+            SkipTheSplash();
             m_oApp.StartCampaignLevel(nLevelID);
             m_oGame = m_oApp.Game;
             m_oMe = m_oGame.GetIsland(m_oApp.MyIslandsGlobalID);
@@ -66,27 +56,6 @@ namespace Tests
             }
         }
 
-        // One frame the way DSGameEngine.Run moves it: the forms, then the application.
-        private void Frame(double nElapsedTime)
-        {
-            m_nAppTime += nElapsedTime;
-            m_oApp.DSGameEngine.Forms.FrameMove(nElapsedTime, m_nAppTime);
-            m_oApp.OnFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
-        }
-
-        private void ClickButton(string sForm, string sButton)
-        {
-            DSForms oForms = m_oApp.DSGameEngine.Forms;
-            DSForm oForm = oForms.GetForm(sForm);
-            DSBaseControl oButton = oForm.GetControl(sButton);
-            Vector2 oAt = new Vector2(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5);
-
-            m_oApp.DSGameEngine.DirectInput.MouseCursor = oAt;
-            oForms.OnMouseMove(oAt, new bool[8]);
-            oForms.OnMouseDown(oAt, 0);
-            oForms.OnMouseUp(oAt, 0);
-        }
-
         // A finished building, as the map editor leaves one.
         private static Square Build(Island oIsland, long nKey, int nX, int nY)
         {
@@ -96,29 +65,16 @@ namespace Tests
             return oSquare;
         }
 
-        private void MouseTo(Vector2 oAt)
-        {
-            m_oApp.DSGameEngine.DirectInput.MouseCursor = oAt;
-            m_oApp.DSGameEngine.Forms.OnMouseMove(oAt, new bool[8]);
-        }
-
         // The middle of a square on its island's window.
-        private Vector2 ScreenOf(Island oIsland, long nX, long nY)
+        private System.Drawing.Point ScreenOf(Island oIsland, long nX, long nY)
         {
-            System.Drawing.Rectangle oRect = m_oApp.GetIsland(oIsland.GlobalID).GetScrTerrainPosFromSquare(nX, nY);
-            return new Vector2(oRect.X + oRect.Width / 2, oRect.Y + oRect.Height / 2);
+            return ScreenOf(m_oApp.GetIsland(oIsland.GlobalID), nX, nY);
         }
 
         // The player drags a launcher of his island onto a square of the computer's island.
         private void DragOnto(Square oLauncher, int nX, int nY)
         {
-            Vector2 oFrom = ScreenOf(m_oMe, oLauncher.X, oLauncher.Y), oTo = ScreenOf(m_oFoe, nX, nY);
-
-            MouseTo(oFrom);
-            m_oApp.DSGameEngine.Forms.OnMouseDown(oFrom, 0);
-            MouseTo(new Vector2((oFrom.X + oTo.X) / 2, (oFrom.Y + oTo.Y) / 2));
-            MouseTo(oTo);
-            m_oApp.DSGameEngine.Forms.OnMouseUp(oTo, 0);
+            Drag(ScreenOf(m_oMe, oLauncher.X, oLauncher.Y), ScreenOf(m_oFoe, nX, nY));
         }
 
         private MissleAttack Fire(Square oLauncher, int nX, int nY)

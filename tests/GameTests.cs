@@ -13,11 +13,9 @@ using Xunit;
 /// program runs: the engine's events on the application, and mouse and keys through DSForms.
 /// Each test runs its own application window with its own INI file.
 /// </summary>
-public class GameTests : IDisposable
+public class GameTests : Tests.GameDriver, IDisposable
 {
-	private MetalMarines.MetalMarines m_oApp;
 	private string m_sINIFileName;
-	private double m_nAppTime = 0;
 
 	public GameTests()
 	{
@@ -34,77 +32,12 @@ public class GameTests : IDisposable
 	}
 
 	#region Helpers
-	// A new run: the program makes one engine per process, so each gets a fresh resource manager.
-	private static MetalMarines.MetalMarines NewApp(string sINIFileName)
-	{
-		MetalMarines.MetalMarines oApp = new MetalMarines.MetalMarines();
-
-		Tests.TestSupport.FreshResourceManager();
-		oApp.INIFileName = sINIFileName;
-		oApp.CreateEngine();
-		oApp.Show();
-		Application.DoEvents();
-		oApp.OnOneTimeSceneInitialization(oApp, EventArgs.Empty);
-		return oApp;
-	}
-
-	private DSForms Forms
-	{
-		get { return m_oApp.DSGameEngine.Forms; }
-	}
-
-	// One frame the way DSGameEngine.Run moves it: the forms, then the application.
-	private void Frame(double nElapsedTime)
-	{
-		m_nAppTime += nElapsedTime;
-		Forms.FrameMove(nElapsedTime, m_nAppTime);
-		m_oApp.OnFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
-	}
-
-	private void ToMainMenu()
-	{
-		m_oApp.OnKeyboardKeyDown(Key.Space, new bool[256]);
-		Frame(2);
-		Frame(0.01);
-		Frame(0.01);
-	}
-
 	private void StartLevel()
 	{
-		ToMainMenu();
+		SkipTheSplash();
 		ClickButton("MainMenuForm", "btn1Campaign");
 		Frame(0.01);
 		Frame(0.01);
-	}
-
-	private void MouseTo(Point oPoint)
-	{
-		m_oApp.DSGameEngine.DirectInput.MouseCursor = new Vector2(oPoint.X, oPoint.Y);
-		Forms.OnMouseMove(new Vector2(oPoint.X, oPoint.Y), new bool[8]);
-	}
-
-	private void Click(Point oPoint, long nButton)
-	{
-		MouseTo(oPoint);
-		Forms.OnMouseDown(new Vector2(oPoint.X, oPoint.Y), nButton);
-		Forms.OnMouseUp(new Vector2(oPoint.X, oPoint.Y), nButton);
-	}
-
-	private void Drag(Point oFrom, Point oTo)
-	{
-		MouseTo(oFrom);
-		Forms.OnMouseDown(new Vector2(oFrom.X, oFrom.Y), 0);
-		MouseTo(new Point((oFrom.X + oTo.X) / 2, (oFrom.Y + oTo.Y) / 2));
-		MouseTo(oTo);
-		Forms.OnMouseUp(new Vector2(oTo.X, oTo.Y), 0);
-	}
-
-	private void ClickButton(string sForm, string sButton)
-	{
-		DSForm oForm = Forms.GetForm(sForm);
-		DSBaseControl oButton = oForm.GetControl(sButton);
-
-		Click(new Point(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5), 0);
 	}
 
 	private MMIslandForm MyWindow
@@ -115,22 +48,6 @@ public class GameTests : IDisposable
 	private Island MyIsland
 	{
 		get { return m_oApp.GetMyIsland().Island; }
-	}
-
-	// The middle of a square on screen.
-	private static Point ScreenOf(MMIslandForm oForm, long nX, long nY)
-	{
-		Rectangle oRect = oForm.GetScrTerrainPosFromSquare(nX, nY);
-
-		return new Point(oRect.X + oRect.Width / 2, oRect.Y + oRect.Height / 2);
-	}
-
-	// Shop cell (column, row), three to a row, in the order of the buildable rows.
-	private Point ShopCell(int nColumn, int nRow)
-	{
-		DSForm oShop = Forms.GetForm(Game.m_cFRM_PURCHASE);
-
-		return new Point((int)(oShop.Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH + nColumn * Game.m_cSQRW_BLD + 20), (int)(oShop.Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH + nRow * Game.m_cSQRH_BLD + 20));
 	}
 
 	private void PlaceBases(params Point[] aSquares)
@@ -410,7 +327,7 @@ public class GameTests : IDisposable
 	#region Rules
 	private Island LevelIsland(string sName)
 	{
-		ToMainMenu();
+		SkipTheSplash();
 		return (Island)Island.LoadIslandFile(new Game(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Campaign.islands")).GetByKey(sName);
 	}
 
@@ -513,7 +430,7 @@ public class GameTests : IDisposable
 		DSGobTable oTable = null;
 		DSForm oDesign = null;
 
-		ToMainMenu();
+		SkipTheSplash();
 		oTable = Game.GobFile.GetTable(Game.m_cGOB_FORMS_TABLE);
 		oDesign = new DSForm(Forms);
 		oDesign.DeSerialize((string)oTable.FindValue("Form Name", Game.m_cFRM_TEAM, "Form Data"));
@@ -531,7 +448,7 @@ public class GameTests : IDisposable
 	{
 		DSSortedList oIslands = null;
 
-		ToMainMenu();
+		SkipTheSplash();
 		oIslands = Island.LoadIslandFile(new Game(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Campaign.islands"));
 		for (int n = 0; n < Game.GobFile.GetTable(Game.m_cGOB_CAMPAIGN_TABLE).RowCount; n++)
 		{

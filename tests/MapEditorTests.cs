@@ -15,25 +15,17 @@ namespace Tests
 	/// engine's frames, and mouse input through DSForms onto the palette, the shop, the island
 	/// windows and the popup.
 	/// </summary>
-	public class MapEditorTests : IDisposable
+	public class MapEditorTests : GameDriver, IDisposable
 	{
-		private MetalMarines.MetalMarines m_oApp;
 		private string m_sINIFileName;
 		private string m_sIslandFile;
-		private double m_nAppTime = 0;
 
 		public MapEditorTests()
 		{
 			m_sINIFileName = Path.GetTempFileName();
 			m_sIslandFile = Path.GetTempFileName();
 			File.WriteAllText(m_sINIFileName, "IxtaLia INI v1.1\n");
-			TestSupport.FreshResourceManager();
-			m_oApp = new MetalMarines.MetalMarines();
-			m_oApp.INIFileName = m_sINIFileName;
-			m_oApp.CreateEngine();
-			m_oApp.Show();
-			Application.DoEvents();
-			m_oApp.OnOneTimeSceneInitialization(m_oApp, EventArgs.Empty);
+			m_oApp = NewApp(m_sINIFileName);
 		}
 
 		public void Dispose()
@@ -44,59 +36,14 @@ namespace Tests
 		}
 
 		#region Helpers
-		private DSForms Forms
-		{
-			get { return m_oApp.DSGameEngine.Forms; }
-		}
-
-		private void Frame(double nElapsedTime)
-		{
-			m_nAppTime += nElapsedTime;
-			Forms.FrameMove(nElapsedTime, m_nAppTime);
-			m_oApp.OnFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
-		}
-
 		// Splash skipped, the game GOB loaded, then the main menu's map-editor button.
 		private void OpenEditor()
 		{
-			m_oApp.OnKeyboardKeyDown(Key.Space, new bool[256]);
-			Frame(2);
-			Frame(0.01);
-			Frame(0.01);
+			SkipTheSplash();
 			ClickButton("MainMenuForm", "btn3MapEditor");
 			Frame(0.01);
 			Frame(0.01);
 			Frame(0.01);
-		}
-
-		private void MouseTo(Point oPoint)
-		{
-			m_oApp.DSGameEngine.DirectInput.MouseCursor = new Vector2(oPoint.X, oPoint.Y);
-			Forms.OnMouseMove(new Vector2(oPoint.X, oPoint.Y), new bool[8]);
-		}
-
-		private void Click(Point oPoint, long nButton)
-		{
-			MouseTo(oPoint);
-			Forms.OnMouseDown(new Vector2(oPoint.X, oPoint.Y), nButton);
-			Forms.OnMouseUp(new Vector2(oPoint.X, oPoint.Y), nButton);
-		}
-
-		private void Drag(Point oFrom, Point oTo)
-		{
-			MouseTo(oFrom);
-			Forms.OnMouseDown(new Vector2(oFrom.X, oFrom.Y), 0);
-			MouseTo(new Point((oFrom.X + oTo.X) / 2, (oFrom.Y + oTo.Y) / 2));
-			MouseTo(oTo);
-			Forms.OnMouseUp(new Vector2(oTo.X, oTo.Y), 0);
-		}
-
-		private void ClickButton(string sForm, string sButton)
-		{
-			DSForm oForm = Forms.GetForm(sForm);
-			DSBaseControl oButton = oForm.GetControl(sButton);
-
-			Click(new Point(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5), 0);
 		}
 
 		private void Type(string sEditBox, string sText)
@@ -114,26 +61,12 @@ namespace Tests
 			return null;
 		}
 
-		private static Point ScreenOf(MMIslandForm oForm, long nX, long nY)
-		{
-			Rectangle oRect = oForm.GetScrTerrainPosFromSquare(nX, nY);
-
-			return new Point(oRect.X + oRect.Width / 2, oRect.Y + oRect.Height / 2);
-		}
-
 		// Terrain type n sits at column n % 4, row n / 4 of the palette.
 		private Point PaletteCell(int nTerrain)
 		{
 			DSForm oPalette = Forms.GetForm(Game.m_cFRM_TERRAIN);
 
 			return new Point((int)(oPalette.Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH + nTerrain % 4 * Game.m_cSQRW_TRN + 20), (int)(oPalette.Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH + nTerrain / 4 * Game.m_cSQRH_TRN + 10));
-		}
-
-		private Point ShopCell(int nColumn, int nRow)
-		{
-			DSForm oShop = Forms.GetForm(Game.m_cFRM_PURCHASE);
-
-			return new Point((int)(oShop.Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH + nColumn * Game.m_cSQRW_BLD + 20), (int)(oShop.Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH + nRow * Game.m_cSQRH_BLD + 20));
 		}
 
 		private void NewIsland(string sName, string sWidth, string sHeight)

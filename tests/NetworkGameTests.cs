@@ -17,29 +17,23 @@ using Xunit;
 /// engine peer standing in for the second machine, which sends what the game's own classes
 /// serialise. (Game.App is static, so one process holds one application's game.)
 /// </summary>
-public class NetworkGameTests : IDisposable
+public class NetworkGameTests : Tests.GameDriver, IDisposable
 {
 	private static readonly Guid m_oAppGuid = new Guid("a1cc4ea3-c89f-4a40-966f-5ee20ffb369b");
 	private static MetalMarines.MetalMarines s_oApp = null;
-	private MetalMarines.MetalMarines m_oApp;
 	private readonly DSNetworkBuffered m_oPeer = new DSNetworkBuffered();
 	private readonly List<DSNetworkPacket> m_oAtPeer = new List<DSNetworkPacket>();
 	private readonly List<FindHostsResponseInformation> m_oGames = new List<FindHostsResponseInformation>();
 	private Game m_oPeerGame = null;
-	private double m_nAppTime = 0;
 
 	public NetworkGameTests()
 	{
 		if (s_oApp == null)
 		{
-			Tests.TestSupport.FreshResourceManager();
-			s_oApp = new MetalMarines.MetalMarines();
-			s_oApp.CreateEngine();
-			s_oApp.Show();
-			Application.DoEvents();
-			s_oApp.INIFileName = Path.GetTempFileName();
-			File.WriteAllText(s_oApp.INIFileName, "IxtaLia INI v1.1\n");
-			s_oApp.OnOneTimeSceneInitialization(s_oApp, EventArgs.Empty);
+			string sINIFileName = Path.GetTempFileName();
+
+			File.WriteAllText(sINIFileName, "IxtaLia INI v1.1\n");
+			s_oApp = NewApp(sINIFileName);
 			s_oApp.OnKeyboardKeyDown(Key.Space, new bool[256]);
 		}
 		m_oApp = s_oApp;
@@ -74,18 +68,11 @@ public class NetworkGameTests : IDisposable
 		return nPort;
 	}
 
-	private DSForms Forms
-	{
-		get { return m_oApp.DSGameEngine.Forms; }
-	}
-
 	// One frame the way DSGameEngine.Run moves it: network events, the forms, then the application.
-	private void Frame(double nElapsedTime)
+	protected override void Frame(double nElapsedTime)
 	{
-		m_nAppTime += nElapsedTime;
 		m_oApp.DSGameEngine.DirectPlay.ProccessBufferedEvents();
-		Forms.FrameMove(nElapsedTime, m_nAppTime);
-		m_oApp.OnFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
+		base.Frame(nElapsedTime);
 		m_oApp.OnNetworkFrameMove(m_oApp, new DSGameEngineArgs(nElapsedTime, m_nAppTime));
 	}
 
@@ -99,22 +86,6 @@ public class NetworkGameTests : IDisposable
 			Frame(0.01);
 			Thread.Sleep(10);
 		}
-	}
-
-	private void ClickButton(string sForm, string sButton)
-	{
-		DSForm oForm = Forms.GetForm(sForm);
-		DSBaseControl oButton = oForm.GetControl(sButton);
-
-		ClickAt(new Vector2(oForm.Location.X + oButton.Location.X + 5, oForm.Location.Y + oButton.Location.Y + 5));
-	}
-
-	private void ClickAt(Vector2 vAt)
-	{
-		m_oApp.DSGameEngine.DirectInput.MouseCursor = vAt;
-		Forms.OnMouseMove(vAt, new bool[8]);
-		Forms.OnMouseDown(vAt, 0);
-		Forms.OnMouseUp(vAt, 0);
 	}
 
 	private void ToMainMenu()
@@ -341,7 +312,7 @@ public class NetworkGameTests : IDisposable
 		// The leader picks the pending member's row in the team list (its bullet column), then Approve.
 		DSForm oTeamForm = Forms.GetForm(Game.m_cFRM_TEAMDERIVED);
 		for (int nY = 100; nY < 300 && !oTeamForm.GetControl("cmdApprove").Enabled; nY += 5)
-			ClickAt(new Vector2(oTeamForm.Location.X + 172, oTeamForm.Location.Y + nY));
+			Click(new Point(oTeamForm.Location.X + 172, oTeamForm.Location.Y + nY), 0);
 		Assert.True(oTeamForm.GetControl("cmdApprove").Enabled);
 		ClickButton(Game.m_cFRM_TEAMDERIVED, "cmdApprove");
 		Assert.Equal(PeerIsland.GlobalID, ArrivedAtPeer(enumNetMsg.ApprovePlayer).GetParamater(0));
