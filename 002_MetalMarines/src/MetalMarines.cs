@@ -322,8 +322,6 @@ namespace MetalMarines
 			DSSortedList oIslands = null;
 			Island oPlayer = null;
 			Island oComputer = null;
-			MMPlaceBaseForm oBaseForm = null;
-			MMPurchaseForm oPurchaseForm = null;
 
 			m_oGame = new Game();
 			m_oGame.App = this;
@@ -347,17 +345,25 @@ namespace MetalMarines
 
 			AddIslandForm(oPlayer, new Point(130, 90));
 			AddIslandForm(oComputer, new Point(580, 90));
+			AddLevelPanels(oPlayer);
+		}
 
-			oBaseForm = new MMPlaceBaseForm(m_oGameEngine.Forms);
+		/// <summary>
+		/// The base placement panel for my island and the shop, where the INI file last had them.
+		/// </summary>
+		private void AddLevelPanels(Island oMyIsland)
+		{
+			MMPlaceBaseForm oBaseForm = new MMPlaceBaseForm(m_oGameEngine.Forms);
+			MMPurchaseForm oPurchaseForm = new MMPurchaseForm(m_oGameEngine.Forms);
+
 			oBaseForm.Name = Game.m_cFRM_BASEPLACE;
 			oBaseForm.GameEngine = m_oGameEngine;
-			oBaseForm.MaxBasesToPlace = oPlayer.MaxBasesToPlace - oPlayer.GetNumberOfBasesOnIsland();
+			oBaseForm.MaxBasesToPlace = oMyIsland.MaxBasesToPlace - oMyIsland.GetNumberOfBasesOnIsland();
 			oBaseForm.BasesToPlace = oBaseForm.MaxBasesToPlace;
 			oBaseForm.Location = new Point(20, 120);
 			ApplyINIPosition(oBaseForm, false);
 			m_oGameEngine.Forms.Add(oBaseForm);
 
-			oPurchaseForm = new MMPurchaseForm(m_oGameEngine.Forms);
 			oPurchaseForm.Name = Game.m_cFRM_PURCHASE;
 			oPurchaseForm.App = this;
 			oPurchaseForm.Location = new Point(130, 520);
@@ -367,9 +373,21 @@ namespace MetalMarines
 
 		private void AddIslandForm(Island oIsland, Point oDefaultLocation)
 		{
+			MMIslandForm oForm = NewIslandForm(oIsland, Game.m_cISLANDFORMNAME);
+
+			oForm.Location = oDefaultLocation;
+			oForm.FormHasBeenPositioned = ApplyINIPosition(oForm, true);
+			m_oGameEngine.Forms.Add(oForm);
+		}
+
+		/// <summary>
+		/// An island's window, named by the prefix and the island's id; the caller places and adds it.
+		/// </summary>
+		private MMIslandForm NewIslandForm(Island oIsland, string sNamePrefix)
+		{
 			MMIslandForm oForm = new MMIslandForm(m_oGameEngine.Forms);
 
-			oForm.Name = Game.m_cISLANDFORMNAME + oIsland.GlobalID;
+			oForm.Name = sNamePrefix + oIsland.GlobalID;
 			oForm.App = this;
 			oForm.Game = m_oGame;
 			oForm.GameEngine = m_oGameEngine;
@@ -378,9 +396,7 @@ namespace MetalMarines
 			oForm.Island = oIsland;
 			oForm.Text = oIsland.Name;
 			oForm.Size = new Vector2(440, 410);
-			oForm.Location = oDefaultLocation;
-			oForm.FormHasBeenPositioned = ApplyINIPosition(oForm, true);
-			m_oGameEngine.Forms.Add(oForm);
+			return oForm;
 		}
 		#endregion
 

@@ -191,19 +191,11 @@ namespace MetalMarines
 		/// </summary>
 		private void AddEditIsland(Island oIsland)
 		{
-			MMIslandForm oForm = new MMIslandForm(m_oGameEngine.Forms);
+			MMIslandForm oForm = null;
 			int nOffset = 30 * (m_oGame.Islands.Count % 5);
 
 			m_oGame.AddIsland(oIsland);
-			oForm.Name = Game.m_cEDITISLANDFORMNAME + oIsland.GlobalID;
-			oForm.App = this;
-			oForm.Game = m_oGame;
-			oForm.GameEngine = m_oGameEngine;
-			oForm.DSGraphicsWrapper = m_oGameEngine;
-			// The island goes in before the size: resizing reads the map size.
-			oForm.Island = oIsland;
-			oForm.Text = oIsland.Name;
-			oForm.Size = new Vector2(440, 410);
+			oForm = NewIslandForm(oIsland, Game.m_cEDITISLANDFORMNAME);
 			oForm.Location = new Point(300 + nOffset, 10 + nOffset);
 			m_oGameEngine.Forms.Add(oForm);
 		}

@@ -273,8 +273,6 @@ namespace MetalMarines
 		private void EnterNetworkGame()
 		{
 			Island oIsland = null;
-			MMPlaceBaseForm oBaseForm = null;
-			MMPurchaseForm oPurchaseForm = null;
 			int nOther = 0;
 
 			m_sMyIslandsGlobalID = m_oGame.GetIslandBySocketID(m_oGameEngine.DirectPlay.LocalSocketID).GlobalID;
@@ -295,20 +293,7 @@ namespace MetalMarines
 					nOther++;
 				}
 			}
-
-			oBaseForm = new MMPlaceBaseForm(m_oGameEngine.Forms);
-			oBaseForm.Name = Game.m_cFRM_BASEPLACE;
-			oBaseForm.GameEngine = m_oGameEngine;
-			oBaseForm.MaxBasesToPlace = GetMyIsland().Island.MaxBasesToPlace - GetMyIsland().Island.GetNumberOfBasesOnIsland();
-			oBaseForm.BasesToPlace = oBaseForm.MaxBasesToPlace;
-			oBaseForm.Location = new Point(20, 120);
-			m_oGameEngine.Forms.Add(oBaseForm);
-
-			oPurchaseForm = new MMPurchaseForm(m_oGameEngine.Forms);
-			oPurchaseForm.Name = Game.m_cFRM_PURCHASE;
-			oPurchaseForm.App = this;
-			oPurchaseForm.Location = new Point(130, 520);
-			m_oGameEngine.Forms.Add(oPurchaseForm);
+			AddLevelPanels(GetMyIsland().Island);
 		}
 
 		/// <summary>
