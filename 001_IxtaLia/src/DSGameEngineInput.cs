@@ -93,71 +93,48 @@ namespace IxtaLia
 		// copied at once, because the wrapper keeps moving its cursor while the event waits.
 		public override bool MouseWheelMove(long nDirection)
 		{
-			BufferedInputEvent oEvent = GetNewEvent(BufferedInputEventTypes.enumMouseWheelMove);
-			oEvent.oVariables[0] = nDirection;
-			AddEvent(oEvent);
+			AddEvent(BufferedInputEventTypes.enumMouseWheelMove, nDirection);
 			return false;
 		}
 
 		public override bool MouseMoved(Vector2 vCurPos, MouseState oMouseStateData, bool[] baButtons)
 		{
-			BufferedInputEvent oEvent = GetNewEvent(BufferedInputEventTypes.enumMouseMoved);
-			oEvent.oVariables[0] = vCurPos;
-			oEvent.oVariables[1] = oMouseStateData;
-			oEvent.oVariables[2] = baButtons;
-			AddEvent(oEvent);
+			AddEvent(BufferedInputEventTypes.enumMouseMoved, vCurPos, oMouseStateData, baButtons);
 			return false;
 		}
 
 		public override bool MouseUp(Vector2 vCurPos, long nButton)
 		{
-			BufferedInputEvent oEvent = GetNewEvent(BufferedInputEventTypes.enumMouseUp);
-			oEvent.oVariables[0] = vCurPos;
-			oEvent.oVariables[1] = nButton;
-			AddEvent(oEvent);
+			AddEvent(BufferedInputEventTypes.enumMouseUp, vCurPos, nButton);
 			return false;
 		}
 
 		public override bool MouseDown(Vector2 vCurPos, long nButton)
 		{
-			BufferedInputEvent oEvent = GetNewEvent(BufferedInputEventTypes.enumMouseDown);
-			oEvent.oVariables[0] = vCurPos;
-			oEvent.oVariables[1] = nButton;
-			AddEvent(oEvent);
+			AddEvent(BufferedInputEventTypes.enumMouseDown, vCurPos, nButton);
 			return false;
 		}
 
 		public override bool KeyboardKeyDown(Key oKey, bool[] oState)
 		{
-			BufferedInputEvent oEvent = GetNewEvent(BufferedInputEventTypes.enumKeyboardKeyDown);
-			oEvent.oVariables[0] = oKey;
-			oEvent.oVariables[1] = oState;
-			AddEvent(oEvent);
+			AddEvent(BufferedInputEventTypes.enumKeyboardKeyDown, oKey, oState);
 			return false;
 		}
 
 		public override bool KeyboardKeyUp(Key oKey, bool[] oState)
 		{
-			BufferedInputEvent oEvent = GetNewEvent(BufferedInputEventTypes.enumKeyboardKeyUp);
-			oEvent.oVariables[0] = oKey;
-			oEvent.oVariables[1] = oState;
-			AddEvent(oEvent);
+			AddEvent(BufferedInputEventTypes.enumKeyboardKeyUp, oKey, oState);
 			return false;
 		}
 		#endregion
 
 		#region Methods (private)
-		private BufferedInputEvent GetNewEvent(BufferedInputEventTypes eType)
+		private void AddEvent(BufferedInputEventTypes eType, params object[] oaVariables)
 		{
-			// Three slots, the most any event uses (MouseMoved).
-			BufferedInputEvent oEvent = new BufferedInputEvent();
-			oEvent.nEvent = eType;
-			oEvent.oVariables = new object[3];
-			return oEvent;
-		}
+			BufferedInputEvent oNewEvent = new BufferedInputEvent();
 
-		private void AddEvent(BufferedInputEvent oNewEvent)
-		{
+			oNewEvent.nEvent = eType;
+			oNewEvent.oVariables = oaVariables;
 			lock (m_oEvents)
 			{
 				m_oEvents.Add(oNewEvent);
