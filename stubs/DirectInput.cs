@@ -15,7 +15,7 @@ namespace Microsoft.DirectX.DirectInput
 	public enum Key
 	{
 		Escape = 1, D1 = 2, D2 = 3, D3 = 4, D4 = 5, D5 = 6, D6 = 7, D7 = 8, D8 = 9, D9 = 10, D0 = 11,
-		Minus = 12, Equals = 13, Tab = 15,
+		Minus = 12, Equals = 13, Back = 14, Tab = 15,
 		Q = 16, W = 17, E = 18, R = 19, T = 20, Y = 21, U = 22, I = 23, O = 24, P = 25,
 		LeftBracket = 26, RightBracket = 27, Return = 28, LeftControl = 29,
 		A = 30, S = 31, D = 32, F = 33, G = 34, H = 35, J = 36, K = 37, L = 38,
@@ -345,7 +345,7 @@ namespace Microsoft.DirectX.DirectInput
 		private static Dictionary<Keys, Key> BuildKeyMap()
 		{
 			Dictionary<Keys, Key> oMap = new Dictionary<Keys, Key>();
-			// Letters, digits, numpad digits, Escape, Tab, Space, Return, CapsLock, Multiply,
+			// Letters, digits, numpad digits, Escape, Back, Tab, Space, Return, CapsLock, Multiply,
 			// Subtract and Add carry the same name in both enums.
 			foreach (string sName in Enum.GetNames(typeof(Keys)))
 			{

@@ -122,6 +122,26 @@ namespace Tests
         }
 
         [Fact]
+        public void BackSpaceRemovesTheLastCharacterOfTheFocusedEditBox()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oForm = new DSForm(oForms);
+            DSEditBox oBox = oForm.AddControl_EditBox("txtWidth", new Point(10, 200), new Vector2(120, 24), "1x");
+            int nChanged = 0;
+            oBox.Changed += (s, e) => nChanged++;
+            oForm.SetFocus();
+            oForm.SetFocus(oBox);
+
+            oForms.OnKeyDown(Microsoft.DirectX.DirectInput.Key.Back, new bool[256]);
+            Assert.Equal("1", oBox.Text);
+            oForms.OnKeyDown(Microsoft.DirectX.DirectInput.Key.Back, new bool[256]);
+            oForms.OnKeyDown(Microsoft.DirectX.DirectInput.Key.Back, new bool[256]);
+
+            Assert.Equal("", oBox.Text);
+            Assert.Equal(2, nChanged);
+        }
+
+        [Fact]
         public void FormDesignSurvivesSerializeReadBackAndImplimentsForm()
         {
             DSForms oForms = new DSForms(null, null);

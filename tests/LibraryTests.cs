@@ -282,15 +282,6 @@ namespace Tests
             return oClient;
         }
 
-        /// <summary>The client's transfer thread sees Dispose only after its 1 s idle sleep. Were
-        /// the test domain unloaded before that, the abort would reach that thread's catch-all,
-        /// which throws it on as a new exception and ends the process.</summary>
-        private static void Shut(DSFileClient oClient)
-        {
-            oClient.Dispose();
-            Thread.Sleep(1100);
-        }
-
         [Fact]
         public void FileClientListsAndDownloadsAFileInChunks()
         {
@@ -309,7 +300,7 @@ namespace Tests
                 Assert.Equal(new[] { "Started", "Update", "Update", "Completed" }, oLog.m_oEvents);
                 Assert.Equal(baFile, File.ReadAllBytes(TempFile("copy.dat")));
             }
-            finally { Shut(oClient); }
+            finally { oClient.Dispose(); }
         }
 
         [Fact]
@@ -329,7 +320,7 @@ namespace Tests
                 Assert.Equal(new[] { "Started", "Update", "Failed" }, oLog.m_oEvents);
                 Assert.Contains("<level> but that file is not currently being served", oLog.m_sError);
             }
-            finally { Shut(oClient); }
+            finally { oClient.Dispose(); }
         }
 
         #endregion

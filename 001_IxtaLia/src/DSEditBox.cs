@@ -8,7 +8,8 @@ namespace IxtaLia
 {
     /// <summary>
     /// A one-line text box. While it has the focus, typed keys are added to the end of the text
-    /// (through DSMisc.KeyToChar), and each such change raises Changed. Setting Text from code
+    /// (through DSMisc.KeyToChar) and BackSpace removes the last character; each such change
+    /// raises Changed. Setting Text from code
     /// raises nothing.
     /// </summary>
     public class DSEditBox : DSBaseControl
@@ -80,7 +81,16 @@ namespace IxtaLia
             {
                 base.OnKeyDown(oKey, oState);
 
-                if (oKey != Key.Return && oKey != Key.NumPadEnter)
+                if (oKey == Key.Back)
+                {
+                    if (m_sText.Length > 0)
+                    {
+                        m_sText = m_sText.Substring(0, m_sText.Length - 1);
+                        RaiseChangedEvent(this);
+                        bResult = true;
+                    }
+                }
+                else if (oKey != Key.Return && oKey != Key.NumPadEnter)
                 {
                     sChar = DSMisc.KeyToChar(oKey, oState, m_oForms.DSInputWrapper.CapsLockToggled, m_oForms.DSInputWrapper.NumLockToggled);
                     if (sChar.Length > 0)

@@ -181,6 +181,7 @@ namespace IxtaLia
 					}
 				}
 			}
+			catch(System.Threading.ThreadAbortException){}	//Mono aborts background threads at exit.
 			catch(Exception oEx)
 			{
 				throw new Exception("File server Error.",oEx);
