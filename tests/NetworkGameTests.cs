@@ -205,6 +205,24 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 	}
 
 	[Fact]
+	public void WonNetworkGame_OffersTheMainMenu_WhichTheHostEndingTheSessionLeavesWorking()
+	{
+		Joining_TheAppFindsTheGameJoinsAndTakesTheIslandItsSocketOwns();
+		foreach (Island oIsland in m_oApp.Game.Islands.GetValueList())
+			oIsland.BasesPlaced = true;
+		MyIsland.SetSquare(Game.m_cGOB_BASE_KEY, 6, 6);
+		Frame(0.01);
+		Assert.NotNull(Forms.GetForm("LevelOverForm").GetControl("btn1MainMenu"));
+
+		m_oPeer.Dispose();
+		Pump(() => m_oApp.GameState == enumStates.MainMenu);
+		ClickButton("MainMenuForm", "btn2NetworkGame");
+
+		Assert.Null(Forms.GetForm("LevelOverForm"));
+		Assert.NotNull(Forms.GetForm("NetworkMenuForm"));
+	}
+
+	[Fact]
 	public void PlayerQuits_TheirIslandIsRemoved()
 	{
 		StartHostedGame();

@@ -48,12 +48,12 @@ namespace MetalMarines
 		}
 
 		//--------------------------------------------------------------------
-		// Once GameIsOver: the campaign level to go on to, or 0 (back to the main menu) when this
-		// machine's island lost or this was the last level.
+		// Once GameIsOver: the campaign level to go on to, or 0 (back to the main menu) outside a
+		// campaign level, when this machine's island lost or when this was the last level.
 		//--------------------------------------------------------------------
 		public int GetNextCampaignLevelID()
 		{
-			if(m_oWinningTeam == null || OnSameTeam(m_oWinningTeam, GetIsland(m_oApp.MyIslandsGlobalID)) == false)
+			if(m_nCurrentSinglePlayerLevelID == 0 || m_oWinningTeam == null || OnSameTeam(m_oWinningTeam, GetIsland(m_oApp.MyIslandsGlobalID)) == false)
 				return 0;
 			if(m_nCurrentSinglePlayerLevelID >= GobFile.GetTable(m_cGOB_CAMPAIGN_TABLE).RowCount)
 				return 0;

@@ -299,6 +299,7 @@ namespace MetalMarines
 		{
 			SaveINIFile();
 			m_oGameEngine.Forms.Remove(m_cFRM_RESUMEMENU);
+			m_oGameEngine.Forms.Remove(m_cFRM_LEVELOVER);
 			m_oGameEngine.Forms.Remove(Game.m_cFRM_BASEPLACE);
 			m_oGameEngine.Forms.Remove(Game.m_cFRM_PURCHASE);
 			m_oGameEngine.Forms.Remove(Game.m_cFRM_POPUP);

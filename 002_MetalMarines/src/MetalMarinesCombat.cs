@@ -7,8 +7,8 @@ using IxtaLia;
 namespace MetalMarines
 {
 	/// <summary>
-	/// The end of a campaign level, on the application form: once Game.GameIsOver, who won, then
-	/// the next level, or the main menu after a loss or the last level.
+	/// The end of a level, on the application form: once Game.GameIsOver, who won, then the next
+	/// campaign level, or the main menu after a loss, the last level or a network game.
 	/// </summary>
 	public partial class MetalMarines
 	{
@@ -29,7 +29,7 @@ namespace MetalMarines
 			if (m_oGame.GetNextCampaignLevelID() > 0)
 				oMenu.AddControl_Button("btn1NextLevel", new Point(20, 60), new Vector2(200, 30), "Next Level").Click += new EventHandler(NextLevel_Click);
 			else
-				oMenu.AddControl_Button("btn1MainMenu", new Point(20, 60), new Vector2(200, 30), "Main Menu").Click += new EventHandler(LevelOverToMainMenu_Click);
+				oMenu.AddControl_Button("btn1MainMenu", new Point(20, 60), new Vector2(200, 30), "Main Menu").Click += new EventHandler(BackToMainMenu_Click);
 			m_oGameEngine.Forms.Add(oMenu);
 			oMenu.IsModal = true;
 		}
@@ -38,16 +38,10 @@ namespace MetalMarines
 		{
 			int nNextLevel = m_oGame.GetNextCampaignLevelID();
 
-			LevelOverToMainMenu_Click(sender, e);
+			BackToMainMenu_Click(sender, e);
 			m_oGameEngine.Forms.Remove(m_cFRM_MAINMENU);
 			m_nLevelToLoad = nNextLevel;
 			SetState(enumStates.LoadingGOBForGame);
-		}
-
-		private void LevelOverToMainMenu_Click(object sender, EventArgs e)
-		{
-			m_oGameEngine.Forms.Remove(m_cFRM_LEVELOVER);
-			BackToMainMenu_Click(sender, e);
 		}
 	}
 }
