@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using IxtaLia;
 using Microsoft.DirectX;
+using Microsoft.DirectX.DirectInput;
 using Xunit;
 
 namespace Tests
@@ -132,10 +133,10 @@ namespace Tests
             oForm.SetFocus();
             oForm.SetFocus(oBox);
 
-            oForms.OnKeyDown(Microsoft.DirectX.DirectInput.Key.Back, new bool[256]);
+            oForms.OnKeyDown(Key.Back, new bool[256]);
             Assert.Equal("1", oBox.Text);
-            oForms.OnKeyDown(Microsoft.DirectX.DirectInput.Key.Back, new bool[256]);
-            oForms.OnKeyDown(Microsoft.DirectX.DirectInput.Key.Back, new bool[256]);
+            oForms.OnKeyDown(Key.Back, new bool[256]);
+            oForms.OnKeyDown(Key.Back, new bool[256]);
 
             Assert.Equal("", oBox.Text);
             Assert.Equal(2, nChanged);
