@@ -9,8 +9,7 @@ namespace IxtaLia
     /// <summary>
     /// A one-line text box. While it has the focus, typed keys are added to the end of the text
     /// (through DSMisc.KeyToChar) and BackSpace removes the last character; each such change
-    /// raises Changed. Setting Text from code
-    /// raises nothing.
+    /// raises Changed. Setting Text from code raises nothing.
     /// </summary>
     public class DSEditBox : DSBaseControl
     {
