@@ -205,6 +205,24 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 	}
 
 	[Fact]
+	public void HostGoneBeforeTheSessionsEndIsHandedOver_TheDueIslandRefreshIsDroppedAndTheMenuFollows()
+	{
+		Joining_TheAppFindsTheGameJoinsAndTakesTheIslandItsSocketOwns();
+		DSNetworkPlayer oHost = m_oApp.DSGameEngine.DirectPlay.GetPlayer(m_oPeer.LocalSocketID);
+		DateTime dtGiveUp = DateTime.Now.AddSeconds(10);
+
+		// DirectPlay loses the host on its own thread; the app hears of it at its next frame.
+		m_oPeer.Dispose();
+		while (Record.Exception(() => m_oApp.DSGameEngine.DirectPlay.SendMsg(oHost, 0)) == null)
+		{
+			Assert.True(DateTime.Now < dtGiveUp, "timed out");
+			Thread.Sleep(10);
+		}
+		m_oApp.OnNetworkFrameMove(m_oApp, new DSGameEngineArgs(2, m_nAppTime));
+		Pump(() => m_oApp.GameState == enumStates.MainMenu);
+	}
+
+	[Fact]
 	public void WonNetworkGame_OffersTheMainMenu_WhichTheHostEndingTheSessionLeavesWorking()
 	{
 		Joining_TheAppFindsTheGameJoinsAndTakesTheIslandItsSocketOwns();

@@ -500,12 +500,18 @@ namespace MetalMarines
 
 		#region Sending
 		/// <summary>
-		/// Broadcasts a message to the others; outside a network game nothing is sent.
+		/// Broadcasts a message to the others; outside a network game nothing is sent. A message
+		/// that can't be sent is dropped: when the host is gone, its SessionTerminated reaches the
+		/// game a frame later and still takes the player to the main menu.
 		/// </summary>
 		private void SendNetMsg(enumNetMsg nMsg, params string[] saParams)
 		{
-			if (m_bInNetworkGame)
-				m_oGameEngine.DirectPlay.SendMsg(new DSNetworkPacket((long)nMsg, saParams));
+			try
+			{
+				if (m_bInNetworkGame)
+					m_oGameEngine.DirectPlay.SendMsg(new DSNetworkPacket((long)nMsg, saParams));
+			}
+			catch (Exception) { }
 		}
 		#endregion
 
