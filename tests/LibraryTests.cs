@@ -3,8 +3,6 @@ using System.CodeDom.Compiler;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -39,15 +37,6 @@ namespace Tests
         private string TempFile(string sName)
         {
             return Path.Combine(m_sDir, sName);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
-            oListener.Stop();
-            return nPort;
         }
 
         /// <summary>A second application domain from the test's own folder, the far end of a
@@ -270,7 +259,7 @@ namespace Tests
 
         private DSFileClient ConnectToFileServer(out TransferLog oLog, out byte[] baFile)
         {
-            int nPort = FreePort();
+            int nPort = TestSupport.FreePort();
             baFile = new byte[3000];
             new Random(1).NextBytes(baFile);
             File.WriteAllBytes(TempFile("level.dat"), baFile);
@@ -382,14 +371,14 @@ namespace Tests
         private static IdentificationBuoy MyBuoy()
         {
             if (m_oMyBuoy == null)
-                m_oMyBuoy = PublishBuoy("Ann", FreePort());
+                m_oMyBuoy = PublishBuoy("Ann", TestSupport.FreePort());
             return m_oMyBuoy;
         }
 
         [Fact]
         public void BuoysExchangeTheirUserLists()
         {
-            int nPeerPort = FreePort();
+            int nPeerPort = TestSupport.FreePort();
             FarEnd("PeerBuoy", "port", nPeerPort).DoCallBack(PublishPeerBuoy);
             User oBob = NewUser("Bob", nPeerPort);
 
@@ -407,7 +396,7 @@ namespace Tests
         [Fact]
         public void UnreachablePeerIsMarkedOffline()
         {
-            User oGone = NewUser("Gone", FreePort());
+            User oGone = NewUser("Gone", TestSupport.FreePort());
 
             IDBuoyUpdateThread oUpdate = new IDBuoyUpdateThread(MyBuoy(), oGone);
             WaitFor(() => oUpdate.UpdateDone);

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using IxtaLia;
@@ -41,7 +39,7 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 			Frame(2);
 		if (Forms.GetForm("MainMenuForm") == null)
 			m_oApp.ShowMainMenu();
-		m_oApp.DSGameEngine.DirectPlay.DefaultPort = FreePort();
+		m_oApp.DSGameEngine.DirectPlay.DefaultPort = Tests.TestSupport.FreePort();
 
 		m_oPeer.Initialize(m_oAppGuid, false);
 		m_oPeer.RegisterDelegate_DataReceived((oFrom, oPacket) => m_oAtPeer.Add(oPacket));
@@ -59,15 +57,6 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 	}
 
 	#region Helpers
-	private static int FreePort()
-	{
-		TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-		oListener.Start();
-		int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
-		oListener.Stop();
-		return nPort;
-	}
-
 	// One frame the way DSGameEngine.Run moves it: network events, the forms, then the application.
 	protected override void Frame(double nElapsedTime)
 	{

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using IxtaLia;
 using Microsoft.DirectX.DirectPlay;
@@ -16,7 +14,7 @@ namespace Tests
     public class NetworkTests : IDisposable
     {
         private static readonly Guid m_oAppGuid = Guid.NewGuid();
-        private readonly int m_nPort = FreePort();
+        private readonly int m_nPort = TestSupport.FreePort();
         private readonly DSNetworkBuffered m_oHost = new DSNetworkBuffered();
         private readonly DSNetworkBuffered m_oJoiner = new DSNetworkBuffered();
         private readonly List<Exception> m_oErrors = new List<Exception>();
@@ -38,15 +36,6 @@ namespace Tests
         {
             m_oHost.Dispose();
             m_oJoiner.Dispose();
-        }
-
-        private static int FreePort()
-        {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
-            oListener.Stop();
-            return nPort;
         }
 
         private void Pump(Func<bool> oDone)

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using IxtaLia;
@@ -16,6 +18,16 @@ namespace Tests
         public static void FreshResourceManager()
         {
             typeof(DSResourceManager).GetField("m_oSingletonInstanceOfMe", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>A loopback port that was free a moment ago.</summary>
+        public static int FreePort()
+        {
+            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
+            oListener.Stop();
+            return nPort;
         }
     }
 
