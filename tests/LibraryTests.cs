@@ -69,6 +69,7 @@ namespace Tests
             DSINIFile oIni = new DSINIFile();
             oIni.OpenINIFile(sFile);
             oIni.AddKey("Volume", "7");
+            oIni.AddKey("Name", " ");
             DSSortedList oAlpha = new DSSortedList();
             oIni.AddKey(oAlpha, "Speed", "3,5");
             oIni.AddCluster("Ship").Add("Alpha", oAlpha);
@@ -77,6 +78,7 @@ namespace Tests
             DSINIFile oRead = new DSINIFile();
             oRead.OpenINIFile(sFile, false);
             Assert.Equal("7", oRead.GetValueForKey("Volume"));
+            Assert.Equal(" ", oRead.GetValueForKey("Name"));
             Assert.Equal("3,5", oRead.GetValueForKey(oRead.GetClusterForKey("Ship", "Alpha"), "Speed"));
             oRead.AddKey("Volume", "9");
             oRead.SaveINIFile();

@@ -482,13 +482,13 @@ namespace IxtaLia
 					// A value wrapped in brackets, as in Ship,[Alpha], opens a cluster. The
 					// opening bracket is checked after trimming but the closing one is not, so
 					// spaces after ] make the line a plain value.
-					if ( stValues[1].Length > 0 && this.FormatKey( stValues[1] ).Substring( 0, 1 ) == "[" &&
+					if ( this.FormatKey( stValues[1] ).Length > 0 && this.FormatKey( stValues[1] ).Substring( 0, 1 ) == "[" &&
 						stValues[1].Substring( stValues[1].Length - 1, 1 ) == "]" )
 					{
 						// Several headers with the same key collect under that key as one list of
 						// named clusters. For example, Ship,[Alpha] and Ship,[Beta] give Ship ->
 						// {Alpha, Beta}.
-						nIndex = oCluster.IndexOfKey( FormatKey( stValues[0] ) );
+						nIndex = oCluster.IndexOfKey( FormatKey( UnEscape( stValues[0] ) ) );
 
 						//Check if there is already a cluster with that name
 						if ( nIndex == -1 )
@@ -532,7 +532,7 @@ namespace IxtaLia
 						// stores key "a" with value " b".
 						sFormattedKey = UnEscape( stValues[1] );
 
-						oCluster.Add( FormatKey( stValues[0].Replace("\t", "") ), sFormattedKey );
+						oCluster.Add( FormatKey( UnEscape( stValues[0] ).Replace("\t", "") ), sFormattedKey );
 					}
 				}
 				else
