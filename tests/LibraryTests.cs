@@ -191,8 +191,22 @@ namespace Tests
             ArrayList oSeen = new ArrayList();
             oCompiler.ExecuteMethod("tally", oTally, "Add", new object[] { oSeen, 7 });
             oCompiler.ExecuteStaticMethod("tally", "Scripts.Tally", "AddCount", new object[] { oSeen });
+            oCompiler.Execute("tally", null, "Scripts.Tally", "AddCount", new object[] { oSeen });
 
-            Assert.Equal(new object[] { 7, 1 }, oSeen.ToArray());
+            Assert.Equal(new object[] { 7, 1, 2 }, oSeen.ToArray());
+        }
+
+        [Fact]
+        public void ScriptCompiledWithoutAKeyRuns()
+        {
+            DSCompiler oCompiler = new DSCompiler(DSCompiler.Languages.CSharp);
+            CompilerErrorCollection oErrors = null;
+            ArrayList oSeen = new ArrayList();
+
+            Assert.True(oCompiler.Compile("public class Tally { public static void AddCount(System.Collections.ArrayList a) { a.Add(a.Count); } }", ref oErrors));
+            oCompiler.ExecuteStaticMethod("Tally", "AddCount", new object[] { oSeen });
+
+            Assert.Equal(new object[] { 0 }, oSeen.ToArray());
         }
 
         [Fact]

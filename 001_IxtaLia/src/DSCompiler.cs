@@ -109,10 +109,18 @@ namespace IxtaLia
 
 		public bool Compile(string sCode, ref CompilerErrorCollection oErrors)
 		{
+			string sKey = "";
 			bool bReturn = true;
 			try
 			{
-				bReturn = this.Compile(DSMisc.GetGUID("Code"), sCode, ref oErrors);
+				sKey = DSMisc.GetGUID("Code");
+				bReturn = this.Compile(sKey, sCode, ref oErrors);
+				// The generated key is not returned, so the script is made current for the
+				// overloads that take no key.
+				if (bReturn)
+				{
+					m_oCurrentCode = (Script)m_oScripts.GetByKey(sKey);
+				}
 			}
 			catch (Exception exp){throw new Exception("IxtaLia.DSCompiler.Compile", exp);}
 			return bReturn;
@@ -198,7 +206,7 @@ namespace IxtaLia
 			try
 			{
 				m_oCurrentCode = (Script)m_oScripts.GetByKey(sCodeKey);
-				bReturn = this.Execute(oInstance, oInstance.GetType().FullName, sFunctionCall, oaFunctionArguments);
+				bReturn = this.Execute(oInstance, sFunctionClass, sFunctionCall, oaFunctionArguments);
 			}
 			catch (Exception exp){throw new Exception("IxtaLia.DSCompiler.Execute", exp);}
 			return bReturn;
