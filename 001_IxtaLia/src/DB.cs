@@ -111,11 +111,18 @@ namespace IxtaLia
 				// Rows land in a table named sDataSetName, which is the name callers use to find
 				// it.
 				oDataAdapter.Fill(oDataSet, sDataSetName);
-				m_oCon.Close();
 			}
 			catch(System.Exception e)
 			{
 				throw new System.Exception("IxtaLia.DB.OpenDataSet Failed.", e);
+			}
+			finally
+			{
+				// Closed even when the query throws, so the next query can open the connection.
+				if (m_oCon != null)
+				{
+					m_oCon.Close();
+				}
 			}
 
 			return oDataSet;
@@ -166,11 +173,18 @@ namespace IxtaLia
 				m_oCon.Open();
 				OleDbCommand oCmd = new OleDbCommand(sSQL, m_oCon);
 				nRowsEffected = oCmd.ExecuteNonQuery();
-				m_oCon.Close();
 			}
 			catch(System.Exception e)
 			{
 				throw new System.Exception("IxtaLia.DB.Execute Failed.", e);
+			}
+			finally
+			{
+				// Closed even when the query throws, so the next query can open the connection.
+				if (m_oCon != null)
+				{
+					m_oCon.Close();
+				}
 			}
 
 			return nRowsEffected;
