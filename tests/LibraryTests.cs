@@ -98,6 +98,47 @@ namespace Tests
 
         #endregion
 
+        #region File helpers
+
+        [Fact]
+        public void PutFileReplacesTheFileWhichReadsBackFromTheStart()
+        {
+            string sFile = TempFile("notes.txt");
+            DSMisc.PutFile(sFile, "first");
+            DSMisc.PutFile(sFile, "second");
+
+            Assert.Equal("second", DSMisc.GetFile(sFile));
+            Assert.Equal("second", new StreamReader(DSMisc.GetMemStreamFromFile(sFile)).ReadToEnd());
+            Assert.ThrowsAny<IOException>(() => DSMisc.PutFile(TempFile("none/notes.txt"), "lost"));
+        }
+
+        [Fact]
+        public void CancelledOpenFileDialogChoosesNoFile()
+        {
+            System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer();
+            oTimer.Interval = 100;
+            // The user cancels the open dialog once it shows.
+            oTimer.Tick += (s, e) =>
+            {
+                foreach (System.Windows.Forms.Form oForm in System.Windows.Forms.Application.OpenForms)
+                {
+                    if (oForm.Modal)
+                    {
+                        oForm.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                        break;
+                    }
+                }
+            };
+            oTimer.Start();
+
+            string sChosen = DSMisc.OpenFile("Maps|*.map", "level1.map", m_sDir, "Open map");
+            oTimer.Dispose();
+
+            Assert.Equal("", sChosen);
+        }
+
+        #endregion
+
         #region Compact serialization
 
         [Fact]

@@ -261,9 +261,12 @@ namespace IxtaLia
 				oOpenFileDialog.CheckFileExists = true;
 				oOpenFileDialog.Multiselect = false;
 				oOpenFileDialog.ShowReadOnly = false;
-				oOpenFileDialog.ShowDialog();
-				oFileInfo = new System.IO.FileInfo(oOpenFileDialog.FileName);
-				sRet = oFileInfo.Name;
+				// A cancelled dialog returns "", as no file was chosen.
+				if (oOpenFileDialog.ShowDialog() == DialogResult.OK)
+				{
+					oFileInfo = new System.IO.FileInfo(oOpenFileDialog.FileName);
+					sRet = oFileInfo.Name;
+				}
 			}
 			catch (System.Exception oErr)
 			{
@@ -300,6 +303,7 @@ namespace IxtaLia
 			oBinaryReader.Close();
 			oRet = new MemoryStream();
 			oRet.Write(baBytes, 0, baBytes.Length);
+			oRet.Seek(0, System.IO.SeekOrigin.Begin);
 			return oRet;
 		}
 
@@ -319,7 +323,12 @@ namespace IxtaLia
 
 		public static void PutFile(string sFileName, string sFileContents)
 		{
-			DSMisc.WriteToDebugFile(sFileName, true, false, 0, sFileContents);
+			System.IO.StreamWriter oStreamWriter;
+
+			// Replaces the file's contents as they are, and a failed write reaches the caller.
+			oStreamWriter = new StreamWriter(sFileName, false);
+			oStreamWriter.Write(sFileContents);
+			oStreamWriter.Close();
 		}
 
 		public static string GetBinaryFile(string sFileName)
