@@ -8,6 +8,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using IxtaLia;
+using Microsoft.DirectX.DirectInput;
 using Xunit;
 
 namespace Tests
@@ -98,7 +99,7 @@ namespace Tests
 
         #endregion
 
-        #region File helpers
+        #region File helpers and key characters
 
         [Fact]
         public void PutFileReplacesTheFileWhichReadsBackFromTheStart()
@@ -135,6 +136,16 @@ namespace Tests
             oTimer.Dispose();
 
             Assert.Equal("", sChosen);
+        }
+
+        [Fact]
+        public void SemiColonKeyTypesASemicolonAndWithShiftAColon()
+        {
+            bool[] baState = new bool[256];
+            Assert.Equal(";", DSMisc.KeyToChar(Key.SemiColon, baState, false, false));
+
+            baState[(int)Key.LeftShift] = true;
+            Assert.Equal(":", DSMisc.KeyToChar(Key.SemiColon, baState, false, false));
         }
 
         #endregion

@@ -1090,7 +1090,7 @@ namespace IxtaLia
 				}
 				else if (oKey == Key.Colon)
 				{
-					sRet = ";";
+					sRet = ":";
 				}
 				else if (oKey == Key.Space)
 				{
@@ -1114,7 +1114,7 @@ namespace IxtaLia
 				}
 				else if (oKey == Key.SemiColon)
 				{
-					sRet = ":";
+					sRet = ";";
 				}
 				else if (oKey == Key.Equals)
 				{
@@ -1898,7 +1898,16 @@ namespace IxtaLia
 			int nEnding = 0;
 			byte[] baBuffer = null;
 			System.Text.UTF8Encoding utf8Encoder = new UTF8Encoding();
-			baBuffer = webC.DownloadData(sURL);
+			try
+			{
+				baBuffer = webC.DownloadData(sURL);
+			}
+			catch (System.Net.WebException)
+			{
+				// An unreachable site or an HTTP error finds no address, so GetMyIP tries the
+				// next site and then falls back to the internal address.
+				baBuffer = new byte[0];
+			}
 	        s = utf8Encoder.GetString(baBuffer);
 			nBeginning = s.IndexOf(sPrefix, 0);
 			if (nBeginning != -1)
@@ -1939,7 +1948,7 @@ namespace IxtaLia
 			if (saParts.Length == 4)
 			{
 				if ((saParts[0].Trim() == "10") ||
-					((saParts[0].Trim() == "172") && (saParts[1].Trim() == "16")) ||
+					((saParts[0].Trim() == "172") && (Convert.ToInt32(saParts[1].Trim()) >= 16) && (Convert.ToInt32(saParts[1].Trim()) <= 31)) ||
 					((saParts[0].Trim() == "192") && (saParts[1].Trim() == "168")))
 				{
 					bRet = true;
