@@ -8,6 +8,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using IxtaLia;
+using Microsoft.DirectX.DirectInput;
 using Xunit;
 
 namespace Tests
@@ -69,6 +70,7 @@ namespace Tests
             DSINIFile oIni = new DSINIFile();
             oIni.OpenINIFile(sFile);
             oIni.AddKey("Volume", "7");
+            oIni.AddKey("Name", " ");
             DSSortedList oAlpha = new DSSortedList();
             oIni.AddKey(oAlpha, "Speed", "3,5");
             oIni.AddCluster("Ship").Add("Alpha", oAlpha);
@@ -77,6 +79,7 @@ namespace Tests
             DSINIFile oRead = new DSINIFile();
             oRead.OpenINIFile(sFile, false);
             Assert.Equal("7", oRead.GetValueForKey("Volume"));
+            Assert.Equal(" ", oRead.GetValueForKey("Name"));
             Assert.Equal("3,5", oRead.GetValueForKey(oRead.GetClusterForKey("Ship", "Alpha"), "Speed"));
             oRead.AddKey("Volume", "9");
             oRead.SaveINIFile();
@@ -92,6 +95,57 @@ namespace Tests
         {
             DSINIFile oIni = new DSINIFile();
             Assert.Throws<FileNotFoundException>(() => oIni.OpenINIFile(TempFile("none.ini"), false));
+        }
+
+        #endregion
+
+        #region File helpers and key characters
+
+        [Fact]
+        public void PutFileReplacesTheFileWhichReadsBackFromTheStart()
+        {
+            string sFile = TempFile("notes.txt");
+            DSMisc.PutFile(sFile, "first");
+            DSMisc.PutFile(sFile, "second");
+
+            Assert.Equal("second", DSMisc.GetFile(sFile));
+            Assert.Equal("second", new StreamReader(DSMisc.GetMemStreamFromFile(sFile)).ReadToEnd());
+            Assert.ThrowsAny<IOException>(() => DSMisc.PutFile(TempFile("none/notes.txt"), "lost"));
+        }
+
+        [Fact]
+        public void CancelledOpenFileDialogChoosesNoFile()
+        {
+            System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer();
+            oTimer.Interval = 100;
+            // The user cancels the open dialog once it shows.
+            oTimer.Tick += (s, e) =>
+            {
+                foreach (System.Windows.Forms.Form oForm in System.Windows.Forms.Application.OpenForms)
+                {
+                    if (oForm.Modal)
+                    {
+                        oForm.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                        break;
+                    }
+                }
+            };
+            oTimer.Start();
+
+            string sChosen = DSMisc.OpenFile("Maps|*.map", "level1.map", m_sDir, "Open map");
+            oTimer.Dispose();
+
+            Assert.Equal("", sChosen);
+        }
+
+        [Fact]
+        public void SemiColonKeyTypesASemicolonAndWithShiftAColon()
+        {
+            bool[] baState = new bool[256];
+            Assert.Equal(";", DSMisc.KeyToChar(Key.SemiColon, baState, false, false));
+
+            baState[(int)Key.LeftShift] = true;
+            Assert.Equal(":", DSMisc.KeyToChar(Key.SemiColon, baState, false, false));
         }
 
         #endregion
@@ -189,8 +243,22 @@ namespace Tests
             ArrayList oSeen = new ArrayList();
             oCompiler.ExecuteMethod("tally", oTally, "Add", new object[] { oSeen, 7 });
             oCompiler.ExecuteStaticMethod("tally", "Scripts.Tally", "AddCount", new object[] { oSeen });
+            oCompiler.Execute("tally", null, "Scripts.Tally", "AddCount", new object[] { oSeen });
 
-            Assert.Equal(new object[] { 7, 1 }, oSeen.ToArray());
+            Assert.Equal(new object[] { 7, 1, 2 }, oSeen.ToArray());
+        }
+
+        [Fact]
+        public void ScriptCompiledWithoutAKeyRuns()
+        {
+            DSCompiler oCompiler = new DSCompiler(DSCompiler.Languages.CSharp);
+            CompilerErrorCollection oErrors = null;
+            ArrayList oSeen = new ArrayList();
+
+            Assert.True(oCompiler.Compile("public class Tally { public static void AddCount(System.Collections.ArrayList a) { a.Add(a.Count); } }", ref oErrors));
+            oCompiler.ExecuteStaticMethod("Tally", "AddCount", new object[] { oSeen });
+
+            Assert.Equal(new object[] { 0 }, oSeen.ToArray());
         }
 
         [Fact]
