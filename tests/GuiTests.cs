@@ -122,6 +122,34 @@ namespace Tests
             Assert.False(oWin.m_oEngine.Forms.DragAndDropInProgress);
         }
 
+        private class BaseGameWindow : System.Windows.Forms.Form { }
+
+        // The engine draws in a panel of a window whose class derives from another form class.
+        private class GameWindow : BaseGameWindow
+        {
+            public System.Windows.Forms.Panel m_oView = new System.Windows.Forms.Panel();
+
+            public GameWindow()
+            {
+                ClientSize = new Size(640, 480);
+                m_oView.Size = new Size(320, 240);
+                Controls.Add(m_oView);
+            }
+        }
+
+        [Fact]
+        public void EngineInAPanelFindsItsWindowAndReadsNoButtonPressedBeforeAnyMouseEvent()
+        {
+            GameWindow oWin = new GameWindow();
+            TestSupport.FreshResourceManager();
+
+            DSGameEngine oEngine = new DSGameEngine(oWin.m_oView, RenderMode.TwoD, false);
+
+            Assert.Same(oWin, oEngine.DirectInput.TopmostForm);
+            Assert.Equal(new bool[3], oEngine.MouseButtonState);
+            oWin.Dispose();
+        }
+
         [Fact]
         public void BackSpaceRemovesTheLastCharacterOfTheFocusedEditBox()
         {

@@ -845,8 +845,8 @@ public class DSGraphicsWrapper {
 		get { return m_oWinForm; }
 	}
 	/// <summary>
-	/// The first parent whose base type is Form or DSWinForm is found once and cached. A control
-	/// with no parent that is not a form gives null.
+	/// The first parent that is a Form, however many classes its own derives through, is found
+	/// once and cached. A control with no parent that is not a form gives null.
 	/// </summary>
 	public Form TopmostForm {
 		get {
@@ -854,10 +854,10 @@ public class DSGraphicsWrapper {
 			if (m_oTopmostForm == null) {
 				if (Form.Parent != null) {
 					oTempForm = Form.Parent;
-					while (oTempForm.GetType().BaseType.ToString() != "System.Windows.Forms.Form" && oTempForm.GetType().BaseType != typeof(DSWinForm)) {
+					while (!(oTempForm is Form)) {
 						oTempForm = oTempForm.Parent;
 					}
-				} else if ((oTempForm.GetType().BaseType != typeof(System.Windows.Forms.Form)) && (oTempForm.GetType().BaseType.BaseType != typeof(System.Windows.Forms.Form))) {
+				} else if (!(oTempForm is Form)) {
 					oTempForm = null;
 				}
 				m_oTopmostForm = (Form)oTempForm;

@@ -719,11 +719,15 @@ namespace IxtaLia
 		public bool[] GetMouseButtonState()
 		{
 			// Only buttons 0 to 2 are copied, whatever number the device reports.
-			// m_baLastMouseButtonState is set by the first mouse event inside the viewport.
+			// m_baLastMouseButtonState is set by the first mouse event inside the viewport;
+			// before it, no button reads as pressed.
 			bool[] baReturnState			= new bool[3];
-			baReturnState[0]		= m_baLastMouseButtonState[0];
-			baReturnState[1]		= m_baLastMouseButtonState[1];
-			baReturnState[2]		= m_baLastMouseButtonState[2];
+			if (null != m_baLastMouseButtonState)
+			{
+				baReturnState[0]		= m_baLastMouseButtonState[0];
+				baReturnState[1]		= m_baLastMouseButtonState[1];
+				baReturnState[2]		= m_baLastMouseButtonState[2];
+			}
 
 			return baReturnState;
 		}
@@ -1116,8 +1120,8 @@ namespace IxtaLia
 			get
 			{
 				// The result is cached after the first call. The walk goes up the parents until it
-				// finds a type whose base class is Form or DSWinForm; if the control has no
-				// parent, the control itself is cast to Form.
+				// finds a Form, however many classes its own derives through; if the control has
+				// no parent, the control itself is cast to Form.
 				Control oScanner							= (Control)m_oForm;
 
 				if (null == m_oTopmostForm)
@@ -1125,11 +1129,7 @@ namespace IxtaLia
 					if (null != m_oForm.Parent)
 					{
 						oScanner							= (Control)m_oForm.Parent;
-						// The Form base is matched by the type's name string, while DSWinForm is
-						// matched by type.
-						while (	(oScanner.GetType().BaseType.ToString() != "System.Windows.Forms.Form") && 
-							(oScanner.GetType().BaseType != typeof(IxtaLia.DSWinForm))
-							)
+						while (	!(oScanner is System.Windows.Forms.Form) )
 						{
 							oScanner						= (Control)oScanner.Parent;
 						}
