@@ -122,6 +122,29 @@ namespace Tests
             Assert.False(oWin.m_oEngine.Forms.DragAndDropInProgress);
         }
 
+        [Fact]
+        public void DragWithNoTargetRecordedDropsOnTheFormUnderTheCursor()
+        {
+            GuiForm oWin = new GuiForm();
+            DSForms oForms = oWin.m_oEngine.Forms;
+
+            // Released before any move: the form under the cursor takes the drop.
+            oForms.DragAndDropInProgress = true;
+            oForms.DragAndDropData = "payload";
+            oForms.OnMouseUp(new Vector2(500, 130), 0);
+            Assert.Equal("payload", oWin.m_oDropped);
+            Assert.False(oForms.DragAndDropInProgress);
+
+            // Moved first: the form under the cursor becomes the target.
+            oWin.m_oDropped = null;
+            oForms.DragAndDropInProgress = true;
+            oForms.OnMouseMove(new Vector2(500, 120), new bool[8]);
+            Assert.Same(oWin.m_oTarget, oForms.CurrentlyDragAndDropOver);
+            oForms.OnMouseUp(new Vector2(500, 130), 0);
+            Assert.Equal("payload", oWin.m_oDropped);
+            oWin.Dispose();
+        }
+
         private class BaseGameWindow : System.Windows.Forms.Form { }
 
         // The engine draws in a panel of a window whose class derives from another form class.

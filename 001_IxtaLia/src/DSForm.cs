@@ -617,15 +617,16 @@ namespace IxtaLia
                         OnMouseClick(vMousePosInFormSpace, nButton);
                     }            
                     if (m_oForms.DragAndDropInProgress)
-                    {                        // For the last control that was D&D was over 
-                        // so the ctrl she was over can let go of this guy normally
-                        if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
-                            ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
-                        else
-                            ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
-                        
+                    {
                         if (m_oForms.CurrentlyDragAndDropOver != null)
                         {
+                            // For the last control that was D&D was over 
+                            // so the ctrl she was over can let go of this guy normally
+                            if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
+                                ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                            else
+                                ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+
                             if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
                                 ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragDrop();
                             else
@@ -682,15 +683,18 @@ namespace IxtaLia
                         if (m_oForms.DragAndDropInProgress)
                         {
                             // While a drag and drop is in progress, the form under the cursor
-                            // takes the drag over, and the last target gets a drag leave when the
-                            // cursor moves onto a different form.
+                            // takes the drag over, and the last target, if one was recorded, gets
+                            // a drag leave when the cursor moves onto a different form.
                             if (m_oForms.CurrentlyDragAndDropOver == this)                                OnDragOver();
                             else
                             {
-                                if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
-                                    ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
-                                else
-                                    ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                                if (m_oForms.CurrentlyDragAndDropOver != null)
+                                {
+                                    if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
+                                        ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                                    else
+                                        ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                                }
                                 
                                 m_oForms.CurrentlyDragAndDropOver = this;
                                 OnDragEnter();                            }
