@@ -9,6 +9,15 @@ using Xunit;
 
 namespace Tests
 {
+    namespace Widgets
+    {
+        // A control of the tests' own, in a namespace that is not its assembly's name.
+        public class DSWideButton : DSButton
+        {
+            public DSWideButton(DSForms oForms, DSForm oForm) : base(oForms, oForm) { }
+        }
+    }
+
     public class GuiTests
     {
         // A window with an engine and two in-game forms. Each frame runs the next xdotool step
@@ -191,6 +200,19 @@ namespace Tests
 
             Assert.Equal("", oBox.Text);
             Assert.Equal(2, nChanged);
+        }
+
+        [Fact]
+        public void ImplimentsFormCopiesAControlWhoseNamespaceIsNotItsAssemblyName()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oDesign = new DSForm(oForms);
+            oDesign.AddControl(new Widgets.DSWideButton(oForms, oDesign), "cmdWide", new Point(10, 30), new Vector2(160, 24));
+            DSForm oForm = new DSForm(oForms);
+
+            oForm.ImplimentsForm(oDesign);
+
+            Assert.IsType<Widgets.DSWideButton>(oForm.GetControl("cmdWide"));
         }
 
         [Fact]

@@ -631,8 +631,8 @@ namespace IxtaLia
 
             // Get the type of ourselves
             oParentType = this.GetType();
-            // Load the assembly in to this project
-            oAssembly = Assembly.LoadWithPartialName(oParentType.Namespace);
+            // The assembly that defines our type, whatever its name
+            oAssembly = oParentType.Assembly;
             // Get the type of the form from this assembly
             oFormType = oAssembly.GetType(oParentType.FullName);
             // Create our params
