@@ -203,6 +203,18 @@ namespace Tests
         }
 
         [Fact]
+        public void InputBoxClosedFromTheTitleBarIsCanceled()
+        {
+            DSInputBox oBox = new DSInputBox();
+            // Close is what the title bar's close box does.
+            oBox.Shown += (s, e) => oBox.Close();
+
+            Assert.Equal("", oBox.InputBox("Name?", "abc"));
+            Assert.True(oBox.Canceled);
+            oBox.Dispose();
+        }
+
+        [Fact]
         public void ImplimentsFormCopiesAControlWhoseNamespaceIsNotItsAssemblyName()
         {
             DSForms oForms = new DSForms(null, null);

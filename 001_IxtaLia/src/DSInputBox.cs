@@ -16,8 +16,8 @@ namespace IxtaLia
 
 		private string		m_sRetVal = "";
 		/// <summary>
-		/// These keep their values when the form is closed from the title bar. RetVal and Canceled
-		/// then report the previous outcome, or "" and false on first use.
+		/// Each InputBox call starts these as "" and canceled, so only Done gives an answer;
+		/// closing the form from the title bar reads as Cancel.
 		/// </summary>
 		private	bool		m_bCanceled = false;
 
@@ -141,8 +141,10 @@ namespace IxtaLia
 		{
 			lblMessage.Text = sQuestion;
 			txtName.Text = sDefaultAnswer;
+			m_bCanceled = true;
+			m_sRetVal = "";
 			
-			// Modal; returns after Done or Cancel has set the result and closed the form.
+			// Modal; returns once Done, Cancel or the title bar has closed the form.
 			this.ShowDialog();
 
 			return m_sRetVal;
