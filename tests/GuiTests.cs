@@ -203,6 +203,23 @@ namespace Tests
         }
 
         [Fact]
+        public void HotKeyOfARadioButtonClearsTheOthersInItsGroup()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oForm = new DSForm(oForms);
+            DSRadioButton oX = oForm.AddControl_RadioButton("optX", 1, new Point(10, 90), new Vector2(80, 20), "X");
+            DSRadioButton oY = oForm.AddControl_RadioButton("optY", 1, new Point(100, 90), new Vector2(80, 20), "Y");
+            oY.HotKey = Key.Y;
+            oX.SetChecked(true, false);
+            oForm.SetFocus();
+
+            oForms.OnKeyUp(Key.Y, new bool[256]);
+
+            Assert.False(oX.IsChecked);
+            Assert.True(oY.IsChecked);
+        }
+
+        [Fact]
         public void InputBoxClosedFromTheTitleBarIsCanceled()
         {
             DSInputBox oBox = new DSInputBox();

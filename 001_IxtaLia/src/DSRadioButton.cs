@@ -55,8 +55,9 @@ namespace IxtaLia
 
         override public void OnHotKey()
         {
-            // A hot key always checks the button and never unchecks it, and other buttons in the
-            // group are left as they were.
+            // A hot key always checks the button and never unchecks it; the other buttons in the
+            // group are cleared first, as a click clears them.
+            ClearRadioButtonGroup(m_nButtonGroupIndex);
             m_bBoxIsChecked = true;
             RaiseChangedEvent(this, true);
         }
