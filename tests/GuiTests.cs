@@ -220,6 +220,28 @@ namespace Tests
         }
 
         [Fact]
+        public void VerticalScrollBarAwayFromTheFormOriginPagesAndStepsWithinItsRange()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oForm = new DSForm(oForms);
+            DSVertScrollBar oVert = new DSVertScrollBar(oForms, oForm);
+            oForm.AddControl(oVert, "scrVert", new Point(270, 30), new Vector2(16, 200));
+            oVert.SetTrackRange(0, 100);
+            oVert.PageSize = 10;
+
+            // A click on the track below the thumb pages down by one less than a page.
+            oForm.OnMouseDown(new Vector2(278, 180), 0);
+            oForm.OnMouseUp(new Vector2(278, 180), 0);
+            Assert.Equal(9, oVert.TrackPosition);
+
+            // With a page larger than the range, the down arrow leaves the position at the start.
+            oVert.SetTrackRange(0, 5);
+            oForm.OnMouseDown(new Vector2(278, 222), 0);
+            oForm.OnMouseUp(new Vector2(278, 222), 0);
+            Assert.Equal(0, oVert.TrackPosition);
+        }
+
+        [Fact]
         public void InputBoxClosedFromTheTitleBarIsCanceled()
         {
             DSInputBox oBox = new DSInputBox();

@@ -378,9 +378,8 @@ namespace IxtaLia
                     if (m_oDownButtonRect.Contains((int)(vMousePosInControlSpace.X + this.Location.X), (int)(vMousePosInControlSpace.Y + this.Location.Y)))
                     {
                         m_nPosition += m_nSmallChange;
-                        // Uses Min only; if the page exceeds the range this can fall below the
-                        // start.
-                        m_nPosition = DSMisc.Min(m_nEnd - m_nPageSize, m_nPosition);
+                        // Kept on the last page, and at the start when the page exceeds the range.
+                        m_nPosition = DSMisc.Max(m_nStart, DSMisc.Min(m_nEnd - m_nPageSize, m_nPosition));
                         UpdateThumbRectangle();
                     }
                     else
@@ -393,16 +392,16 @@ namespace IxtaLia
                             m_nThumbOffsetY = (int)vMousePosInControlSpace.Y - m_oThumbRect.Top;
                         }
                         else
-                        // Check for click on track in thumb position
-                            if (m_oThumbRect.Left <= vMousePosInControlSpace.X && m_oThumbRect.Right > vMousePosInControlSpace.X)
+                        // Check for click on track in thumb position (the rectangles are in form space)
+                            if (m_oThumbRect.Left <= vMousePosInControlSpace.X + this.Location.X && m_oThumbRect.Right > vMousePosInControlSpace.X + this.Location.X)
                             {
-                                if (m_oThumbRect.Top > vMousePosInControlSpace.Y && m_oTrackRect.Top <= vMousePosInControlSpace.Y)
+                                if (m_oThumbRect.Top > vMousePosInControlSpace.Y + this.Location.Y && m_oTrackRect.Top <= vMousePosInControlSpace.Y + this.Location.Y)
                                 {
                                     // Pages by one less than a page so one item stays in view
                                     // across the jump.
                                     Scroll(-(m_nPageSize - 1));
                                 }
-                                else if (m_oThumbRect.Bottom <= vMousePosInControlSpace.Y && m_oTrackRect.Bottom > vMousePosInControlSpace.Y)
+                                else if (m_oThumbRect.Bottom <= vMousePosInControlSpace.Y + this.Location.Y && m_oTrackRect.Bottom > vMousePosInControlSpace.Y + this.Location.Y)
                                 {
                                     Scroll(m_nPageSize - 1);
                                 }
@@ -420,7 +419,7 @@ namespace IxtaLia
                                     // This branch changes position without refreshing the thumb;
                                     // it moves on the next mouse up, which calls
                                     // UpdateThumbRectangle.
-                                    m_nPosition = DSMisc.Min(m_nEnd - m_nPageSize, m_nPosition);
+                                    m_nPosition = DSMisc.Max(m_nStart, DSMisc.Min(m_nEnd - m_nPageSize, m_nPosition));
                                 }
                             }
                 // The press is reported as handled even when it hit none of the parts.
