@@ -154,6 +154,21 @@ namespace Tests
             oWin.Dispose();
         }
 
+        [Fact]
+        public void FormThatCannotBeDraggedStaysPutWhenItsTopStripIsDragged()
+        {
+            GuiForm oWin = new GuiForm();
+            DSForms oForms = oWin.m_oEngine.Forms;
+            oWin.m_oTarget.CanBeDragged = false;
+
+            oForms.OnMouseDown(new Vector2(500, 15), 0);
+            oForms.OnMouseMove(new Vector2(550, 60), new bool[8]);
+            oForms.OnMouseUp(new Vector2(550, 60), 0);
+
+            Assert.Equal(new Point(400, 10), oWin.m_oTarget.Location);
+            oWin.Dispose();
+        }
+
         private class BaseGameWindow : System.Windows.Forms.Form { }
 
         // The engine draws in a panel of a window whose class derives from another form class.

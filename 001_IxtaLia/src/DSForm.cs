@@ -45,7 +45,7 @@ namespace IxtaLia
 
         private string              m_sTextureKey           = "";
         private bool                m_bIsModal              = false;
-        private bool                m_bCanBeDragged         = false;
+        private bool                m_bCanBeDragged         = true;     // Forms move from their move hot spot unless this is cleared
         private bool                m_bBeingDragged         = false;
         private bool                m_bBeingResized         = false;
 
@@ -553,14 +553,14 @@ namespace IxtaLia
             {
                 m_oControlMouseDownOn   = GetControlAt(vMousePosInFormSpace);
                 RaiseMouseDownEvent(this, vMousePosInFormSpace, nButton);
-                // A press that hits no control begins a resize from the bottom right corner or a
-                // drag from the title strip. Both offsets are stored so the mouse moves can keep
-                // the grab point fixed.
+                // A press that hits no control begins a resize from the bottom right corner or,
+                // if the form can be dragged, a drag from the title strip. Both offsets are stored
+                // so the mouse moves can keep the grab point fixed.
                 if (m_oControlMouseDownOn == null && !bActionBeenDone)
                 {                    // Deal with resizing, and form dragging.
                     if (IsResizeHotSpot(vMousePosInFormSpace))
                         m_bBeingResized = true;
-                    else if (IsMoveHotSpot(vMousePosInFormSpace))
+                    else if (m_bCanBeDragged && IsMoveHotSpot(vMousePosInFormSpace))
                         m_bBeingDragged = true;
                     // For a resize, this is the distance from the cursor to the lower right
                     // corner. For example, a form 300 by 200 pressed at (290, 195) keeps (10, 5),
@@ -710,7 +710,7 @@ namespace IxtaLia
                         // or do neither.
                         if (IsResizeHotSpot(vMousePosInFormSpace))
                             ((Control)DSGraphicsWrapper.TopmostForm).Cursor = Cursors.SizeNWSE;
-                        else if (IsMoveHotSpot(vMousePosInFormSpace))
+                        else if (m_bCanBeDragged && IsMoveHotSpot(vMousePosInFormSpace))
                             ((Control)DSGraphicsWrapper.TopmostForm).Cursor = Cursors.SizeAll;
                         else                            ((Control)DSGraphicsWrapper.TopmostForm).Cursor = Cursors.Default;
                         bActionBeenDone = true;                    }                }
