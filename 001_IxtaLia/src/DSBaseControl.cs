@@ -268,8 +268,11 @@ namespace IxtaLia
                 oGobTable = DSResourceManager.GetGlobalInstance().GetGobTable(m_sGobBorderKey);
                 if (oGobTable != null)
                 {
-                    // Fill the background
+                    // Fill the background. The form adds its own place onscreen; a control's place
+                    // on its form is added here, so the fill lies under the control's border.
                     oRect = new System.Drawing.Rectangle((int)oGobTable.BorderFillDiffPoint_Left, (int)oGobTable.BorderFillDiffPoint_Top, (int)(Size.X - oGobTable.BorderFillDiffPoint_Left - oGobTable.BorderFillDiffPoint_Right), (int)(Size.Y - oGobTable.BorderFillDiffPoint_Top - oGobTable.BorderFillDiffPoint_Bottom));
+                    if (!(this is DSForm))
+                        oRect.Offset(Location.X, Location.Y);
                     if (oGobTable.BorderFillType == enumBorderFillType.Graphic)
                         m_oForm.RenderTexture2D(oGobTable.BorderFillGraphicKey, oRect, oGobTable.BorderFillColor, Rectangle.Empty);
                     else if (oGobTable.BorderFillType == enumBorderFillType.Color)
@@ -292,8 +295,11 @@ namespace IxtaLia
 
         public void DrawBorder(string sGraphicKey_UpperLeft, string sGraphicKey_UpperMiddle, string sGraphicKey_UpperRight, string sGraphicKey_MiddleLeft, string sGraphicKey_MiddleRight, string sGraphicKey_LowerLeft, string sGraphicKey_LowerMiddle, string sGraphicKey_LowerRight)
         {
-            // Sizes are truncated to whole pixels, so a width of 99.7 becomes 99.
+            // Sizes are truncated to whole pixels, so a width of 99.7 becomes 99. A control's
+            // Location is on its form, so the form's place onscreen is added.
             System.Drawing.Rectangle oRect = new System.Drawing.Rectangle(Location.X, Location.Y, (int)Size.X, (int)Size.Y);
+            if (!(this is DSForm))
+                oRect.Offset(m_oForm.Location.X, m_oForm.Location.Y);
 
             // Render the border
             this.DSGraphicsWrapper.RenderBorder(oRect, sGraphicKey_UpperLeft, sGraphicKey_UpperMiddle, sGraphicKey_UpperRight, sGraphicKey_MiddleLeft, sGraphicKey_MiddleRight, sGraphicKey_LowerLeft, sGraphicKey_LowerMiddle, sGraphicKey_LowerRight);
