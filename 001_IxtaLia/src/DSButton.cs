@@ -137,9 +137,9 @@ namespace IxtaLia
             {
                 base.OnKeyUp(oKey, oState);
 
-                if (oKey == Key.Space)
+                if (oKey == Key.Space && m_bIsPressed == true)
                 {
-                    // Space release clicks even without a matching key-down press.
+                    // Space release clicks only after a press armed on this button.
                     m_bIsPressed = false;
                     bResult = true;
                     RaiseClickEvent(this, true);
