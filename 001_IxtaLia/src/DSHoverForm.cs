@@ -213,6 +213,8 @@ namespace IxtaLia
 			oaRegions =	oGraphic.MeasureCharacterRanges(sText,oLabel.Font,noRect,oStringFormat);
 			oRegion = oaRegions[0];
 			noRect = oRegion.GetBounds(oGraphic);
+			oRegion.Dispose();
+			oStringFormat.Dispose();
 			oGraphic.Dispose();
 
 			return noRect.Width;
@@ -226,7 +228,8 @@ namespace IxtaLia
 		{
 			StringFormat oDefaultStringFormat;
 			
-			oDefaultStringFormat = StringFormat.GenericTypographic;
+			// A copy, so the shared generic format used by all other text drawing is left as it is
+			oDefaultStringFormat = (StringFormat)StringFormat.GenericTypographic.Clone();
 			oDefaultStringFormat.Trimming = StringTrimming.None;
 			oDefaultStringFormat.FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.MeasureTrailingSpaces;
 			return oDefaultStringFormat;
