@@ -266,8 +266,9 @@ namespace IxtaLia
 			}
 			catch (InputException)
 			{
-				DSMisc.WriteToDebugFile(m_sDebugPath, m_bDebugMode, 3,"Failed to create device, 'Unable to create device.  App will now exit'");
-				System.Windows.Forms.MessageBox.Show("Unable to create device.  App will now exit.");
+				DSMisc.WriteToDebugFile(m_sDebugPath, m_bDebugMode, 3,"Failed to create device, 'Unable to create mouse device.'");
+				System.Windows.Forms.MessageBox.Show("Unable to create mouse device.");
+				return;
 			}
 
 			// The cooperative level must be set before Acquire. With Foreground, DirectInput
