@@ -9,6 +9,15 @@ using Xunit;
 
 namespace Tests
 {
+    namespace Widgets
+    {
+        // A control of the tests' own, in a namespace that is not its assembly's name.
+        public class DSWideButton : DSButton
+        {
+            public DSWideButton(DSForms oForms, DSForm oForm) : base(oForms, oForm) { }
+        }
+    }
+
     public class GuiTests
     {
         // A window with an engine and two in-game forms. Each frame runs the next xdotool step
@@ -123,6 +132,72 @@ namespace Tests
         }
 
         [Fact]
+        public void DragWithNoTargetRecordedDropsOnTheFormUnderTheCursor()
+        {
+            GuiForm oWin = new GuiForm();
+            DSForms oForms = oWin.m_oEngine.Forms;
+
+            // Released before any move: the form under the cursor takes the drop.
+            oForms.DragAndDropInProgress = true;
+            oForms.DragAndDropData = "payload";
+            oForms.OnMouseUp(new Vector2(500, 130), 0);
+            Assert.Equal("payload", oWin.m_oDropped);
+            Assert.False(oForms.DragAndDropInProgress);
+
+            // Moved first: the form under the cursor becomes the target.
+            oWin.m_oDropped = null;
+            oForms.DragAndDropInProgress = true;
+            oForms.OnMouseMove(new Vector2(500, 120), new bool[8]);
+            Assert.Same(oWin.m_oTarget, oForms.CurrentlyDragAndDropOver);
+            oForms.OnMouseUp(new Vector2(500, 130), 0);
+            Assert.Equal("payload", oWin.m_oDropped);
+            oWin.Dispose();
+        }
+
+        [Fact]
+        public void FormThatCannotBeDraggedStaysPutWhenItsTopStripIsDragged()
+        {
+            GuiForm oWin = new GuiForm();
+            DSForms oForms = oWin.m_oEngine.Forms;
+            oWin.m_oTarget.CanBeDragged = false;
+
+            oForms.OnMouseDown(new Vector2(500, 15), 0);
+            oForms.OnMouseMove(new Vector2(550, 60), new bool[8]);
+            oForms.OnMouseUp(new Vector2(550, 60), 0);
+
+            Assert.Equal(new Point(400, 10), oWin.m_oTarget.Location);
+            oWin.Dispose();
+        }
+
+        private class BaseGameWindow : System.Windows.Forms.Form { }
+
+        // The engine draws in a panel of a window whose class derives from another form class.
+        private class GameWindow : BaseGameWindow
+        {
+            public System.Windows.Forms.Panel m_oView = new System.Windows.Forms.Panel();
+
+            public GameWindow()
+            {
+                ClientSize = new Size(640, 480);
+                m_oView.Size = new Size(320, 240);
+                Controls.Add(m_oView);
+            }
+        }
+
+        [Fact]
+        public void EngineInAPanelFindsItsWindowAndReadsNoButtonPressedBeforeAnyMouseEvent()
+        {
+            GameWindow oWin = new GameWindow();
+            TestSupport.FreshResourceManager();
+
+            DSGameEngine oEngine = new DSGameEngine(oWin.m_oView, RenderMode.TwoD, false);
+
+            Assert.Same(oWin, oEngine.DirectInput.TopmostForm);
+            Assert.Equal(new bool[3], oEngine.MouseButtonState);
+            oWin.Dispose();
+        }
+
+        [Fact]
         public void BackSpaceRemovesTheLastCharacterOfTheFocusedEditBox()
         {
             DSForms oForms = new DSForms(null, null);
@@ -140,6 +215,70 @@ namespace Tests
 
             Assert.Equal("", oBox.Text);
             Assert.Equal(2, nChanged);
+        }
+
+        [Fact]
+        public void HotKeyOfARadioButtonClearsTheOthersInItsGroup()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oForm = new DSForm(oForms);
+            DSRadioButton oX = oForm.AddControl_RadioButton("optX", 1, new Point(10, 90), new Vector2(80, 20), "X");
+            DSRadioButton oY = oForm.AddControl_RadioButton("optY", 1, new Point(100, 90), new Vector2(80, 20), "Y");
+            oY.HotKey = Key.Y;
+            oX.SetChecked(true, false);
+            oForm.SetFocus();
+
+            oForms.OnKeyUp(Key.Y, new bool[256]);
+
+            Assert.False(oX.IsChecked);
+            Assert.True(oY.IsChecked);
+        }
+
+        [Fact]
+        public void VerticalScrollBarAwayFromTheFormOriginPagesAndStepsWithinItsRange()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oForm = new DSForm(oForms);
+            DSVertScrollBar oVert = new DSVertScrollBar(oForms, oForm);
+            oForm.AddControl(oVert, "scrVert", new Point(270, 30), new Vector2(16, 200));
+            oVert.SetTrackRange(0, 100);
+            oVert.PageSize = 10;
+
+            // A click on the track below the thumb pages down by one less than a page.
+            oForm.OnMouseDown(new Vector2(278, 180), 0);
+            oForm.OnMouseUp(new Vector2(278, 180), 0);
+            Assert.Equal(9, oVert.TrackPosition);
+
+            // With a page larger than the range, the down arrow leaves the position at the start.
+            oVert.SetTrackRange(0, 5);
+            oForm.OnMouseDown(new Vector2(278, 222), 0);
+            oForm.OnMouseUp(new Vector2(278, 222), 0);
+            Assert.Equal(0, oVert.TrackPosition);
+        }
+
+        [Fact]
+        public void InputBoxClosedFromTheTitleBarIsCanceled()
+        {
+            DSInputBox oBox = new DSInputBox();
+            // Close is what the title bar's close box does.
+            oBox.Shown += (s, e) => oBox.Close();
+
+            Assert.Equal("", oBox.InputBox("Name?", "abc"));
+            Assert.True(oBox.Canceled);
+            oBox.Dispose();
+        }
+
+        [Fact]
+        public void ImplimentsFormCopiesAControlWhoseNamespaceIsNotItsAssemblyName()
+        {
+            DSForms oForms = new DSForms(null, null);
+            DSForm oDesign = new DSForm(oForms);
+            oDesign.AddControl(new Widgets.DSWideButton(oForms, oDesign), "cmdWide", new Point(10, 30), new Vector2(160, 24));
+            DSForm oForm = new DSForm(oForms);
+
+            oForm.ImplimentsForm(oDesign);
+
+            Assert.IsType<Widgets.DSWideButton>(oForm.GetControl("cmdWide"));
         }
 
         [Fact]

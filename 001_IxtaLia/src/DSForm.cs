@@ -45,7 +45,7 @@ namespace IxtaLia
 
         private string              m_sTextureKey           = "";
         private bool                m_bIsModal              = false;
-        private bool                m_bCanBeDragged         = false;
+        private bool                m_bCanBeDragged         = true;     // Forms move from their move hot spot unless this is cleared
         private bool                m_bBeingDragged         = false;
         private bool                m_bBeingResized         = false;
 
@@ -553,14 +553,14 @@ namespace IxtaLia
             {
                 m_oControlMouseDownOn   = GetControlAt(vMousePosInFormSpace);
                 RaiseMouseDownEvent(this, vMousePosInFormSpace, nButton);
-                // A press that hits no control begins a resize from the bottom right corner or a
-                // drag from the title strip. Both offsets are stored so the mouse moves can keep
-                // the grab point fixed.
+                // A press that hits no control begins a resize from the bottom right corner or,
+                // if the form can be dragged, a drag from the title strip. Both offsets are stored
+                // so the mouse moves can keep the grab point fixed.
                 if (m_oControlMouseDownOn == null && !bActionBeenDone)
                 {                    // Deal with resizing, and form dragging.
                     if (IsResizeHotSpot(vMousePosInFormSpace))
                         m_bBeingResized = true;
-                    else if (IsMoveHotSpot(vMousePosInFormSpace))
+                    else if (m_bCanBeDragged && IsMoveHotSpot(vMousePosInFormSpace))
                         m_bBeingDragged = true;
                     // For a resize, this is the distance from the cursor to the lower right
                     // corner. For example, a form 300 by 200 pressed at (290, 195) keeps (10, 5),
@@ -617,15 +617,16 @@ namespace IxtaLia
                         OnMouseClick(vMousePosInFormSpace, nButton);
                     }            
                     if (m_oForms.DragAndDropInProgress)
-                    {                        // For the last control that was D&D was over 
-                        // so the ctrl she was over can let go of this guy normally
-                        if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
-                            ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
-                        else
-                            ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
-                        
+                    {
                         if (m_oForms.CurrentlyDragAndDropOver != null)
                         {
+                            // For the last control that was D&D was over 
+                            // so the ctrl she was over can let go of this guy normally
+                            if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
+                                ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                            else
+                                ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+
                             if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
                                 ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragDrop();
                             else
@@ -682,15 +683,18 @@ namespace IxtaLia
                         if (m_oForms.DragAndDropInProgress)
                         {
                             // While a drag and drop is in progress, the form under the cursor
-                            // takes the drag over, and the last target gets a drag leave when the
-                            // cursor moves onto a different form.
+                            // takes the drag over, and the last target, if one was recorded, gets
+                            // a drag leave when the cursor moves onto a different form.
                             if (m_oForms.CurrentlyDragAndDropOver == this)                                OnDragOver();
                             else
                             {
-                                if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
-                                    ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
-                                else
-                                    ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                                if (m_oForms.CurrentlyDragAndDropOver != null)
+                                {
+                                    if (DSMisc.BottomMostBaseType(m_oForms.CurrentlyDragAndDropOver.GetType()).FullName == "IxtaLia.DSForm")
+                                        ((DSForm)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                                    else
+                                        ((DSBaseControl)m_oForms.CurrentlyDragAndDropOver).OnDragLeave();
+                                }
                                 
                                 m_oForms.CurrentlyDragAndDropOver = this;
                                 OnDragEnter();                            }
@@ -706,7 +710,7 @@ namespace IxtaLia
                         // or do neither.
                         if (IsResizeHotSpot(vMousePosInFormSpace))
                             ((Control)DSGraphicsWrapper.TopmostForm).Cursor = Cursors.SizeNWSE;
-                        else if (IsMoveHotSpot(vMousePosInFormSpace))
+                        else if (m_bCanBeDragged && IsMoveHotSpot(vMousePosInFormSpace))
                             ((Control)DSGraphicsWrapper.TopmostForm).Cursor = Cursors.SizeAll;
                         else                            ((Control)DSGraphicsWrapper.TopmostForm).Cursor = Cursors.Default;
                         bActionBeenDone = true;                    }                }

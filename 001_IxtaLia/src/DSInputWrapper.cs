@@ -266,8 +266,9 @@ namespace IxtaLia
 			}
 			catch (InputException)
 			{
-				DSMisc.WriteToDebugFile(m_sDebugPath, m_bDebugMode, 3,"Failed to create device, 'Unable to create device.  App will now exit'");
-				System.Windows.Forms.MessageBox.Show("Unable to create device.  App will now exit.");
+				DSMisc.WriteToDebugFile(m_sDebugPath, m_bDebugMode, 3,"Failed to create device, 'Unable to create mouse device.'");
+				System.Windows.Forms.MessageBox.Show("Unable to create mouse device.");
+				return;
 			}
 
 			// The cooperative level must be set before Acquire. With Foreground, DirectInput
@@ -719,11 +720,15 @@ namespace IxtaLia
 		public bool[] GetMouseButtonState()
 		{
 			// Only buttons 0 to 2 are copied, whatever number the device reports.
-			// m_baLastMouseButtonState is set by the first mouse event inside the viewport.
+			// m_baLastMouseButtonState is set by the first mouse event inside the viewport;
+			// before it, no button reads as pressed.
 			bool[] baReturnState			= new bool[3];
-			baReturnState[0]		= m_baLastMouseButtonState[0];
-			baReturnState[1]		= m_baLastMouseButtonState[1];
-			baReturnState[2]		= m_baLastMouseButtonState[2];
+			if (null != m_baLastMouseButtonState)
+			{
+				baReturnState[0]		= m_baLastMouseButtonState[0];
+				baReturnState[1]		= m_baLastMouseButtonState[1];
+				baReturnState[2]		= m_baLastMouseButtonState[2];
+			}
 
 			return baReturnState;
 		}
@@ -1116,8 +1121,8 @@ namespace IxtaLia
 			get
 			{
 				// The result is cached after the first call. The walk goes up the parents until it
-				// finds a type whose base class is Form or DSWinForm; if the control has no
-				// parent, the control itself is cast to Form.
+				// finds a Form, however many classes its own derives through; if the control has
+				// no parent, the control itself is cast to Form.
 				Control oScanner							= (Control)m_oForm;
 
 				if (null == m_oTopmostForm)
@@ -1125,11 +1130,7 @@ namespace IxtaLia
 					if (null != m_oForm.Parent)
 					{
 						oScanner							= (Control)m_oForm.Parent;
-						// The Form base is matched by the type's name string, while DSWinForm is
-						// matched by type.
-						while (	(oScanner.GetType().BaseType.ToString() != "System.Windows.Forms.Form") && 
-							(oScanner.GetType().BaseType != typeof(IxtaLia.DSWinForm))
-							)
+						while (	!(oScanner is System.Windows.Forms.Form) )
 						{
 							oScanner						= (Control)oScanner.Parent;
 						}
