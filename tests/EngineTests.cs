@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using IxtaLia;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace Tests
@@ -47,6 +49,30 @@ namespace Tests
             Assert.Equal(4, oForm.m_oAppTimes.Count);
             for (int i = 1; i < 4; i++)
                 Assert.True(oForm.m_oAppTimes[i] > oForm.m_oAppTimes[i - 1]);
+        }
+
+        [Fact]
+        public void EngineFrameLeaves3DHandlersTheirProjectionAndDepthRange()
+        {
+            EngineForm oForm = new EngineForm();
+            DSGameEngine oEngine = oForm.m_oEngine;
+            Matrix oProjection = Matrix.PerspectiveFovLH(1f, 1.3f, 1f, 1000f);
+            List<Matrix> oProjections = new List<Matrix>();
+            List<Viewport> oViewports = new List<Viewport>();
+            DSMesh oSky = new DSMesh(oEngine.Direct3DDevice);
+            oSky.CreateMeshSphere(50);
+            DSResourceManager.GetGlobalInstance().LoadMesh("EngineTests Sky", oSky);
+            oEngine.SetSkyBox("EngineTests Sky");
+            oEngine.SetDeviceStates += (s, e) => oEngine.Direct3DDevice.Transform.Projection = oProjection;
+            oEngine.Render3D += (s, e) => { oProjections.Add(oEngine.Direct3DDevice.Transform.Projection); oViewports.Add(oEngine.Direct3DDevice.Viewport); };
+            // The client area shrinks, so the back buffer's viewport no longer matches it.
+            oForm.ClientSize = new Size(oForm.ClientSize.Width - 40, oForm.ClientSize.Height - 30);
+
+            oEngine.Run();
+
+            Assert.Equal(oProjection, oProjections[0]);
+            Assert.Equal(oForm.ClientSize.Width, oViewports[0].Width);
+            Assert.Equal(1f, oViewports[0].MaxZ);
         }
 
         [Fact]

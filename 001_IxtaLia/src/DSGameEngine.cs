@@ -301,6 +301,7 @@ namespace IxtaLia
             Microsoft.DirectX.Vector3 vFinalCameraTransformView_From = new Microsoft.DirectX.Vector3();
             Microsoft.DirectX.Vector3 vFinalCameraTransformView_At = new Microsoft.DirectX.Vector3();
             Microsoft.DirectX.Matrix oWorldTransform;
+            Microsoft.DirectX.Matrix oUserProjection;
             Microsoft.DirectX.Vector3 vSkyBoxFrom;
             float dAspect = 0.0f;
 
@@ -318,7 +319,7 @@ namespace IxtaLia
                     oViewPort.X = 0;
                     oViewPort.Y = 0;
                     oViewPort.MinZ = 0;
-                    oViewPort.MaxZ = 0;
+                    oViewPort.MaxZ = 1;
                     oViewPort.Width = Form.ClientSize.Width;
                     oViewPort.Height = Form.ClientSize.Height;
 
@@ -344,7 +345,9 @@ namespace IxtaLia
                 if (m_bShowSkyBox)
                 {
                     // The sky box uses its own 45° projection with near 1 and far 100. An 800x600
-                    // back buffer gives an aspect of 1.333.
+                    // back buffer gives an aspect of 1.333. The user's projection is put back after
+                    // it, for the 3D handlers.
+                    oUserProjection = Direct3DDevice.Transform.Projection;
                     dAspect = (float)(Direct3DDevice.PresentationParameters.BackBufferWidth) / Direct3DDevice.PresentationParameters.BackBufferHeight;
                     Direct3DDevice.Transform.Projection = Microsoft.DirectX.Matrix.PerspectiveFovLH((float)(Math.PI / 4.0d), dAspect, 1.0f, 100.0f);
 
@@ -354,6 +357,7 @@ namespace IxtaLia
                     oWorldTransform = Microsoft.DirectX.Matrix.Translation((float)vSkyBoxFrom.X, (float)vSkyBoxFrom.Y, (float)vSkyBoxFrom.Z);
 
                     m_oSkyBox.Render(oWorldTransform);
+                    Direct3DDevice.Transform.Projection = oUserProjection;
                 }
 
                 RaiseRender3DEvent(m_dElapsedTime, m_dAppTime);
