@@ -76,6 +76,17 @@ namespace Tests
         }
 
         [Fact]
+        public void RenderVertexBufferDrawsABufferWithNoTexture()
+        {
+            DSGameEngine oEngine = new EngineForm().m_oEngine;
+            VertexBuffer oBuffer = new VertexBuffer(typeof(CustomVertex.PositionColoredTextured), 4, oEngine.Direct3DDevice, Usage.WriteOnly, CustomVertex.PositionColoredTextured.Format, Pool.Default);
+
+            oEngine.RenderVertexBuffer(oBuffer, Matrix.Translation(1f, 2f, 3f));
+
+            Assert.Equal(Matrix.Identity, oEngine.Direct3DDevice.Transform.World);
+        }
+
+        [Fact]
         public void SavedGobLoadsBackWithTablesTexturesAndSounds()
         {
             string sFile = Path.GetTempFileName();

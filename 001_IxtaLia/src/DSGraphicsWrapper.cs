@@ -53,10 +53,10 @@ public class DSGraphicsWrapper {
 		oPresentParameters.BackBufferFormat = Format.X8R8G8B8;
 		oPresentParameters.FullScreenRefreshRateInHz = 0;
 		oPresentParameters.PresentationInterval = PresentInterval.Immediate;
-		// The device is created on the first adapter with hardware vertex processing. A pure
-		// device does not return state from Get calls, so code reading render states back depends
-		// on this flag.
-		this.m_oDirect3DDevice = new Device(0, DeviceType.Hardware, oCtrl, CreateFlags.HardwareVertexProcessing | CreateFlags.PureDevice, new PresentParameters[] { oPresentParameters });
+		// The device is created on the first adapter with hardware vertex processing. It is not a
+		// pure device, because a pure device returns no state from Get calls and the engine reads
+		// render states, material, transforms and viewport back.
+		this.m_oDirect3DDevice = new Device(0, DeviceType.Hardware, oCtrl, CreateFlags.HardwareVertexProcessing, new PresentParameters[] { oPresentParameters });
 		m_oSpriteEngine = new Sprite(m_oDirect3DDevice);
 		// Called by hand so the back buffer size text is filled before any real resize happens.
 		Resize(null, null);
@@ -391,7 +391,7 @@ public class DSGraphicsWrapper {
 		VertexBuffer oVertexBuffer = null;
 		try {
 			oVertexBuffer = DSResourceManager.GetGlobalInstance().GetVertexBuffer(sVertexBufferKey);
-			// Passes no texture, which the called overload turns into an exception.
+			// Passes no texture, so the buffer is drawn untextured.
 			RenderVertexBuffer(oVertexBuffer, null, matWorld);
 		}
 		catch (Exception e) {
@@ -403,9 +403,6 @@ public class DSGraphicsWrapper {
 		try {
 			if (oVertexBuffer == null) {
 				throw new Exception("Vertex Buffer cannot be null");
-			}
-			if (oLoadedTexture == null) {
-				throw new Exception("Loaded Texture cannot be null");
 			}
 			Material origMaterial;
 			Material whiteLights;
@@ -421,7 +418,7 @@ public class DSGraphicsWrapper {
 			whiteLights = new Material();
 			whiteLights.Ambient = Color.White;
 			this.m_oDirect3DDevice.Material = whiteLights;
-			this.m_oDirect3DDevice.SetTexture(0, oLoadedTexture.oTexture);
+			this.m_oDirect3DDevice.SetTexture(0, oLoadedTexture == null ? null : oLoadedTexture.oTexture);
 			this.m_oDirect3DDevice.Transform.World = matWorld;
 			// Only two triangles are drawn as a strip, so the buffer is used as a single quad of
 			// four vertices.
