@@ -87,6 +87,21 @@ namespace Tests
         }
 
         [Fact]
+        public void MeshLoadedAfterTextDrawsWithTheModelsMaterials()
+        {
+            DSGameEngine oEngine = new EngineForm().m_oEngine;
+            DSMesh oMesh = new DSMesh(oEngine.Direct3DDevice);
+            string sModel = Path.GetTempFileName();     // the stand-in reads a model with no materials
+            oMesh.CreateMeshText("Hi", 12, Color.Red);
+
+            oMesh.Load(sModel);
+            oMesh.Render();
+            File.Delete(sModel);
+
+            Assert.Equal(new Material(), oEngine.Direct3DDevice.Material);
+        }
+
+        [Fact]
         public void SavedGobLoadsBackWithTablesTexturesAndSounds()
         {
             string sFile = Path.GetTempFileName();

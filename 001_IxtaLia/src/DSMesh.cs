@@ -15,7 +15,8 @@ namespace IxtaLia {
 		private struct Vertex {
 			/// <summary>
 			/// Field order and sizes must match Position | Normal | Texture1: two Vector3 and two
-			/// floats, 32 bytes. Resize uses Marshal.SizeOf of this struct as the vertex stride.
+			/// floats, 32 bytes. Resize uses Marshal.SizeOf of this struct as the vertex stride of a
+			/// loaded mesh.
 			/// </summary>
 			public Vector3 p, n;
 			public float tu, tv;
@@ -95,9 +96,9 @@ namespace IxtaLia {
 				CreateMeshRectangle((double)m_oaProperties[0], (double)m_oaProperties[1], 
 					(Color)m_oaProperties[2], (string)m_oaProperties[3]);
 			} else if(m_nType == enumMeshType.Load) {
-				// Load reads materials and textures only while m_oMeshTextures is null. After a
-				// load it is no longer null, so this rebuild replaces the mesh and keeps the
-				// existing material and texture arrays.
+				// Load reads materials and textures unless it repeats the last load of the same
+				// file, so this rebuild replaces the mesh and keeps the existing material and
+				// texture arrays.
 				Load((string)m_oaProperties[0]);
 			}
 		} // OnResetDevice
@@ -446,6 +447,7 @@ namespace IxtaLia {
 			// font; smaller values give more triangles. nThickness is the extrusion depth.
 			m_oMesh = Mesh.TextFromFont(m_oDevice, oFont, sText, 0.001f, nThickness, out oaMeshGlyphMetrics);
 			m_vMeshBounds = ComputeMeshBounds(oaMeshGlyphMetrics);
+			oFont.Dispose();
 			// Glyph metrics carry no depth, so Z is taken from the extrusion thickness.
 			m_vMeshBounds.Z = nThickness;
 
@@ -554,6 +556,7 @@ namespace IxtaLia {
 			string						sDirectory = "";
 			int							nIndex = -1;
 			ExtendedMaterial[]			oMaterials = null;
+			bool						bReload = (m_nType == enumMeshType.Load && (string)m_oaProperties[0] == sMeshFileName);
 
 			try {
 				m_nType = enumMeshType.Load;
@@ -567,9 +570,9 @@ namespace IxtaLia {
 				nIndex = sMeshFileName.LastIndexOf("\\");
 				sDirectory = sMeshFileName.Substring(0, nIndex+1);
 
-				// Materials and textures come from the file only when no texture array exists. A
-				// texture array left by an earlier textured create or load is kept.
-				if(m_oMeshTextures == null) {
+				// Materials and textures come from the file unless this repeats the last load of
+				// the same file (as OnResetDevice does), whose arrays are kept.
+				if(m_oMeshTextures == null || !bReload) {
 					m_oMeshTextures = new Texture[oMaterials.Length];
 					m_oMeshMaterials = new Material[oMaterials.Length];
 
@@ -599,13 +602,15 @@ namespace IxtaLia {
 		/// </summary>
 		/// <param name="nResize">Operand to resize each vertex by.</param>
 		public void Resize(double nResize) {
-			// Positions and normals are multiplied in place by the same factor. This assumes the
-			// mesh vertices have the Vertex layout.
+			// Positions and normals are multiplied in place by the same factor, and the normals are
+			// then brought back to unit length. A loaded mesh is taken to have the Vertex layout;
+			// the sphere, cylinder, text and rectangle meshes have the MeshVertex layout.
 			VertexBuffer						oVertexBuffer = m_oMesh.VertexBuffer;
 			Vertex[]							oaVertices = null;
+			MeshVertex[]						oaMeshVertices = null;
 			Vertex								oVertex = new Vertex();
 			int									nNumVertsInLock = m_oMesh.NumberVertices;
-			int									nVertexSize = Marshal.SizeOf(oVertex);
+			int									nVertexSize = (m_nType == enumMeshType.Load) ? Marshal.SizeOf(oVertex) : Marshal.SizeOf(typeof(MeshVertex));
 			int									nVertexOffset = 0;
 
 			try {
@@ -613,16 +618,28 @@ namespace IxtaLia {
 				// after one pass. With 100 vertices the offset goes from 0 to 100 and the
 				// condition fails.
 				while(nVertexOffset<m_oMesh.NumberVertices) {
-					// The lock offset is in bytes: the vertex index times the 32-byte stride. The
+					// The lock offset is in bytes: the vertex index times the vertex stride. The
 					// one-element rank array asks for an array of nNumVertsInLock vertices.
-					oaVertices = (Vertex[])oVertexBuffer.Lock(nVertexSize*nVertexOffset, typeof(Vertex), 
-						0, new Int32[] {nNumVertsInLock});
+					if(m_nType == enumMeshType.Load) {
+						oaVertices = (Vertex[])oVertexBuffer.Lock(nVertexSize*nVertexOffset, typeof(Vertex), 
+							0, new Int32[] {nNumVertsInLock});
 
-					for(int nLoop=0; nLoop<oaVertices.Length; nLoop++) {
-						// Vector3 is a struct, but Multiply called directly on the array element
-						// changes the element itself. On a local copy the change would be lost.
-						oaVertices[nLoop].n.Multiply((float)nResize);
-						oaVertices[nLoop].p.Multiply((float)nResize);
+						for(int nLoop=0; nLoop<oaVertices.Length; nLoop++) {
+							// Vector3 is a struct, but Multiply called directly on the array element
+							// changes the element itself. On a local copy the change would be lost.
+							oaVertices[nLoop].n.Multiply((float)nResize);
+							oaVertices[nLoop].n.Normalize();
+							oaVertices[nLoop].p.Multiply((float)nResize);
+						}
+					} else {
+						oaMeshVertices = (MeshVertex[])oVertexBuffer.Lock(nVertexSize*nVertexOffset, typeof(MeshVertex), 
+							0, new Int32[] {nNumVertsInLock});
+
+						for(int nLoop=0; nLoop<oaMeshVertices.Length; nLoop++) {
+							oaMeshVertices[nLoop].n.Multiply((float)nResize);
+							oaMeshVertices[nLoop].n.Normalize();
+							oaMeshVertices[nLoop].p.Multiply((float)nResize);
+						}
 					}
 
 					oVertexBuffer.Unlock();
