@@ -226,6 +226,8 @@ namespace Microsoft.DirectX
 
         // Only records the request; the stand-in raises no device errors to suppress.
         public static void IgnoreExceptions() { s_bIgnoreExceptions = true; }
+
+        public static void EnableExceptions() { s_bIgnoreExceptions = false; }
     }
 
     public sealed class DXHelp

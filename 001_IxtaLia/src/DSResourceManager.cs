@@ -291,6 +291,7 @@ namespace IxtaLia
                     }
                     else
                     {
+                        oEntry.oStream.Seek(0, System.IO.SeekOrigin.Begin);
                         oEntry.oTexture = TextureLoader.FromStream(m_oDirect3DDevice, oEntry.oStream);
                     }
                 }
@@ -329,7 +330,7 @@ namespace IxtaLia
                     oEntry.oTexture = TextureLoader.FromStream(m_oDirect3DDevice, oStream, (int)oStream.Length,
                                         (int)oEntry.UnModifiedSize.X, (int)oEntry.UnModifiedSize.Y, 1, 
                                         0, Microsoft.DirectX.Direct3D.Format.A8B8G8R8, Pool.Managed, Filter.None,
-                                        Filter.None, System.Drawing.Color.Black.ToArgb());
+                                        Filter.None, oEntry.oAlphaColor.ToArgb());
 
                 }
             }
@@ -394,6 +395,7 @@ namespace IxtaLia
                 oVertexBuffer   = new VertexBuffer(typeof(Microsoft.DirectX.Direct3D.CustomVertex.PositionColoredTextured),
                                                         4, m_oDirect3DDevice, Usage.WriteOnly, 
                                                         Microsoft.DirectX.Direct3D.CustomVertex.PositionColoredTextured.Format, Pool.Default);
+                DirectXException.EnableExceptions();
                 aVerticies      = new Microsoft.DirectX.Direct3D.CustomVertex.PositionColoredTextured[]{
                                         oPreBuffer.v0, oPreBuffer.v1, oPreBuffer.v2, oPreBuffer.v3};
                 oVertexBuffer.SetData(aVerticies, 0, LockFlags.None);
