@@ -101,6 +101,28 @@ namespace Tests
             Assert.Equal(new Material(), oEngine.Direct3DDevice.Material);
         }
 
+        private class ParticleCatcher : DSParticleManager
+        {
+            public List<DSParticle> m_oParticles = new List<DSParticle>();
+
+            public ParticleCatcher(Device oDevice) : base(oDevice, 10, 100) { }
+
+            public override void CreateNewParticle(DSParticle oParticle) { m_oParticles.Add(oParticle); }
+        }
+
+        [Fact]
+        public void ParticlesThatNeverExpireKeepTheirEmitColour()
+        {
+            ParticleCatcher oManager = new ParticleCatcher(new EngineForm().m_oEngine.Direct3DDevice);
+            oManager.NumParticlesToEmit = 10;
+            oManager.ParticleLifeTimeInSeconds = 0;
+
+            oManager.Advance(0.1);
+            oManager.Advance(0.5);
+
+            Assert.Equal(1.0, oManager.m_oParticles[0].m_dFadeProgression);
+        }
+
         [Fact]
         public void SavedGobLoadsBackWithTablesTexturesAndSounds()
         {

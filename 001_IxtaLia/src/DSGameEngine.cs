@@ -848,9 +848,12 @@ namespace IxtaLia
                 m_sDebugPath = value;
 
                 // Toggling off and on re-runs the setter so the new path reaches the subsystems.
+                // Turning it off clears m_sDebugPath, so the value is set again before turning it
+                // back on.
                 if (m_bDebugMode == true)
                 {
                     DebugMode = false;
+                    m_sDebugPath = value;
                     DebugMode = true;
                 }
             }

@@ -1215,6 +1215,7 @@ namespace IxtaLia
 				if (true == m_bDebugMode)
 				{
 					DebugMode				= false;
+					m_sDebugPath			=	value;
 					DebugMode				= true;
 				}
 			}

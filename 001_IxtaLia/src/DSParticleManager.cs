@@ -54,6 +54,7 @@ namespace IxtaLia
 		private DSParticleSystem m_oParticleSystem;
 
 		private string m_sParticleTexture;
+		private Texture m_oDefaultParticleTexture;
 
 		/// <summary>
 		/// Draws through the device in chunks of nNumFlush vertices from a buffer of nNumDiscard,
@@ -88,7 +89,7 @@ namespace IxtaLia
 		/// The buffer is in Pool.Default, so it has to be rebuilt after every device reset. It
 		/// holds `discard` vertices, and Dynamic|WriteOnly allows the Discard/NoOverwrite locks
 		/// used by both render methods. One/One blending is additive, so particle draw order does
-		/// not matter.
+		/// not matter. The embedded particle texture is dropped, so Render2D loads it again.
 		/// </summary>
 		public virtual void RestoreDeviceObjects(  Device oDevice )
 		{
@@ -97,6 +98,7 @@ namespace IxtaLia
 				oDevice.RenderState.SourceBlend = Blend.One;
 				oDevice.RenderState.DestinationBlend = Blend.One;
 				vertexBuffer = new VertexBuffer(typeof(PointVertex), discard, oDevice, Usage.Dynamic | Usage.Points | Usage.WriteOnly, PointVertex.Format, Pool.Default);
+				m_oDefaultParticleTexture = null;
 			}
 			catch (Exception err)
 			{
@@ -180,14 +182,14 @@ namespace IxtaLia
 					// removes the lifetime total cap.
 					while (particles < m_nParticlesLimit && 
 						particles < nRealNumberOfParticlesToPutUp &&
-						(m_nNumParticlesEmmited <= m_nMaxNumParticlesToEmit ||
+						(m_nNumParticlesEmmited < m_nMaxNumParticlesToEmit ||
 						 m_nMaxNumParticlesToEmit == 0) )
 					{
 						
 						m_nNumParticlesEmmited += 1;
-						// Once the running total passes the cap, RunDown blocks later ticks, and
+						// Once the running total reaches the cap, RunDown blocks later ticks, and
 						// the while test ends this one.
-						if (m_nNumParticlesEmmited > m_nMaxNumParticlesToEmit &&
+						if (m_nNumParticlesEmmited >= m_nMaxNumParticlesToEmit &&
 							m_nMaxNumParticlesToEmit > 0)
 							RunDown = true;
                 
@@ -272,9 +274,11 @@ namespace IxtaLia
 		{
 			try
 			{
-				// Fade is linear over the lifetime: with a 2 s life, a 0.5 s step removes 0.25.
-				oParticle.m_dFadeProgression -= dElapsedTime /
-					m_dParticleLifeTimeInSeconds;
+				// Fade is linear over the lifetime: with a 2 s life, a 0.5 s step removes 0.25. A
+				// lifetime of zero or less never expires, so such particles do not fade.
+				if( m_dParticleLifeTimeInSeconds > 0 )
+					oParticle.m_dFadeProgression -= dElapsedTime /
+						m_dParticleLifeTimeInSeconds;
 
 				// The clamp keeps the colour Lerp weight from going below zero.
 				if( oParticle.m_dFadeProgression < 0 )
@@ -420,15 +424,20 @@ namespace IxtaLia
 			try
 			{
 				DSMisc.WriteToDebugFile( this.m_sDebugPath, this.m_bDebugMode, 3, "Starting ParticleManager.Render" );
-				// With no texture name, the bitmap embedded in this assembly is loaded on each
-				// call.
+				// With no texture name, the bitmap embedded in this assembly is loaded on the
+				// first call and kept for the later ones.
 				if( m_sParticleTexture != null && m_sParticleTexture.Length > 0 )
 					pTexture = DSResourceManager.GetGlobalInstance().GetTexture( m_sParticleTexture );
 				else
 				{
-					System.Reflection.Assembly thisExeAssem = System.Reflection.Assembly.GetExecutingAssembly();
-					System.IO.Stream oStream = thisExeAssem.GetManifestResourceStream("IxtaLia.Graphics.Particle.bmp");
-					pTexture = TextureLoader.FromStream(dev, oStream);
+					if( m_oDefaultParticleTexture == null )
+					{
+						System.Reflection.Assembly thisExeAssem = System.Reflection.Assembly.GetExecutingAssembly();
+						System.IO.Stream oStream = thisExeAssem.GetManifestResourceStream("IxtaLia.Graphics.Particle.bmp");
+						m_oDefaultParticleTexture = TextureLoader.FromStream(dev, oStream);
+						oStream.Close();
+					}
+					pTexture = m_oDefaultParticleTexture;
 				}
 
 				dev.SetTexture(0, pTexture);
@@ -727,7 +736,10 @@ namespace IxtaLia
                 
                 if( this.DebugMode )
                 {
+                    // Turning it off clears m_sDebugPath, so the value is set again before
+                    // turning it back on.
                     this.DebugMode = false;
+                    m_sDebugPath = value;
                     this.DebugMode = true;
                 }
 			}
