@@ -149,10 +149,15 @@ namespace Tests
             oSnd.TableType = enumTableType.Sound;
             oSnd.SecondsBetweenPlays = 60;
             oSnd.AddFile(new MemoryStream(baWav));
+            DSGobTable oBorder = new DSGobTable();
+            oBorder.TableName = "EngineTests Border";
+            oBorder.TableType = enumTableType.Border;
+            oBorder.BorderFillStretch = true;
             DSGobFile oOut = new DSGobFile();
             oOut.AddTable(oData);
             oOut.AddTable(oTex);
             oOut.AddTable(oSnd);
+            oOut.AddTable(oBorder);
             oOut.Save(sFile);
 
             DSGobFile oGob = new DSGobFile(sFile);
@@ -165,6 +170,7 @@ namespace Tests
             Assert.Same(oGob.GetTable("EngineTests Stats"), DSResourceManager.GetGlobalInstance().GetGobTable("EngineTests Stats"));
             Assert.Equal(2, DSResourceManager.GetGlobalInstance().GetLoadedTexture("EngineTests Tex").m_nRealPicLeft);
             Assert.Equal(baWav.Length, DSResourceManager.GetGlobalInstance().GetLoadedSound("EngineTests Snd").oStream.Length);
+            Assert.True(oGob.GetTable("EngineTests Border").BorderFillStretch);
 
             // The sound plays once, then the 60 s gap blocks a second play.
             DSSoundWrapper oSound = new DSSoundWrapper(new System.Windows.Forms.Form());
@@ -185,6 +191,23 @@ namespace Tests
             Assert.Equal("a", oTable.GetData("Name", 0));
             Assert.Equal(DBNull.Value, oTable.GetData("Name", 1));
             Assert.Equal("c", oTable.GetData("Name", 2));
+        }
+
+        [Fact]
+        public void GobTableReadsTheDataTableGivenToIt()
+        {
+            DSGobTable oTable = new DSGobTable();
+            oTable.AddColumn("Name");
+            oTable.SetData("Name", 0, "old");
+            System.Data.DataTable oData = new System.Data.DataTable();
+            oData.Columns.Add("Name");
+            oData.Rows.Add("a");
+            oData.Rows.Add("b");
+
+            oTable.DataTable = oData;
+
+            Assert.Equal("a", oTable.GetData("Name", 0));
+            Assert.Equal("b", oTable.FindValue(1, "Name"));
         }
 
         private static byte[] Wav()

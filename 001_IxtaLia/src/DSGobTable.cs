@@ -76,7 +76,7 @@ namespace IxtaLia
 
 		public int GetColumnIndex( string sColName )
 		{
-			return m_oDataTable.Columns[sColName].Ordinal;
+			return m_oDataTable.Columns.IndexOf( sColName );
 		}
 
 		public void SetData( string sColName, long nRowIndex, object oData )
@@ -314,7 +314,8 @@ namespace IxtaLia
 				Convert.ToInt32(this.m_nBorderFill_Type).ToString() + m_cSEP + 
 				this.m_nAlphaColor.ToString() + m_cSEP + 
 				this.m_nMaxSoundInstances.ToString() + m_cSEP + 
-				this.m_nSecondsBetweenPlays.ToString() + m_cSEP;
+				this.m_nSecondsBetweenPlays.ToString() + m_cSEP + 
+				this.m_bBorderFill_Stretch.ToString() + m_cSEP;
 
 			return sResult;
 		}
@@ -390,6 +391,15 @@ namespace IxtaLia
 			{
 				m_nSecondsBetweenPlays = 0;
 			}
+
+			if (saRecord.Length > 28)
+			{
+				m_bBorderFill_Stretch = Convert.ToBoolean( saRecord[27] );
+			}
+			else
+			{
+				m_bBorderFill_Stretch = false;
+			}
 			
 			return "";
 		}
@@ -428,6 +438,7 @@ namespace IxtaLia
 			set
 			{
 				m_oDataTable = value;
+				this.CreateObjAryFromDataTable();
 			}
 		}
 
