@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using IxtaLia;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace Tests
@@ -50,6 +52,78 @@ namespace Tests
         }
 
         [Fact]
+        public void EngineFrameLeaves3DHandlersTheirProjectionAndDepthRange()
+        {
+            EngineForm oForm = new EngineForm();
+            DSGameEngine oEngine = oForm.m_oEngine;
+            Matrix oProjection = Matrix.PerspectiveFovLH(1f, 1.3f, 1f, 1000f);
+            List<Matrix> oProjections = new List<Matrix>();
+            List<Viewport> oViewports = new List<Viewport>();
+            DSMesh oSky = new DSMesh(oEngine.Direct3DDevice);
+            oSky.CreateMeshSphere(50);
+            DSResourceManager.GetGlobalInstance().LoadMesh("EngineTests Sky", oSky);
+            oEngine.SetSkyBox("EngineTests Sky");
+            oEngine.SetDeviceStates += (s, e) => oEngine.Direct3DDevice.Transform.Projection = oProjection;
+            oEngine.Render3D += (s, e) => { oProjections.Add(oEngine.Direct3DDevice.Transform.Projection); oViewports.Add(oEngine.Direct3DDevice.Viewport); };
+            // The client area shrinks, so the back buffer's viewport no longer matches it.
+            oForm.ClientSize = new Size(oForm.ClientSize.Width - 40, oForm.ClientSize.Height - 30);
+
+            oEngine.Run();
+
+            Assert.Equal(oProjection, oProjections[0]);
+            Assert.Equal(oForm.ClientSize.Width, oViewports[0].Width);
+            Assert.Equal(1f, oViewports[0].MaxZ);
+        }
+
+        [Fact]
+        public void RenderVertexBufferDrawsABufferWithNoTexture()
+        {
+            DSGameEngine oEngine = new EngineForm().m_oEngine;
+            VertexBuffer oBuffer = new VertexBuffer(typeof(CustomVertex.PositionColoredTextured), 4, oEngine.Direct3DDevice, Usage.WriteOnly, CustomVertex.PositionColoredTextured.Format, Pool.Default);
+
+            oEngine.RenderVertexBuffer(oBuffer, Matrix.Translation(1f, 2f, 3f));
+
+            Assert.Equal(Matrix.Identity, oEngine.Direct3DDevice.Transform.World);
+        }
+
+        [Fact]
+        public void MeshLoadedAfterTextDrawsWithTheModelsMaterials()
+        {
+            DSGameEngine oEngine = new EngineForm().m_oEngine;
+            DSMesh oMesh = new DSMesh(oEngine.Direct3DDevice);
+            string sModel = Path.GetTempFileName();     // the stand-in reads a model with no materials
+            oMesh.CreateMeshText("Hi", 12, Color.Red);
+
+            oMesh.Load(sModel);
+            oMesh.Render();
+            File.Delete(sModel);
+
+            Assert.Equal(new Material(), oEngine.Direct3DDevice.Material);
+        }
+
+        private class ParticleCatcher : DSParticleManager
+        {
+            public List<DSParticle> m_oParticles = new List<DSParticle>();
+
+            public ParticleCatcher(Device oDevice) : base(oDevice, 10, 100) { }
+
+            public override void CreateNewParticle(DSParticle oParticle) { m_oParticles.Add(oParticle); }
+        }
+
+        [Fact]
+        public void ParticlesThatNeverExpireKeepTheirEmitColour()
+        {
+            ParticleCatcher oManager = new ParticleCatcher(new EngineForm().m_oEngine.Direct3DDevice);
+            oManager.NumParticlesToEmit = 10;
+            oManager.ParticleLifeTimeInSeconds = 0;
+
+            oManager.Advance(0.1);
+            oManager.Advance(0.5);
+
+            Assert.Equal(1.0, oManager.m_oParticles[0].m_dFadeProgression);
+        }
+
+        [Fact]
         public void SavedGobLoadsBackWithTablesTexturesAndSounds()
         {
             string sFile = Path.GetTempFileName();
@@ -75,10 +149,15 @@ namespace Tests
             oSnd.TableType = enumTableType.Sound;
             oSnd.SecondsBetweenPlays = 60;
             oSnd.AddFile(new MemoryStream(baWav));
+            DSGobTable oBorder = new DSGobTable();
+            oBorder.TableName = "EngineTests Border";
+            oBorder.TableType = enumTableType.Border;
+            oBorder.BorderFillStretch = true;
             DSGobFile oOut = new DSGobFile();
             oOut.AddTable(oData);
             oOut.AddTable(oTex);
             oOut.AddTable(oSnd);
+            oOut.AddTable(oBorder);
             oOut.Save(sFile);
 
             DSGobFile oGob = new DSGobFile(sFile);
@@ -91,6 +170,7 @@ namespace Tests
             Assert.Same(oGob.GetTable("EngineTests Stats"), DSResourceManager.GetGlobalInstance().GetGobTable("EngineTests Stats"));
             Assert.Equal(2, DSResourceManager.GetGlobalInstance().GetLoadedTexture("EngineTests Tex").m_nRealPicLeft);
             Assert.Equal(baWav.Length, DSResourceManager.GetGlobalInstance().GetLoadedSound("EngineTests Snd").oStream.Length);
+            Assert.True(oGob.GetTable("EngineTests Border").BorderFillStretch);
 
             // The sound plays once, then the 60 s gap blocks a second play.
             DSSoundWrapper oSound = new DSSoundWrapper(new System.Windows.Forms.Form());
@@ -111,6 +191,23 @@ namespace Tests
             Assert.Equal("a", oTable.GetData("Name", 0));
             Assert.Equal(DBNull.Value, oTable.GetData("Name", 1));
             Assert.Equal("c", oTable.GetData("Name", 2));
+        }
+
+        [Fact]
+        public void GobTableReadsTheDataTableGivenToIt()
+        {
+            DSGobTable oTable = new DSGobTable();
+            oTable.AddColumn("Name");
+            oTable.SetData("Name", 0, "old");
+            System.Data.DataTable oData = new System.Data.DataTable();
+            oData.Columns.Add("Name");
+            oData.Rows.Add("a");
+            oData.Rows.Add("b");
+
+            oTable.DataTable = oData;
+
+            Assert.Equal("a", oTable.GetData("Name", 0));
+            Assert.Equal("b", oTable.FindValue(1, "Name"));
         }
 
         private static byte[] Wav()

@@ -1216,6 +1216,7 @@ namespace IxtaLia
 				if (true == m_bDebugMode)
 				{
 					DebugMode				= false;
+					m_sDebugPath			=	value;
 					DebugMode				= true;
 				}
 			}
