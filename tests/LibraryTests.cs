@@ -333,6 +333,35 @@ namespace Tests
             Assert.Equal("level data", oFetched);
         }
 
+        public class PipeHosted : MarshalByRefObject { }
+
+        /// <summary>A remotable type that derives from the remotable base class through another.</summary>
+        public class PipeLevel : PipeHosted
+        {
+            private object m_oLevel = "level data";
+            public object Level { get { return m_oLevel; } set { m_oLevel = value; } }
+        }
+
+        private static void HostRemotableOnPipe()
+        {
+            new DSNamedPipe().SetPipe((string)AppDomain.CurrentDomain.GetData("pipe"), new PipeLevel());
+        }
+
+        [Fact]
+        public void RemotableObjectOnANamedPipeIsFetchedAsItsProxyAndTakesNoObjectReference()
+        {
+            string sPipe = "LibraryTests" + Guid.NewGuid().ToString("N");
+            FarEnd("PipeHost", "pipe", sPipe).DoCallBack(HostRemotableOnPipe);
+
+            PipeLevel oFetched = (PipeLevel)new DSNamedPipe().GetPipe(sPipe, typeof(PipeLevel));
+            Assert.NotNull(oFetched);
+            Assert.Equal("level data", oFetched.Level);
+            Assert.ThrowsAny<Exception>(() => oFetched.Level = new PipeHosted());
+            File.Delete(Path.Combine(Path.GetTempPath(), sPipe));
+
+            Assert.Equal("level data", oFetched.Level);
+        }
+
         #endregion
 
         #region Presence

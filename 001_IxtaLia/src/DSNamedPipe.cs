@@ -43,14 +43,14 @@ namespace IxtaLia
 
             try
             {
-                // Create the provider, and specify TypeFilterLevel = Full (so that it processes remote methods)
+                // Create the provider, and specify TypeFilterLevel = Low (it still processes remote methods)
                 oProps = new Hashtable();
                 oProps["pipe"] = sPipeName;    // REQUIRED #1!
 
                 oProps["securityDescriptor"] = (IntPtr)0; // To cooperate with ACL permissions
 
                 oProvider = new BinaryServerFormatterSinkProvider();
-                oProvider.TypeFilterLevel = TypeFilterLevel.Full;     // REQUIRED #2!
+                oProvider.TypeFilterLevel = TypeFilterLevel.Low;     // Not Full: that deserializes any type a caller sends
                 oChannel = new PipeChannel(oProps, null, oProvider);
 
                 if (!DSMisc.IsChannelRegistered(oChannel.ChannelName))
@@ -96,7 +96,7 @@ namespace IxtaLia
                     ChannelServices.RegisterChannel(oChannel);
                 }
 
-                if (oTypeToGet.BaseType == typeof(System.MarshalByRefObject))
+                if (oTypeToGet.IsSubclassOf(typeof(System.MarshalByRefObject)))
                 {
                     // This assumes the object being transfered was a type that can transport.
                     oRetVal = Activator.GetObject(oTypeToGet, "pipe://" + sPipeName + "/" + sPipeName);
