@@ -134,6 +134,39 @@ namespace Tests
         }
 
         [Fact]
+        public void PingThatCannotBeSentGoesToTheErrorDelegateAndPingingEndsWithDeInitialize()
+        {
+            DSNetworkBuffered oPinger = new DSNetworkBuffered();
+            List<Exception> oPingErrors = new List<Exception>();
+            oPinger.SecondsBetweenPings = 0.05;
+            oPinger.Initialize(m_oAppGuid, false);
+            oPinger.RegisterDelegate_Error(oError => { lock (oPingErrors) oPingErrors.Add(oError); });
+            try
+            {
+                m_oHost.HostGame(m_oHost.GetServiceProviders()[0], m_oAppGuid, "Test Session", "Hoster", m_nPort);
+                m_oJoiner.FindGames(m_oJoiner.GetServiceProviders()[0], m_nPort);
+                Pump(() => m_oGames.Count > 0);
+                m_oJoiner.CancelGameSearch();
+                oPinger.JoinGame(m_oGames[0], "Pinger");
+                Pump(() => { oPinger.ProccessBufferedEvents(); return oPinger.Players.Count == 2; });
+
+                m_oHost.Dispose();   // the pinger's sends fail from here on
+                Pump(() => { lock (oPingErrors) return oPingErrors.Count > 0; });
+                Assert.Equal("IxtaLia.Network.PingLoop Failed.", oPingErrors[0].Message);
+
+                oPinger.DeInitialize();
+                Thread.Sleep(100);
+                lock (oPingErrors) oPingErrors.Clear();
+                Thread.Sleep(300);
+                lock (oPingErrors) Assert.Empty(oPingErrors);
+            }
+            finally
+            {
+                oPinger.Dispose();
+            }
+        }
+
+        [Fact]
         public void CancelGameSearchEndsTheSearch()
         {
             bool bCanceled = false;

@@ -320,15 +320,16 @@ namespace IxtaLia
       long             nTime     =0;
 
 
-         if (m_oUs != null && m_oPlayerList != null)
+         if (m_oUs != null && m_oPlayerList != null && IsInitialized)
          {
             nTime = DSMisc.GetQueryPerformanceCounter();
-            for(int i = 0; i < m_oPlayerList.Count ; i++)  //clear out all the ping counters...
-            {
-               oPlayer                  = (DSNetworkPlayer) m_oPlayerList.GetByIndex(i);
-               oPlayer.PingStartCounter = nTime;
-               oPlayer.PingStopCounter  = 0;
-            }
+            lock(m_oPlayerList)
+               for(int i = 0; i < m_oPlayerList.Count ; i++)  //clear out all the ping counters...
+               {
+                  oPlayer                  = (DSNetworkPlayer) m_oPlayerList.GetByIndex(i);
+                  oPlayer.PingStartCounter = nTime;
+                  oPlayer.PingStopCounter  = 0;
+               }
             oPacket                                = new DSNetworkPacket(m_cPINGPACKETREQUEST, m_oUs.SocketID.ToString());
             oPacket.SystemMessage                  = true;
             this.SendMsg(oPacket);
@@ -352,7 +353,14 @@ namespace IxtaLia
             {
                // Seconds to milliseconds, truncated. For example, 2.5 becomes 2500 ms.
                System.Threading.Thread.Sleep((int) (m_nSecondsBetweenPings*1000));
-               PingAllPlayers();
+               try{
+                  PingAllPlayers();
+               }catch(System.Exception oExcept){
+                  if(m_odDelegate_Error == null)
+                     DSMisc.ShowErrors(new System.Exception("IxtaLia.Network.PingLoop Failed.", oExcept));
+                  else
+                     m_odDelegate_Error(new System.Exception("IxtaLia.Network.PingLoop Failed.", oExcept));
+               }
             }
          }
       }
