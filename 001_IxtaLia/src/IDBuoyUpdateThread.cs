@@ -50,9 +50,9 @@ namespace IxtaLia
 			catch (Exception ex)
 			{
 				m_sFailureMessage = ex.Message;
-				// The texts below are Windows' English ones. Elsewhere (Mono) an unreachable peer comes as a
-				// SocketException or a RemotingException such as "Connection refused".
-				if ((ex is SocketException) || (ex is System.Runtime.Remoting.RemotingException) ||
+				// The texts below are Windows' English ones; the types cover them in any language, and Mono's
+				// unreachable peer, which comes as a SocketException or a RemotingException such as "Connection refused".
+				if ((ex is SocketException) || (ex is System.Runtime.Remoting.RemotingException) || (ex is ThreadAbortException) ||
 					(ex.Message == "A connection attempt failed because the connected party did not properly respond after a period of time, or established connection failed because connected host has failed to respond") ||
 					(ex.Message == "No connection could be made because the target machine actively refused it") ||
 					(ex.Message == "Thread was being aborted.") ||
@@ -62,11 +62,7 @@ namespace IxtaLia
 					m_oConnectTo.Status = enumStatus.Offline;
 					m_oConnectTo.TimeOfLatestInfo = DateTime.Now;
 				}
-				else
-				{
-					m_bUpdateDone = true;
-					throw new Exception("IDBuoyUpdateThread Failed.", ex);
-				}
+				// Any other failure ends this attempt too: FailureMessage tells it, and ConnectedSuccessfully stays false.
 			}
 			m_bUpdateDone = true;
 		}
