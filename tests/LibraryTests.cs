@@ -288,6 +288,23 @@ namespace Tests
 
                 Assert.Equal(new[] { "Started", "Update", "Update", "Completed" }, oLog.m_oEvents);
                 Assert.Equal(baFile, File.ReadAllBytes(TempFile("copy.dat")));
+                Assert.Empty(((DSSharedFile)oClient.GetFileList()[0]).TransfersInProgress);
+            }
+            finally { oClient.Dispose(); }
+        }
+
+        [Fact]
+        public void ChunksThatCannotBeWrittenFailTheTransfer()
+        {
+            TransferLog oLog;
+            byte[] baFile;
+            DSFileClient oClient = ConnectToFileServer(out oLog, out baFile);
+            try
+            {
+                oClient.StartFileTransfer("level", "/dev/full");   // every write fails: the disk is full
+                WaitFor(() => oLog.Has("Failed"));
+
+                Assert.Equal(new[] { "Started", "Update", "Update", "Failed" }, oLog.m_oEvents);
             }
             finally { oClient.Dispose(); }
         }

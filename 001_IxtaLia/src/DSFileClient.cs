@@ -162,11 +162,30 @@ namespace IxtaLia
 							}
 							if(!bError)
 							{
-								oTransfer.WriteFileChunk(oaBytes);
-								fProgress = oTransfer.Progress;
+								try
+								{
+									oTransfer.WriteFileChunk(oaBytes);
+									fProgress = oTransfer.Progress;
+									if(fProgress >= 1.0)
+										oTransfer.FileTransferComplete();
+								}
+								catch(Exception oEx)
+								{
+									//The chunk could not be written (a full disk, a locked file): this transfer fails, the others go on.
+									bError = true;
+									try { oTransfer.FileTransferComplete(); } catch {}	//Closes the file; what is still unwritten fails again.
+									RaiseFileTransferFailedEvent(oTransfer.UniqueFileTransferID,oTransfer.UniqueFileName,oTransfer.Progress,oEx.Message);
+
+									lock(m_oFileTransfersInProgress)
+									{
+										m_oFileTransfersInProgress.Remove(oTransfer);
+									}
+								}
+							}
+							if(!bError)
+							{
 								if(fProgress >= 1.0)
 								{
-									oTransfer.FileTransferComplete();
 									RaiseFileTransferCompletedEvent(oTransfer.UniqueFileTransferID,oTransfer.UniqueFileName,1.0);
 									lock(m_oFileTransfersInProgress)
 									{

@@ -319,6 +319,7 @@ namespace IxtaLia
 				{
 					oItem = new DSFileTransfer();
 					oItem.UniqueFileTransferID = nUniqueTransferID;
+					oItem.EndFileSize = m_nFileSize;
 					m_oTransfersInProgress.Add(nUniqueTransferID,oItem);
 				}
 				oItem.CurrentPosition = nCurrentPosition;
@@ -336,8 +337,12 @@ namespace IxtaLia
 			byte[]	oaBytes = new Byte[nAmountToGrab];
 			byte[]	oaNewBytes = null;
 
-			m_oFileStream.Seek(nCurrentPosition,0);
-			nRetVal = m_oFileStream.Read(oaBytes,0,oaBytes.Length);
+			//Remoting calls from several clients run at once; each seek must be followed by its own read.
+			lock(m_oFileStream)
+			{
+				m_oFileStream.Seek(nCurrentPosition,0);
+				nRetVal = m_oFileStream.Read(oaBytes,0,oaBytes.Length);
+			}
 			if(nRetVal < nAmountToGrab)
 			{
 				oaNewBytes = new byte[nRetVal];
