@@ -159,20 +159,25 @@ namespace IxtaLia {
 
 				// When the buffer has wrapped, the oldest message sits at m_nNextIndex, so that
 				// tail is written before slots 0 to m_nNextIndex-1. After 10003 writes the index
-				// is 3, so slots 3 through 9999 are written, then 0 through 2.
-				if(m_bHaveCycled) {
-					for(int nLoop=m_nNextIndex; nLoop<m_cMAXLINES; nLoop++) {
+				// is 3, so slots 3 through 9999 are written, then 0 through 2. The writers' lock
+				// keeps messages logged meanwhile from moving the index or slots mid-dump.
+				lock(this) {
+					if(m_bHaveCycled) {
+						for(int nLoop=m_nNextIndex; nLoop<m_cMAXLINES; nLoop++) {
+							WriteMessageToFile(nLoop, oStream);
+						} // for
+					}
+					
+					for(int nLoop=0; nLoop<m_nNextIndex; nLoop++) {
 						WriteMessageToFile(nLoop, oStream);
 					} // for
 				}
-				
-				for(int nLoop=0; nLoop<m_nNextIndex; nLoop++) {
-					WriteMessageToFile(nLoop, oStream);
-				} // for
 
 				oStream.Close();
 			} 
 			catch (Exception excep) {
+				// The file is released even when a write failed; closing flushes, which can fail the same way.
+				try { if(oStream != null) oStream.Close(); } catch {}
 				throw new Exception("IxtaLia.DSMemoryDebugFile.DumpToFile Failed.", excep);
 			} 
 		} // DumpToFile

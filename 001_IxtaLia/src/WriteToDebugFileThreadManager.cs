@@ -52,8 +52,8 @@ namespace IxtaLia
 				if (m_bWriteToFile)
 				{
 					// Several writer threads may append to the same file at once, so an
-					// IOException from a locked file is retried at once with no delay. After about
-					// 22 failed opens the outer catch takes over.
+					// IOException from a locked file is retried after 50 ms. After about 22 failed
+					// opens (about a second) the outer catch takes over.
 					while (bRetry)
 					{
 						try
@@ -68,6 +68,7 @@ namespace IxtaLia
 							{
 								throw new System.Exception("IxtaLia.DSMisc.WriteToDebugFileThreadManager.WriteToDebugFile Failed.", e);
 							}
+							System.Threading.Thread.Sleep(50);
 						}
 					}
 
