@@ -356,6 +356,23 @@ namespace Tests
 
                 Assert.Equal(new[] { "Started", "Update", "Update", "Completed" }, oLog.m_oEvents);
                 Assert.Equal(baFile, File.ReadAllBytes(TempFile("copy.dat")));
+                Assert.Empty(((DSSharedFile)oClient.GetFileList()[0]).TransfersInProgress);
+            }
+            finally { oClient.Dispose(); }
+        }
+
+        [Fact]
+        public void ChunksThatCannotBeWrittenFailTheTransfer()
+        {
+            TransferLog oLog;
+            byte[] baFile;
+            DSFileClient oClient = ConnectToFileServer(out oLog, out baFile);
+            try
+            {
+                oClient.StartFileTransfer("level", "/dev/full");   // every write fails: the disk is full
+                WaitFor(() => oLog.Has("Failed"));
+
+                Assert.Equal(new[] { "Started", "Update", "Update", "Failed" }, oLog.m_oEvents);
             }
             finally { oClient.Dispose(); }
         }
@@ -399,6 +416,35 @@ namespace Tests
             File.Delete(Path.Combine(Path.GetTempPath(), sPipe)); // the socket Mono's IpcChannel leaves
 
             Assert.Equal("level data", oFetched);
+        }
+
+        public class PipeHosted : MarshalByRefObject { }
+
+        /// <summary>A remotable type that derives from the remotable base class through another.</summary>
+        public class PipeLevel : PipeHosted
+        {
+            private object m_oLevel = "level data";
+            public object Level { get { return m_oLevel; } set { m_oLevel = value; } }
+        }
+
+        private static void HostRemotableOnPipe()
+        {
+            new DSNamedPipe().SetPipe((string)AppDomain.CurrentDomain.GetData("pipe"), new PipeLevel());
+        }
+
+        [Fact]
+        public void RemotableObjectOnANamedPipeIsFetchedAsItsProxyAndTakesNoObjectReference()
+        {
+            string sPipe = "LibraryTests" + Guid.NewGuid().ToString("N");
+            FarEnd("PipeHost", "pipe", sPipe).DoCallBack(HostRemotableOnPipe);
+
+            PipeLevel oFetched = (PipeLevel)new DSNamedPipe().GetPipe(sPipe, typeof(PipeLevel));
+            Assert.NotNull(oFetched);
+            Assert.Equal("level data", oFetched.Level);
+            Assert.ThrowsAny<Exception>(() => oFetched.Level = new PipeHosted());
+            File.Delete(Path.Combine(Path.GetTempPath(), sPipe));
+
+            Assert.Equal("level data", oFetched.Level);
         }
 
         #endregion
