@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using IxtaLia;
@@ -103,9 +104,10 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 
 	/// <summary>
 	/// The app hosts through its network menu, the peer finds and joins the game, the host
-	/// starts it; the peer builds its copy of the game from what it was sent.
+	/// starts it (with a computer player, whose AI the app runs, if asked); the peer builds its
+	/// copy of the game from what it was sent.
 	/// </summary>
-	private void StartHostedGame()
+	private void StartHostedGame(bool bWithComputer = false)
 	{
 		m_oApp.ShowNetworkMenu();
 		ClickButton("NetworkMenuForm", "btn1Host");
@@ -114,6 +116,8 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 		m_oPeer.CancelGameSearch();
 		m_oPeer.JoinGame(m_oGames[0], "Peer");
 		Pump(() => m_oApp.DSGameEngine.DirectPlay.Players.Count == 2 && m_oPeer.Players.Count == 2);
+		if (bWithComputer)
+			ClickButton("LobbyForm", "btn1AddComputer");
 		ClickButton("LobbyForm", "btn2Start");
 		m_oPeerGame = new Game();
 		m_oPeerGame.DeSerialize(ArrivedAtPeer(enumNetMsg.FullGameRefresh).GetParamater(0));
@@ -289,6 +293,35 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 	}
 
 	[Fact]
+	public void MissilesLandingInOneTick_OnlyTheIslandsThisMachineRunsAreSentFromHere()
+	{
+		int nPending = 0;
+		StartHostedGame(true);
+		Island oComputers = m_oApp.Game.Islands.GetValueList().Cast<Island>().First(o => o.AIOwnerGlobalID != "");
+
+		// Missiles land on the computer's island, whose AI this machine runs, then in the same
+		// tick on the peer's island, which only the peer sends.
+		foreach (Island oTarget in new Island[] { oComputers, oComputers, PeerIsland })
+		{
+			MissleAttack oMissle = new MissleAttack();
+			oMissle.GlobalID = (m_oApp.Game.MissleAttacks.Count + 1).ToString();
+			oMissle.SourceIslandGlobalID = MyIsland.GlobalID;
+			oMissle.TargetIslandGlobalID = oTarget.GlobalID;
+			oMissle.TargetX = 6;
+			oMissle.TargetY = 6;
+			m_oApp.Game.MissleAttacks.Add(oMissle.GlobalID, oMissle);
+		}
+		Frame(5);
+		Frame(5);
+		Pump(() => m_oAtPeer.Exists(o => o.MsgType == (long)enumNetMsg.IslandRefresh && o.ParamaterCount == 3 && o.GetParamater(0) == oComputers.GlobalID));
+		Thread.Sleep(100);
+		Pump(() => nPending++ > 3);
+
+		Assert.Equal(0, m_oApp.Game.MissleAttacks.Count);
+		Assert.DoesNotContain(m_oAtPeer, o => o.MsgType == (long)enumNetMsg.IslandRefresh && o.GetParamater(0) == PeerIsland.GlobalID);
+	}
+
+	[Fact]
 	public void MMAttackAndMMReturnHome_AddUpdateThenEndTheAttack()
 	{
 		MMAttack oAttack = new MMAttack();
@@ -350,6 +383,15 @@ public class NetworkGameTests : Tests.GameDriver, IDisposable
 		DSNetworkPacket oTaking = ArrivedAtPeer(enumNetMsg.TakingResources);
 		Assert.Equal(PeerIsland.GlobalID, oTaking.GetParamater(0));
 		Assert.Equal(40, Convert.ToDouble(oTaking.GetParamater(1)));
+
+		// A teammate gives no more than what is left of its share this minute: 60 of its 100
+		// credits, and no fuel, as it shares none.
+		m_oApp.Game.PayCredits(MyIsland, 150);
+		Assert.Equal(400, PeerIsland.Credits);
+		MyIsland.Fuel = 0;
+		PeerIsland.Fuel = 100;
+		m_oApp.Game.PayFuel(MyIsland, 30);
+		Assert.Equal(100, PeerIsland.Fuel);
 	}
 
 	[Fact]

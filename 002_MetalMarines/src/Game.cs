@@ -1130,6 +1130,9 @@ namespace MetalMarines
 						
 						//If the shooting island can see any of those around AA...let them see what the attacked square looks like now
 						oShootingIsland = GetIsland(oMissleAttack.SourceIslandGlobalID);
+						// Cleared first, so an AI found for an earlier missile is not taken for this one.
+						oTrgtIslandsAI = null;
+						oSrcIslandsAI = null;
 						if(oTrgtIsland.AIOwnerGlobalID != "")
 							oTrgtIslandsAI = (AI)m_oAIs.GetByKey(oTrgtIsland.AIOwnerGlobalID);
 						if(oShootingIsland.AIOwnerGlobalID != "")
@@ -1477,11 +1480,11 @@ namespace MetalMarines
 				{
 					oIsland = (Island)oIslandsInTeam.GetByIndex(qIslandIdx);
 
-					// When a teammate's remaining share is under its even part, the amount taken
-					// becomes the even part minus that remaining share. For example, an even part
-					// of 20 and a remaining share of 5 gives 15.
+					// When a teammate's remaining share is under its even part, only that remaining
+					// share is taken. For example, an even part of 20 and a remaining share of 5
+					// gives 5.
 					if((oIsland.FuelSharedPerMinute - oIsland.FuelSharedUsed) < nFuelPerIsland)
-						nFuelThisIslandHasFrom = nFuelPerIsland - (oIsland.FuelSharedPerMinute - oIsland.FuelSharedUsed);
+						nFuelThisIslandHasFrom = oIsland.FuelSharedPerMinute - oIsland.FuelSharedUsed;
 					else
 						nFuelThisIslandHasFrom = nFuelPerIsland;
 					
@@ -1582,7 +1585,7 @@ namespace MetalMarines
 				{
 					oIsland = (Island)oIslandsInTeam.GetByIndex(qIslandIdx);
 					if((oIsland.CreditsSharedPerMinute - oIsland.CreditsSharedUsed) < nCreditsPerIsland)
-						nCreditsThisIslandHasFrom = nCreditsPerIsland - (oIsland.CreditsSharedPerMinute - oIsland.CreditsSharedUsed);
+						nCreditsThisIslandHasFrom = oIsland.CreditsSharedPerMinute - oIsland.CreditsSharedUsed;
 					else
 						nCreditsThisIslandHasFrom = nCreditsPerIsland;
 					
