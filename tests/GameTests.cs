@@ -113,6 +113,20 @@ public class GameTests : Tests.GameDriver, IDisposable
 	}
 
 	[Fact]
+	public void BasePanel_TheGrayBelowTheTilesLeft_StartsNoDrag()
+	{
+		StartLevel();
+		Frame(0.01);
+		DSForm oBaseForm = Forms.GetForm(Game.m_cFRM_BASEPLACE);
+
+		PlaceBases(new Point(6, 6));
+		// Two tiles are left at the top; the panel keeps the height of three.
+		Drag(new Point(oBaseForm.Location.X + 40, (int)(oBaseForm.Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH + Game.m_cSQRH_BLD * 2 + 10)), ScreenOf(MyWindow, 8, 6));
+
+		Assert.Equal(1, MyIsland.GetNumberOfBasesOnIsland());
+	}
+
+	[Fact]
 	public void BuyingAPowerPlant_BuildsItThroughItsStages_AndIncomeRises()
 	{
 		Square oSquare = null;

@@ -90,9 +90,9 @@ namespace MetalMarines
 
 			bMeHandledIt = base.OnMouseDown( vMousePosInFormSpace, nButton );
 
-			// The hit area uses the terrain square height and the fixed scroll and border widths,
-			// not the gray border and building height used to draw.
-			rcBldList = new Rectangle( (int)(Location.X + m_cBorderWidth), (int)(Location.Y + m_cScrollWidth), (int)(Size.X - m_cBorderWidth * 2), (int)(Location.Y + (m_cScrollWidth) + (m_nBasesLeftToPlace*Game.m_cSQRH_TRN)) );
+			// The hit area is the column of tiles left, as Render draws them, below the form's move
+			// strip at the top.
+			rcBldList = new Rectangle( (int)(Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH), (int)(Location.Y + m_cScrollWidth), (int)Game.m_cSQRW_BLD, (int)(Game.m_cBORDER_GRAY_TOPWIDTH + (m_nBasesLeftToPlace*Game.m_cSQRH_BLD) - m_cScrollWidth) );
 
 			// Check for left mouse button down
 			if( rcBldList.Contains( (int)( vMousePosInFormSpace.X + Location.X ), (int)( vMousePosInFormSpace.Y + Location.Y ) ) )
