@@ -366,8 +366,7 @@ namespace MetalMarines
 				&& m_bArmed == false)
 			{
 				oBuildingStatus = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
-				// With no empty graphic, oSrcRect stays empty, so nothing is drawn for an unarmed
-				// building.
+				// With no empty graphic, an unarmed building is drawn with its own graphic.
 				if (oBuildingStatus == null)
 				{
 					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
@@ -376,9 +375,9 @@ namespace MetalMarines
 				{
 					nEmptyBuildingKey = (long)oBuildingStatus;
 					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(nEmptyBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
-					oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
-						m_nAnimationFrame, ref sTextureKey);
 				}
+				oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
+					m_nAnimationFrame, ref sTextureKey);
 			}
 			else if (SquareStatus == enumSquareStatus.Destroyed
 				&& m_nGobBuildingKey >= 0)
