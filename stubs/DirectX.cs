@@ -163,6 +163,14 @@ namespace Microsoft.DirectX
             return m;
         }
 
+        public static Matrix RotationY(float angle)
+        {
+            Matrix m = Identity;
+            float c = (float)Math.Cos(angle), s = (float)Math.Sin(angle);
+            m.M11 = c; m.M13 = -s; m.M31 = s; m.M33 = c;
+            return m;
+        }
+
         public static Matrix RotationZ(float angle)
         {
             Matrix m = Identity;

@@ -102,7 +102,7 @@ namespace MetalMarines
             // The mesh is shifted by half its bounds before the rotations. This way it turns about
             // its middle instead of its corner.
             mat = Matrix.Translation(-m_oLoadingMesh.MeshBounds.X / 2f, -m_oLoadingMesh.MeshBounds.Y / 2f, m_oLoadingMesh.MeshBounds.Z / 2f) *
-                Matrix.RotationX(Convert.ToSingle(m_nLoadingMsg_XRotateAngle)) * Matrix.RotationX(Convert.ToSingle(m_nLoadingMsg_YRotateAngle)) * Matrix.RotationZ(Convert.ToSingle(m_nLoadingMsg_ZRotateAngle));
+                Matrix.RotationX(Convert.ToSingle(m_nLoadingMsg_XRotateAngle)) * Matrix.RotationY(Convert.ToSingle(m_nLoadingMsg_YRotateAngle)) * Matrix.RotationZ(Convert.ToSingle(m_nLoadingMsg_ZRotateAngle));
 
             // The camera sits 20 units back on -Z and looks at the origin. View and projection are
             // reset on every render, so the device may be shared with other drawing.

@@ -868,9 +868,9 @@ namespace MetalMarines
 
 			if (m_oHorzScrollBarControl != null)
 			{
-				// The scroll bars are only rebuilt when the view size has changed. Small and large
-				// steps are 5% and 25% of the range.
-				if (oWindowArea.Width != m_oHorzScrollBarControl.PageSize)
+				// The scroll bars are only rebuilt when the view size or the map's extent has
+				// changed. Small and large steps are 5% and 25% of the range.
+				if (oWindowArea.Width != m_oHorzScrollBarControl.PageSize || (int)nHorzScrollMaxSize != m_oHorzScrollBarControl.EndRange)
 				{
 					m_oHorzScrollBarControl.PageSize = oWindowArea.Width;
 					m_oHorzScrollBarControl.SetTrackRange(0, (int)nHorzScrollMaxSize);
@@ -880,7 +880,7 @@ namespace MetalMarines
 			}
 			if (m_oVertScrollBarControl != null)
 			{
-				if (oWindowArea.Height != m_oVertScrollBarControl.PageSize)
+				if (oWindowArea.Height != m_oVertScrollBarControl.PageSize || (int)nVertScrollMaxSize != m_oVertScrollBarControl.EndRange)
 				{
 					m_oVertScrollBarControl.PageSize = oWindowArea.Height;
 					m_oVertScrollBarControl.SetTrackRange(0, (int)nVertScrollMaxSize);

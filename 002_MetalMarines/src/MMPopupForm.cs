@@ -163,8 +163,8 @@ namespace MetalMarines
 					nBulldozeCost += 5;
 				}
 
-				// Sure..bulldoze
-				if( bBulldoze == true )
+				// Sure..bulldoze, but only what was counted
+				if( bBulldoze == true && oSqrTarget.SquareStatus != enumSquareStatus.Empty )
 				{
 					// A square that is part of a composite building removes every square of that
 					// building, each showing its own -$5.

@@ -181,7 +181,7 @@ namespace MetalMarines
 			{
 				//Inside the form, make sure it's inside the BLD icon also
 
-				if (this.m_oApp.GameState == enumStates.InGame)
+				if (this.m_oApp.GameState == enumStates.InGame || this.m_oApp.GameState == enumStates.ResumeMenu)
 				{
 					oMyIsland = m_oApp.GetMyIsland();
 					if (oMyIsland != null)

@@ -436,10 +436,9 @@ namespace MetalMarines
 			nScrollPosition = oScroll.TrackPosition;
 			nDrawableY = (long)(Size.Y - Game.m_cBORDER_GRAY_TOPWIDTH - Game.m_cBORDER_GRAY_BOTTOMWIDTH);
 
-			// nHeight - nDrawableY is negative when the content fits, so callers only use this
-			// offset once the content overflows, or for hit testing, where a small list scrolls to
-			// zero in practice.
-			dOut = (nHeight - nDrawableY) * ((double) nScrollPosition / 9.0);
+			// Content that fits gives offset 0, as Render draws it, whatever the hidden scroll
+			// bar's position.
+			dOut = Math.Max(0, nHeight - nDrawableY) * ((double) nScrollPosition / 9.0);
 
 			return (long)dOut;
 		}
