@@ -1481,10 +1481,10 @@ namespace MetalMarines
 					oIsland = (Island)oIslandsInTeam.GetByIndex(qIslandIdx);
 
 					// When a teammate's remaining share is under its even part, only that remaining
-					// share is taken. For example, an even part of 20 and a remaining share of 5
-					// gives 5.
+					// share is taken, and none once it is used up. For example, an even part of 20
+					// and a remaining share of 5 gives 5.
 					if((oIsland.FuelSharedPerMinute - oIsland.FuelSharedUsed) < nFuelPerIsland)
-						nFuelThisIslandHasFrom = oIsland.FuelSharedPerMinute - oIsland.FuelSharedUsed;
+						nFuelThisIslandHasFrom = DSMisc.Max(oIsland.FuelSharedPerMinute - oIsland.FuelSharedUsed, 0);
 					else
 						nFuelThisIslandHasFrom = nFuelPerIsland;
 					
@@ -1585,7 +1585,7 @@ namespace MetalMarines
 				{
 					oIsland = (Island)oIslandsInTeam.GetByIndex(qIslandIdx);
 					if((oIsland.CreditsSharedPerMinute - oIsland.CreditsSharedUsed) < nCreditsPerIsland)
-						nCreditsThisIslandHasFrom = oIsland.CreditsSharedPerMinute - oIsland.CreditsSharedUsed;
+						nCreditsThisIslandHasFrom = DSMisc.Max(oIsland.CreditsSharedPerMinute - oIsland.CreditsSharedUsed, 0);
 					else
 						nCreditsThisIslandHasFrom = nCreditsPerIsland;
 					
