@@ -148,38 +148,21 @@ namespace IxtaLia
 							try
 							{
 								oaBytes = m_oFileServer.GetFileChunk(oTransfer.UniqueFileTransferID,oTransfer.UniqueFileName,oTransfer.CurrentPosition);
+								//A chunk that cannot be written (a full disk, a locked file) fails its transfer as one that cannot be read does; the others go on.
+								oTransfer.WriteFileChunk(oaBytes);
+								fProgress = oTransfer.Progress;
+								if(fProgress >= 1.0)
+									oTransfer.FileTransferComplete();
 							}
 							catch(Exception oEx)
 							{
 								bError = true;
-								oTransfer.FileTransferComplete();
+								try { oTransfer.FileTransferComplete(); } catch {}	//Closes the file; its flush can fail as the write did.
 								RaiseFileTransferFailedEvent(oTransfer.UniqueFileTransferID,oTransfer.UniqueFileName,oTransfer.Progress,oEx.Message);
 
 								lock(m_oFileTransfersInProgress)
 								{
 									m_oFileTransfersInProgress.Remove(oTransfer);
-								}
-							}
-							if(!bError)
-							{
-								try
-								{
-									oTransfer.WriteFileChunk(oaBytes);
-									fProgress = oTransfer.Progress;
-									if(fProgress >= 1.0)
-										oTransfer.FileTransferComplete();
-								}
-								catch(Exception oEx)
-								{
-									//The chunk could not be written (a full disk, a locked file): this transfer fails, the others go on.
-									bError = true;
-									try { oTransfer.FileTransferComplete(); } catch {}	//Closes the file; what is still unwritten fails again.
-									RaiseFileTransferFailedEvent(oTransfer.UniqueFileTransferID,oTransfer.UniqueFileName,oTransfer.Progress,oEx.Message);
-
-									lock(m_oFileTransfersInProgress)
-									{
-										m_oFileTransfersInProgress.Remove(oTransfer);
-									}
 								}
 							}
 							if(!bError)
