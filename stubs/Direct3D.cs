@@ -17,7 +17,7 @@ namespace Microsoft.DirectX.Direct3D
     public enum Format { X8R8G8B8 = 22, A8B8G8R8 = 32 }
     [Flags] public enum PresentInterval { Immediate = unchecked((int)0x80000000) }
     public enum DeviceType { Hardware = 1 }
-    [Flags] public enum CreateFlags { HardwareVertexProcessing = 0x40, PureDevice = 0x10 }
+    [Flags] public enum CreateFlags { HardwareVertexProcessing = 0x40 }
     [Flags] public enum ClearFlags { Target = 1, ZBuffer = 2 }
     public enum TransformType { View = 2, Projection = 3, World = 256 }
     public enum PrimitiveType { PointList = 1, LineStrip = 3, TriangleStrip = 5 }

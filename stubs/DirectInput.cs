@@ -22,7 +22,7 @@ namespace Microsoft.DirectX.DirectInput
 		SemiColon = 39, Apostrophe = 40, Grave = 41, LeftShift = 42, BackSlash = 43,
 		Z = 44, X = 45, C = 46, V = 47, B = 48, N = 49, M = 50,
 		Comma = 51, Period = 52, Slash = 53, RightShift = 54, Multiply = 55, NumPadStar = 55,
-		LeftAlt = 56, Space = 57, CapsLock = 58, Numlock = 69, NumberLock = 69,
+		LeftAlt = 56, Space = 57, CapsLock = 58, Numlock = 69,
 		NumPad7 = 71, NumPad8 = 72, NumPad9 = 73, Subtract = 74, NumPadMinus = 74,
 		NumPad4 = 75, NumPad5 = 76, NumPad6 = 77, Add = 78, NumPadPlus = 78,
 		NumPad1 = 79, NumPad2 = 80, NumPad3 = 81, NumPad0 = 82, NumPadPeriod = 83,
@@ -373,7 +373,7 @@ namespace Microsoft.DirectX.DirectInput
 			oMap[Keys.Menu] = Key.LeftAlt;
 			oMap[Keys.LMenu] = Key.LeftAlt;
 			oMap[Keys.RMenu] = Key.RightAlt;
-			oMap[Keys.NumLock] = Key.NumberLock;
+			oMap[Keys.NumLock] = Key.Numlock;
 			oMap[Keys.Decimal] = Key.NumPadPeriod;
 			oMap[Keys.Divide] = Key.NumPadSlash;
 			oMap[Keys.Separator] = Key.NumPadComma;

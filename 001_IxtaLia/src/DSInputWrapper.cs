@@ -984,7 +984,7 @@ namespace IxtaLia
 		{
 			// Each KeyDown of the lock key flips the flag. The start value is false, so if the
 			// lock was already on at startup the flag reads the opposite of the real lock state.
-			if (oKey == Key.NumberLock)
+			if (oKey == Key.Numlock)
 			{
 				// Toggle our number lock	
 				m_bNumLockToggled = !m_bNumLockToggled;				
