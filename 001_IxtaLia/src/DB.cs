@@ -195,20 +195,20 @@ namespace IxtaLia
 		/// </summary>
 		public DSRSet OpenRSet(String sSQL)
 		{
-			DSRSet oDataSet = null;
+			DSRSet oRSet = null;
 
 			try
 			{
-				oDataSet = new DSRSet();
-				if (!oDataSet.OpenRSet(sSQL, this))
-					oDataSet = null;
+				oRSet = new DSRSet();
+				if (!oRSet.OpenRSet(sSQL, this))
+					oRSet = null;
 			}
 			catch(System.Exception e)
 			{
 				throw new System.Exception("IxtaLia.DB.OpenRSet Failed.", e);
 			}
 
-			return oDataSet;
+			return oRSet;
 		}
 		
 		#region Property Definitions

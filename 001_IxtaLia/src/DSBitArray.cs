@@ -161,25 +161,25 @@ namespace IxtaLia
 		/// </summary>
 		/// <param name="oSerialized">The Bit Array</param>
 		/// <param name="nStartPos">What position are we starting at.</param>
-		/// <param name="nNumBytesToUse">Number of bits to use</param>
+		/// <param name="nNumBitsToUse">Number of bits to use</param>
 		/// <param name="nValue">Value to place into the bit field.</param>
 		/// <return>nothing</return>
-		public static void ConvertIntToBitArray(DSBitArray oSerialized, int nStartPos, long nNumBytesToUse, long nValue)
+		public static void ConvertIntToBitArray(DSBitArray oSerialized, int nStartPos, long nNumBitsToUse, long nValue)
 		{
 			long nTemp = nValue;
 
-			for (int i = 0; i < nNumBytesToUse; i++)
+			for (int i = 0; i < nNumBitsToUse; i++)
 			{
-				oSerialized.Set(((int)nNumBytesToUse - i - 1) + nStartPos, ((nTemp & 1) == 1));
+				oSerialized.Set(((int)nNumBitsToUse - i - 1) + nStartPos, ((nTemp & 1) == 1));
 				nTemp = nTemp >> 1;
 			}
 		}
 
-		public static long ConvertBitArrayToInt(DSBitArray oSerialized, int nStartPos, long nNumBytesToUse)
+		public static long ConvertBitArrayToInt(DSBitArray oSerialized, int nStartPos, long nNumBitsToUse)
 		{
 			long nReturn = 0;
 			long nCheckValue = 0;
-			for (int i = (int)nNumBytesToUse; i > 0; i--)
+			for (int i = (int)nNumBitsToUse; i > 0; i--)
 			{
 				nCheckValue = 0;
 				if (i + nStartPos - 1 >= oSerialized.Length)
@@ -190,7 +190,7 @@ namespace IxtaLia
 				{
 					nCheckValue = 1;
 				}
-				nCheckValue = nCheckValue << ((int)nNumBytesToUse - i);
+				nCheckValue = nCheckValue << ((int)nNumBitsToUse - i);
 				nReturn = nReturn + nCheckValue;
 			}
 			return nReturn;

@@ -188,13 +188,13 @@ namespace IxtaLia
             newSlider.Location = oLocation;
             newSlider.Size = vSize;
             newSlider.Visible = true;
-            AddControl(newSlider, sControlName, oLocation, vSize);            return newSlider;        }        public DSListBox AddControl_ListBox(string sControlName, Point oLocation, Vector2 vSize, ListBoxStyle m_oStyle)
+            AddControl(newSlider, sControlName, oLocation, vSize);            return newSlider;        }        public DSListBox AddControl_ListBox(string sControlName, Point oLocation, Vector2 vSize, ListBoxStyle oStyle)
         {            DSListBox newLB = null;
             newLB = new DSListBox(m_oForms, this);
             newLB.Location = oLocation;
             newLB.Size = vSize;
             newLB.Visible = true;
-            newLB.Style = m_oStyle;
+            newLB.Style = oStyle;
             AddControl(newLB, sControlName, oLocation, vSize);
             return newLB;
         }        public DSEditBox AddControl_EditBox(string sControlName, Point oLocation, Vector2 vSize, string sText)
@@ -382,23 +382,23 @@ namespace IxtaLia
 
 
         public void RenderText(System.Drawing.Font oFont, string text, double nX, double nY, double nWidth, double nHeight,
-            bool shadow, BlendColor oFontColor, DrawTextFormat m_oTextFormat)
+            bool shadow, BlendColor oFontColor, DrawTextFormat oTextFormat)
         {
-            m_oDSGraphicsWrapper.RenderText(oFont, text, (nX + this.Location.X), (nY + this.Location.Y), nWidth, nHeight, shadow, oFontColor, m_oTextFormat);
+            m_oDSGraphicsWrapper.RenderText(oFont, text, (nX + this.Location.X), (nY + this.Location.Y), nWidth, nHeight, shadow, oFontColor, oTextFormat);
         }
-        public void RenderText(System.Drawing.Font oFont, string text, System.Drawing.Rectangle rect, BlendColor oFontColor, DrawTextFormat m_oTextFormat)
+        public void RenderText(System.Drawing.Font oFont, string text, System.Drawing.Rectangle rect, BlendColor oFontColor, DrawTextFormat oTextFormat)
         {
             Rectangle oRect = rect;
             oRect.Offset(this.Location.X, this.Location.Y);
             
-            m_oDSGraphicsWrapper.RenderText(oFont, text, oRect, oFontColor, m_oTextFormat);
+            m_oDSGraphicsWrapper.RenderText(oFont, text, oRect, oFontColor, oTextFormat);
         }
-        public void RenderText(System.Drawing.Font oFont, string text, System.Drawing.Rectangle rect, bool shadow, BlendColor oFontColor, DrawTextFormat m_oTextFormat)
+        public void RenderText(System.Drawing.Font oFont, string text, System.Drawing.Rectangle rect, bool shadow, BlendColor oFontColor, DrawTextFormat oTextFormat)
         {
             Rectangle oRect = rect;
             oRect.Offset(this.Location.X, this.Location.Y);
 
-            m_oDSGraphicsWrapper.RenderText(oFont, text, oRect, shadow, oFontColor, m_oTextFormat);
+            m_oDSGraphicsWrapper.RenderText(oFont, text, oRect, shadow, oFontColor, oTextFormat);
         }
 
         public void RenderTexture2D(string sTextureKey,
@@ -461,8 +461,8 @@ namespace IxtaLia
         /// </summary>
         public override void OnResize()        {
             DSBaseControl oControl      = null;
-            float bottomOffset          = 0;
-            float rightOffset           = 0;
+            float newSizeY              = 0;
+            float newSizeX              = 0;
             float newPosX               = 0;            
             float newPosY               = 0;
             for (int nCtrl = 0; nCtrl < m_oControls.Count; nCtrl++)
@@ -472,41 +472,41 @@ namespace IxtaLia
                     (oControl.Anchor & AnchorStyles.Right) == AnchorStyles.Right)       // Anchored to left AND right?
                 { 
                                                                                         // ... get the difference then...
-                    rightOffset = (oControl.Size.X + (this.Size.X - m_vPreResizeSize.X));
+                    newSizeX = (oControl.Size.X + (this.Size.X - m_vPreResizeSize.X));
                     newPosX = oControl.Location.X; 
                 }
                 else
                 {                    if ((oControl.Anchor & AnchorStyles.Right) == AnchorStyles.Right)
                     {                                                                                     // Anchored to right only
-                        rightOffset = oControl.Size.X;
+                        newSizeX = oControl.Size.X;
                         newPosX = oControl.Location.X + (this.Size.X - m_vPreResizeSize.X); 
                     }
                     else
                     {                        newPosX = oControl.Location.X;
-                        rightOffset = oControl.Size.X;
+                        newSizeX = oControl.Size.X;
                     }
                 }
                 // Calculate height changes
                 if ((oControl.Anchor & AnchorStyles.Top) == AnchorStyles.Top            && 
                     (oControl.Anchor & AnchorStyles.Bottom) == AnchorStyles.Bottom)       // Anchored to Top AND Bottom?
                 {                                                                       // ... get the difference then...
-                    bottomOffset = (oControl.Size.Y + (this.Size.Y - m_vPreResizeSize.Y));
+                    newSizeY = (oControl.Size.Y + (this.Size.Y - m_vPreResizeSize.Y));
                     newPosY = oControl.Location.Y;                }
                 else
                 {
                     if ((oControl.Anchor & AnchorStyles.Bottom) == AnchorStyles.Bottom) // Anchored to bottom only
                     {
-                        bottomOffset = oControl.Size.Y;                        newPosY = oControl.Location.Y + (this.Size.Y - m_vPreResizeSize.Y);
+                        newSizeY = oControl.Size.Y;                        newPosY = oControl.Location.Y + (this.Size.Y - m_vPreResizeSize.Y);
                     }
                     else
-                    {                        newPosY = oControl.Location.Y;                        bottomOffset = oControl.Size.Y;
+                    {                        newPosY = oControl.Location.Y;                        newSizeY = oControl.Size.Y;
                     }
                 }                // Perform the ctrl's resize event... PreResizeSize will be empty first time around for
                 // object creation (we don't wanna resize that).
 
                 if (m_vPreResizeSize != Vector2.Empty)
                 {
-                    oControl.Size = new Vector2(rightOffset, bottomOffset);
+                    oControl.Size = new Vector2(newSizeX, newSizeY);
                     oControl.Location = new Point((int)(newPosX), (int)(newPosY));
                 }
                 oControl.OnResize();            }

@@ -133,16 +133,13 @@ namespace IxtaLia
             Assembly oAssembly = null;
             string[] sResources;
             string sKeyName;
-            string sResourceName = "";
             string sStartName = "IxtaLia.Graphics.";
 
             oAssembly = Assembly.GetExecutingAssembly();
             sResources = oAssembly.GetManifestResourceNames();
 
-            foreach (string sResourceName_loopVariable in sResources)
+            foreach (string sResourceName in sResources)
             {
-                sResourceName = sResourceName_loopVariable;
-
                 if (sResourceName.Length >= sStartName.Length && sResourceName.Substring(0, sStartName.Length).Equals(sStartName))
                 {
 

@@ -208,8 +208,8 @@ public class DSGraphicsWrapper {
 		LoadedTexture oLoadedTexture = null;
 		double nAngleOfObj = 0;
 		double nAngleOfCenter = 0;
-		double nAngleTotal = 0;
 		double nXPosCenter = 0;
+		double nRadius = 0;
 		double nYPosCenter = 0;
 		double nTempXPos = 0;
 		double nTempYPos = 0;
@@ -339,7 +339,7 @@ public class DSGraphicsWrapper {
 					// 2, so a target X of 100 becomes 50 before the transform doubles it back to
 					// 100.
 					m_oSpriteEngine.Transform = Matrix.RotationZ((float)nAngle) * Matrix.Scaling((float)m_n2DSpriteScalingPreCalculation_X, (float)m_n2DSpriteScalingPreCalculation_Y, 1f);
-					Matrix matScaling = Matrix.Invert(m_oSpriteEngine.Transform);
+					Matrix matInverseTransform = Matrix.Invert(m_oSpriteEngine.Transform);
 					Vector3 v3TrgPos = new Vector3(vTrgPos.X, vTrgPos.Y, 0f);
 					// When rotating, the position is moved so the turn happens about
 					// vRotateAround, given relative to the target's upper left, instead of about
@@ -355,16 +355,16 @@ public class DSGraphicsWrapper {
 							nAngleOfObj = Math.Atan(vRotateAround.Y / vRotateAround.X);
 						}
 						nAngleOfCenter = nAngleOfObj + nAngle;
-						nXPosCenter = Math.Sqrt(vRotateAround.X * vRotateAround.X + vRotateAround.Y * vRotateAround.Y);
+						nRadius = Math.Sqrt(vRotateAround.X * vRotateAround.X + vRotateAround.Y * vRotateAround.Y);
 						nTempXPos = vRotateAround.X;
 						nTempYPos = vRotateAround.Y;
-						nAngleTotal = Math.Cos(nAngleOfCenter) * nXPosCenter;
-						nYPosCenter = Math.Sin(nAngleOfCenter) * nXPosCenter;
-						v3TrgPos = new Vector3((float)(vTrgPos.X + (nTempXPos - nAngleTotal)), (float)(vTrgPos.Y + (nTempYPos - nYPosCenter)), 0f);
+						nXPosCenter = Math.Cos(nAngleOfCenter) * nRadius;
+						nYPosCenter = Math.Sin(nAngleOfCenter) * nRadius;
+						v3TrgPos = new Vector3((float)(vTrgPos.X + (nTempXPos - nXPosCenter)), (float)(vTrgPos.Y + (nTempYPos - nYPosCenter)), 0f);
 					} else {
 						v3TrgPos = new Vector3((float)vTrgPos.X, (float)vTrgPos.Y, 0f);
 					}
-					Vector3 oPos = Vector3.TransformCoordinate(v3TrgPos, matScaling);
+					Vector3 oPos = Vector3.TransformCoordinate(v3TrgPos, matInverseTransform);
 					m_oSpriteEngine.Draw(oLoadedTexture.oTexture, rcSrc, Vector3.Empty, oPos, nTempColor);
 					// The transform is reset so later sprite or text draws on the same sprite
 					// engine are not scaled or rotated.

@@ -846,7 +846,7 @@ namespace IxtaLia
 		{
 			// Our Count Test
 			long lCount						= 0;
-			bool bLoopState					= false;
+			bool bTestPassed					= false;
 
 			// Count the number of true states
 			// if 20 or more keys are pressed, we must assume the driver failed and returned
@@ -861,9 +861,9 @@ namespace IxtaLia
 			}
 
 			// Determine results of our state tests....
-			bLoopState		= (lCount < 20) ? true : false;
+			bTestPassed		= (lCount < 20) ? true : false;
 
-			return bLoopState;
+			return bTestPassed;
 
 		}//	End Function "PerformEmpericalKeyboardTest"
 

@@ -196,7 +196,7 @@ namespace IxtaLia {
 			
 			//Write the indents if any exist
 			if(m_naIndents[nIndex] > 0) {
-				for(int mLoop=0; mLoop<m_naIndents[nIndex]; mLoop++) {
+				for(int nLoop=0; nLoop<m_naIndents[nIndex]; nLoop++) {
 					sOutLine += "\t";
 				} // for
 			}

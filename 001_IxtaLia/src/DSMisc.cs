@@ -1502,21 +1502,21 @@ namespace IxtaLia
 			return sRetString;
 		}
 
-		public static void ConvertIntToBitArray(BitArray oSerialized, int nStartPos, long nNumBytesToUse, long nValue)
+		public static void ConvertIntToBitArray(BitArray oSerialized, int nStartPos, long nNumBitsToUse, long nValue)
 		{
 			long nCurrValue = nValue;
-			for (int nCurrBit = 0; nCurrBit < nNumBytesToUse; nCurrBit++)
+			for (int nCurrBit = 0; nCurrBit < nNumBitsToUse; nCurrBit++)
 			{
-				oSerialized[(int)(nNumBytesToUse - nCurrBit) - 1 + nStartPos] = (nCurrValue & 0x0001) == 0x0001;
+				oSerialized[(int)(nNumBitsToUse - nCurrBit) - 1 + nStartPos] = (nCurrValue & 0x0001) == 0x0001;
 				nCurrValue = nCurrValue >> 1;
 			}
 		}
 
-		public static long ConvertBitArrayToInt(BitArray oSerialized, int nStartPos, long nNumBytesToUse)
+		public static long ConvertBitArrayToInt(BitArray oSerialized, int nStartPos, long nNumBitsToUse)
 		{
 			long nRetValue = 0;
 			long nSwap = 0;
-			for (int nCurrBit = (int)nNumBytesToUse; nCurrBit > 0; nCurrBit--)
+			for (int nCurrBit = (int)nNumBitsToUse; nCurrBit > 0; nCurrBit--)
 			{
 				nSwap = 0;
 				if ((nCurrBit + nStartPos - 1) >= oSerialized.Length)
@@ -1527,7 +1527,7 @@ namespace IxtaLia
 				{
 					nSwap = 1;
 				}
-				nSwap = nSwap << (int)(nNumBytesToUse - nCurrBit);
+				nSwap = nSwap << (int)(nNumBitsToUse - nCurrBit);
 				nRetValue = nRetValue + nSwap;
 			}
 			return nRetValue;

@@ -220,15 +220,14 @@ namespace IxtaLia
       #region Network Utilities
 
       /// <summary>
-      /// Returns m_oUs.IAmHost, since bFalse holds true. This throws if read before the local
-      /// player's join event has set m_oUs.
+      /// Returns m_oUs.IAmHost. This throws if read before the local player's join event has set
+      /// m_oUs.
       /// </summary>
       public virtual bool IAmTheHost
       {
         get
         {
-          bool bFalse = true;
-          return (m_oUs.IAmHost == bFalse);
+          return (m_oUs.IAmHost == true);
         }
       }
 

@@ -500,19 +500,19 @@ namespace IxtaLia
         /// Loads a sound from a memory stream.
         /// </summary>
         /// <param name="sKey">The key to lookup the sound with.</param>
-        /// <param name="oImageStream">The memory stream where the sound data is stored.</param>
-        public LoadedSound LoadSound(string sKey, System.IO.Stream oImageStream)
+        /// <param name="oSoundStream">The memory stream where the sound data is stored.</param>
+        public LoadedSound LoadSound(string sKey, System.IO.Stream oSoundStream)
         {
-            return LoadSound(sKey, oImageStream, -1, 0);
+            return LoadSound(sKey, oSoundStream, -1, 0);
         }
         
         /// <summary>
         /// Loads a sound from a memory stream.
         /// </summary>
         /// <param name="sKey">The key to lookup the sound with.</param>
-        /// <param name="oImageStream">The memory stream where the sound data is stored.</param>
+        /// <param name="oSoundStream">The memory stream where the sound data is stored.</param>
         /// <param name="nMaxSoundBuffers">The maximum amount of sound buffers to create for sounds stored here.</param>
-        public LoadedSound LoadSound(string sKey, System.IO.Stream oImageStream, long nMaxSoundBuffers,
+        public LoadedSound LoadSound(string sKey, System.IO.Stream oSoundStream, long nMaxSoundBuffers,
                                     double nSecondsBetweenPlays)
         {
             LoadedSound     oLoadedSound    = null;
@@ -520,7 +520,7 @@ namespace IxtaLia
             oLoadedSound = new LoadedSound();
             oLoadedSound.sKey = sKey;
             oLoadedSound.sFileName = "";
-            oLoadedSound.oStream = oImageStream;
+            oLoadedSound.oStream = oSoundStream;
             oLoadedSound.bIsSystemResource = false;               
             oLoadedSound.nMaxSoundBuffers = nMaxSoundBuffers;
             oLoadedSound.nSecondsBetweenPlays = nSecondsBetweenPlays;

@@ -45,7 +45,7 @@ namespace IxtaLia
 		{
 			User oCurrentUser = null;
 			User oNewUser = null;
-			User oPendingUser = null;
+			User oKnownUser = null;
 
 			try
 			{
@@ -75,10 +75,10 @@ namespace IxtaLia
 					}
 				}
 				//update ourself.
-				oPendingUser = (User)m_oKnownUsers.GetByKey(oUserUpdatingMe.GUID);
-				if (oPendingUser != null)
+				oKnownUser = (User)m_oKnownUsers.GetByKey(oUserUpdatingMe.GUID);
+				if (oKnownUser != null)
 				{  // if we were not unloaded then the remote computer should know me, so reflesh to newest version of my self.
-					oPendingUser.UpdateUserFrom(oUserUpdatingMe);
+					oKnownUser.UpdateUserFrom(oUserUpdatingMe);
 				}
 				RaiseUpdateUserList();
 			}
