@@ -17,7 +17,7 @@ namespace IxtaLia
         {
             // Six slots, one per ControlState value indexed by its integer cast; Disabled and
             // Hidden are overwritten below.
-            States = new ColorValue[6];
+            States = new ColorValue[(int)ControlState.LastState];
             for (int i = 0; i < States.Length; i++)
             {
                 States[i] = defaultColor;

@@ -65,8 +65,7 @@ namespace IxtaLia
 
 		public BitArray GetInternalBitArray() //used for serializing
 		{
-			BitArray nArray = GetBitArray(m_nMaxIndexUsed + 1); //just need to use the pieces of array that we need
-			return nArray;
+			return GetBitArray(m_nMaxIndexUsed + 1); //just need to use the pieces of array that we need
 		}
 		#endregion
 

@@ -216,7 +216,7 @@ namespace IxtaLia
 				oaBytes = oSharedFile.GetFileChunk(nCurrentPosition,FILE_CHUNK_SIZE);
 
 				//Update server progress information.
-				oSharedFile.UpdateTransferProgress(nUniqueTransferID,(int)(nCurrentPosition + oaBytes.Length));
+				oSharedFile.UpdateTransferProgress(nUniqueTransferID,nCurrentPosition + oaBytes.Length);
 
 				//Fire the events if needed.
 				fProgress = (double)(nCurrentPosition + oaBytes.Length) / (double)oSharedFile.FileSize;
@@ -340,7 +340,7 @@ namespace IxtaLia
 			//Remoting calls from several clients run at once; each seek must be followed by its own read.
 			lock(m_oFileStream)
 			{
-				m_oFileStream.Seek(nCurrentPosition,0);
+				m_oFileStream.Seek(nCurrentPosition,SeekOrigin.Begin);
 				nRetVal = m_oFileStream.Read(oaBytes,0,oaBytes.Length);
 			}
 			if(nRetVal < nAmountToGrab)

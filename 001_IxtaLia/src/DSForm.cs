@@ -110,7 +110,7 @@ namespace IxtaLia
         }
         public Vector2               PreResizeSize      { get { return m_vPreResizeSize;                }  }
         public override System.Drawing.Point Location
-        {            get {                Point bah = new Point((int)m_vPos.X, (int)m_vPos.Y);                return bah;            }            set {
+        {            get {                return new Point((int)m_vPos.X, (int)m_vPos.Y);            }            set {
                 // Marks the position as chosen by the caller, so OnInitialize will not move the
                 // form to its start position later.
                 m_bUserSetLocation = true;
@@ -405,16 +405,14 @@ namespace IxtaLia
             System.Drawing.Rectangle oTargetRect, int nColor,
             System.Drawing.Rectangle oSourceRect)
         {
-            System.Drawing.Rectangle oRect = new Rectangle();
-            oRect = oTargetRect;
+            System.Drawing.Rectangle oRect = oTargetRect;
             oRect.Offset(Location.X, Location.Y);                // Move it to the form's place onscreen
             m_oDSGraphicsWrapper.RenderTexture2D(sTextureKey, oSourceRect, oRect, Vector2.Empty, 0, 0, false, nColor);
         }
         public void RenderRect2D(System.Drawing.Rectangle oTargetRect, int nColor)
         {
 
-            System.Drawing.Rectangle oRect = new Rectangle();
-            oRect = oTargetRect;
+            System.Drawing.Rectangle oRect = oTargetRect;
             oRect.Offset(Location.X, Location.Y);                // Move it to the form's place onscreen
             m_oDSGraphicsWrapper.RenderRect2D(oRect, nColor);
         }

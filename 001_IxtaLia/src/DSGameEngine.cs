@@ -143,7 +143,6 @@ namespace IxtaLia
                 if (sResourceName.Length >= sStartName.Length && sResourceName.Substring(0, sStartName.Length).Equals(sStartName))
                 {
 
-                    sResourceName.IndexOf("Graphics.", 0);
                     sKeyName = sResourceName.Substring(sStartName.Length);
                     sKeyName = "System_" + sKeyName.Substring(0, sKeyName.Length - 4);
 
@@ -179,9 +178,9 @@ namespace IxtaLia
             RaiseOneTimeSceneInitializationEvent();
             RaiseSetDeviceStatesEvent();
 
-            ((System.Windows.Forms.Control)TopmostForm).Show();
+            TopmostForm.Show();
 
-            while (((System.Windows.Forms.Control)TopmostForm) != null && ((System.Windows.Forms.Control)TopmostForm).Created == true)
+            while (TopmostForm != null && TopmostForm.Created == true)
             {
                 m_nLastCounterQuery = nRenderCounter;
                 nRenderCounter = DSMisc.GetQueryPerformanceCounter();
@@ -234,7 +233,7 @@ namespace IxtaLia
                     m_nPolygonsRenderedForCurrentFPSCalc = PolygonsRendered - m_nPolygonsRenderedLastFPSCalc;
                     m_nPolygonsRenderedLastFPSCalc = PolygonsRendered;
 
-                    m_dFPS = (double)m_nFramesSinceLastFPSCalc / (double)m_dElapsedTimeSinceLastFPSCalc;
+                    m_dFPS = (double)m_nFramesSinceLastFPSCalc / m_dElapsedTimeSinceLastFPSCalc;
                     m_dElapsedTimeSinceLastFPSCalc = 0;
                     m_nFramesSinceLastFPSCalc = 0;
                 }
@@ -351,7 +350,7 @@ namespace IxtaLia
                     // The box is moved to the camera position taken from the view matrix, so it
                     // stays centred on the viewer and never appears closer.
                     vSkyBoxFrom = DSMath.FromVectorFromALHViewMatrix(Direct3DDevice.Transform.View);
-                    oWorldTransform = Microsoft.DirectX.Matrix.Translation((float)vSkyBoxFrom.X, (float)vSkyBoxFrom.Y, (float)vSkyBoxFrom.Z);
+                    oWorldTransform = Microsoft.DirectX.Matrix.Translation(vSkyBoxFrom.X, vSkyBoxFrom.Y, vSkyBoxFrom.Z);
 
                     m_oSkyBox.Render(oWorldTransform);
                     Direct3DDevice.Transform.Projection = oUserProjection;

@@ -362,7 +362,7 @@ public class DSGraphicsWrapper {
 						nYPosCenter = Math.Sin(nAngleOfCenter) * nRadius;
 						v3TrgPos = new Vector3((float)(vTrgPos.X + (nTempXPos - nXPosCenter)), (float)(vTrgPos.Y + (nTempYPos - nYPosCenter)), 0f);
 					} else {
-						v3TrgPos = new Vector3((float)vTrgPos.X, (float)vTrgPos.Y, 0f);
+						v3TrgPos = new Vector3(vTrgPos.X, vTrgPos.Y, 0f);
 					}
 					Vector3 oPos = Vector3.TransformCoordinate(v3TrgPos, matInverseTransform);
 					m_oSpriteEngine.Draw(oLoadedTexture.oTexture, rcSrc, Vector3.Empty, oPos, nTempColor);

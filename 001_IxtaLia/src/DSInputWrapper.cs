@@ -1123,16 +1123,16 @@ namespace IxtaLia
 				// The result is cached after the first call. The walk goes up the parents until it
 				// finds a Form, however many classes its own derives through; if the control has
 				// no parent, the control itself is cast to Form.
-				Control oScanner							= (Control)m_oForm;
+				Control oScanner							= m_oForm;
 
 				if (null == m_oTopmostForm)
 				{
 					if (null != m_oForm.Parent)
 					{
-						oScanner							= (Control)m_oForm.Parent;
+						oScanner							= m_oForm.Parent;
 						while (	!(oScanner is System.Windows.Forms.Form) )
 						{
-							oScanner						= (Control)oScanner.Parent;
+							oScanner						= oScanner.Parent;
 						}
 					}
 

@@ -218,7 +218,6 @@ namespace IxtaLia
     	public static string GetGUID(string sPreface)
     	{
     		  string sRet = "";
-    		  System.DateTime oNow = DateTime.Now;
     		  System.Guid oGuidID;
     		try
     		{
@@ -310,12 +309,10 @@ namespace IxtaLia
 		public static string GetFile(string sFileName)
 		{
 			System.IO.StreamReader oStreamReader;
-			string sTemp;
 			string sRet = "";
 
 			oStreamReader = new StreamReader(sFileName);
-			sTemp = oStreamReader.ReadToEnd();
-			sRet = sTemp;
+			sRet = oStreamReader.ReadToEnd();
 			oStreamReader.Close();
 
 			return sRet;

@@ -18,7 +18,7 @@ namespace IxtaLia
         /// the type and the system flag.
         /// </summary>
         private System.Collections.ArrayList m_oParamaters = new System.Collections.ArrayList();
-        private long m_nMsgType = (int)0;
+        private long m_nMsgType = 0;
         private bool m_bSystemMessage = false;
         #endregion
 
@@ -218,10 +218,10 @@ namespace IxtaLia
 
                 // Throws if the first field isn't numeric. It is wrapped in the outer "ParsePacket
                 // Failed" exception.
-                MsgType = (long)System.Convert.ToInt64(sTemp[0]);
+                MsgType = System.Convert.ToInt64(sTemp[0]);
                 // Item 1 must be "True" or "False", as written by bool.ToString() in GetPacket. If
                 // it is absent, sTemp[1] throws.
-                SystemMessage = (bool)System.Convert.ToBoolean(sTemp[1]);
+                SystemMessage = System.Convert.ToBoolean(sTemp[1]);
                 
                 //second itteration is a boolean script to see if this is a system 
                 //message or a user generated msg.  its just true of false.

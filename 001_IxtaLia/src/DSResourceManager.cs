@@ -690,7 +690,7 @@ namespace IxtaLia
                 oCurrTable = (DSGobTable)oGobFile.Tables.GetByIndex(nIndex);
                 if (oCurrTable.TableType == enumTableType.Graphic)
                 {
-                    oLoadedTexture  = LoadTexture(oCurrTable.TableName, (System.IO.Stream)oCurrTable.File, 
+                    oLoadedTexture  = LoadTexture(oCurrTable.TableName, oCurrTable.File, 
                                             Color.FromArgb(oCurrTable.AlphaColor));
                     oLoadedTexture.m_nRealPicLeft = oCurrTable.RealPic_Left;
                     oLoadedTexture.m_nRealPicTop = oCurrTable.RealPic_Top;
@@ -699,7 +699,7 @@ namespace IxtaLia
                 }
                 else if (oCurrTable.TableType == enumTableType.Sound)
                 {
-                    LoadSound(oCurrTable.TableName, (System.IO.Stream)oCurrTable.File, 
+                    LoadSound(oCurrTable.TableName, oCurrTable.File, 
                             oCurrTable.MaxSoundInstances, oCurrTable.SecondsBetweenPlays);
                 }
             }

@@ -234,10 +234,8 @@ namespace IxtaLia
 			
 			int nPaddingLength = 0;
 
-			int nGotoPos = 0;
 			int nElements = 0;
 			int nPos = 0;
-			int nVers = 0;
 
 			System.Collections.ArrayList alValues = new System.Collections.ArrayList();
 			
@@ -252,8 +250,7 @@ namespace IxtaLia
 			DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 4);
 			nPos += 4;
 
-			nVers = (int)DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 6);
-			nVersion = nVers;
+			nVersion = (int)DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 6);
 			nPos += 6;
 
 
@@ -286,8 +283,6 @@ namespace IxtaLia
 					oRetVal = RetreiveVariable(ref oSerializedValues, ref nPos);
 				}
 				
-				nGotoPos++;
-
 				alValues.Add(oRetVal);
 			}
 
@@ -329,8 +324,8 @@ namespace IxtaLia
 				lNeg = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 1);
 				nPos = nPos + 1;
 
-				lIntStorageSize = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 7);
-				nPos = nPos + 7;
+				lIntStorageSize = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, m_cINTLONG_INTSIZESTORAGE_NUMOFBITS);
+				nPos = nPos + m_cINTLONG_INTSIZESTORAGE_NUMOFBITS;
 
 				// The magnitude comes back non-negative; the sign bit is applied below.
 				oRetVal = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, lIntStorageSize);
@@ -355,8 +350,8 @@ namespace IxtaLia
 				lNeg = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 1);
 				nPos = nPos + 1;
 
-				lIntStorageSize = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 7);
-				nPos = nPos + 7;
+				lIntStorageSize = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, m_cDOUBLE_INTSIZESTORAGE_NUMOFBITS);
+				nPos = nPos + m_cDOUBLE_INTSIZESTORAGE_NUMOFBITS;
 
 				oRetVal = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, lIntStorageSize);
 				
@@ -364,12 +359,12 @@ namespace IxtaLia
 
 				nPos += (int)lIntStorageSize;
 
-				lDecStorageSize = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, 7);
-				nPos = nPos + 7;
+				lDecStorageSize = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, m_cDOUBLE_DECSIZESTORAGE_NUMOFBITS);
+				nPos = nPos + m_cDOUBLE_DECSIZESTORAGE_NUMOFBITS;
 
 				oRetVal = DSBitArray.ConvertBitArrayToInt(oSerializedValues, nPos, lDecStorageSize);
 				
-				dNum2 = (double)Convert.ToDouble(oRetVal);
+				dNum2 = Convert.ToDouble(oRetVal);
 
 				nPos += (int)lDecStorageSize;
 
@@ -456,7 +451,7 @@ namespace IxtaLia
 		{
 			get
 			{
-				return (object)m_oPrepValues[m_nCurrentEnumeratorIndex - 1];
+				return m_oPrepValues[m_nCurrentEnumeratorIndex - 1];
 			}
 		}
 
@@ -587,7 +582,7 @@ namespace IxtaLia
 			Object oItem = null;
 			System.Collections.ArrayList oRetVal = null;
 
-			oItem = (object)Get(nIndex);
+			oItem = Get(nIndex);
 
 			if ( GetTypeEnum(oItem) != enumType.List )
 			{

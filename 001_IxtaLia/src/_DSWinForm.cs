@@ -68,7 +68,7 @@ namespace IxtaLia
 		{
 			// Message numbers with no named WindowMessage member still pass through as plain
 			// values.
-			DSNativeMethods.WindowMessage oMsg = (DSNativeMethods.WindowMessage)((int)m.Msg);
+			DSNativeMethods.WindowMessage oMsg = (DSNativeMethods.WindowMessage)m.Msg;
 			try
 			{
 				OnMessageReceived(oMsg);
