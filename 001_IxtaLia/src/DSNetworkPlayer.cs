@@ -22,8 +22,8 @@ namespace IxtaLia
         /// </summary>
         private DateTime m_dtLastPingTime = DateTime.MinValue;
         /// <summary>
-        /// Raw counter values. The shown code doesn't convert them to time; LastPingInSeconds holds
-        /// the result.
+        /// Raw performance-counter values; DSNetworkWrapper turns their difference into
+        /// LastPingInSeconds.
         /// </summary>
         private long m_nPingStartCounter = 0;
         private long m_nPingStopCounter = 0;
