@@ -294,8 +294,6 @@ namespace IxtaLia
         /// </summary>
         private void OnRender()
         {
-            Microsoft.DirectX.Vector3 vFinalCameraTransformView_From = new Microsoft.DirectX.Vector3();
-            Microsoft.DirectX.Vector3 vFinalCameraTransformView_At = new Microsoft.DirectX.Vector3();
             Microsoft.DirectX.Matrix oWorldTransform;
             Microsoft.DirectX.Matrix oUserProjection;
             Microsoft.DirectX.Vector3 vSkyBoxFrom;

@@ -321,7 +321,6 @@ namespace IxtaLia
 		public virtual void Render3D( Device dev )
 		{
 			PointVertex[] verts = null;
-			DSParticle oParticle = null;
 			int curNum = 0;
 			int varyCountInClick = 0;
 			Vector3 vPosition;
@@ -411,7 +410,6 @@ namespace IxtaLia
 			Vector2 oViewUpperLeft)
 		{
 			PointVertex[] verts = null;
-			DSParticle oParticle = null;
 			int curNum = 0;
 			int varyCountInClick = 0;
 

@@ -232,8 +232,6 @@ namespace IxtaLia
 
 			long lEnumType = 0;
 			
-			int nPaddingLength = 0;
-
 			int nElements = 0;
 			int nPos = 0;
 
