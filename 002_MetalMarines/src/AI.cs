@@ -25,7 +25,7 @@ public class AI
     private Game                        m_oGame                                         = null;
     private MetalMarines                m_oApp                                          = null;
 
-    private bool                        m_nHavePlacedBases                              = false;
+    private bool                        m_bHavePlacedBases                              = false;
 
     private ArrayList                   m_naBuildingGobsThatCanBePurchased              = null;
 
@@ -87,12 +87,12 @@ public class AI
         long                    nPriceOfItem = 0;
 
 
-        int                     nNumBuildings = 0;
+        int                     nBuildingIdx = 0;
 
         string                  sErr = "";
         DSSortedList            oAttackingSquares = null;
         DSSortedList            oMissleAttacks = null;
-        ArrayList               a_oBoolColToCheck = null;
+        ArrayList               naLauncherKeys = null;
         MissleAttack            oMissleAttack = null;
         MMAttack                oMMAttack = null;
         Island                  oHumanIsland = null;
@@ -113,11 +113,11 @@ public class AI
         }
 
         // Next thing we will do is place the bases
-        if (!m_nHavePlacedBases)
+        if (!m_bHavePlacedBases)
         {
             // Set before placing so this block runs only once, even if fewer bases than wanted
             // fit.
-            m_nHavePlacedBases = true;
+            m_bHavePlacedBases = true;
 
             nBasesAdded = (long)oAIsIsland.MaxBasesToPlace - (long)oAIsIsland.GetNumberOfBasesOnIsland() ;
 
@@ -173,9 +173,9 @@ public class AI
 
                     // GetRnd is passed Count-1, so an empty list would give a bad index; that is
                     // caught below and only this step is skipped.
-                    nNumBuildings = DSMisc.GetRnd(0, m_naBuildingGobsThatCanBePurchased.Count-1);
+                    nBuildingIdx = DSMisc.GetRnd(0, m_naBuildingGobsThatCanBePurchased.Count-1);
 
-                    nBuildingKeyToBuild =  (long)m_naBuildingGobsThatCanBePurchased[nNumBuildings];
+                    nBuildingKeyToBuild =  (long)m_naBuildingGobsThatCanBePurchased[nBuildingIdx];
 
                     nPriceOfItem = Game.GetPriceOfBuilding(nBuildingKeyToBuild);
 
@@ -224,9 +224,9 @@ public class AI
 
                 if (oHumanIsland != null)
                 {
-                    a_oBoolColToCheck = GetGobsThatCanDo( Game.m_cGOB_BLDSTATS_FIRESMM_CLMN);
+                    naLauncherKeys = GetGobsThatCanDo( Game.m_cGOB_BLDSTATS_FIRESMM_CLMN);
 
-                    oAttackingSquares = GetMySquares(oAIsIsland, a_oBoolColToCheck);
+                    oAttackingSquares = GetMySquares(oAIsIsland, naLauncherKeys);
 
 
                     // Only the first level+1 armed launchers are tried, in the sorted list's
@@ -281,9 +281,9 @@ public class AI
 
                 if (oHumanIsland != null)
                 {
-                    a_oBoolColToCheck = GetGobsThatCanDo( Game.m_cGOB_BLDSTATS_FIRESMISSLES_CLMN);
+                    naLauncherKeys = GetGobsThatCanDo( Game.m_cGOB_BLDSTATS_FIRESMISSLES_CLMN);
 
-                    oAttackingSquares = GetMySquares(oAIsIsland, a_oBoolColToCheck);
+                    oAttackingSquares = GetMySquares(oAIsIsland, naLauncherKeys);
 
                     // Unlike Metal Marines, every one of the first level+1 launchers fires in the
                     // same round.
@@ -343,9 +343,9 @@ public class AI
 
                 if (oHumanIsland != null)
                 {
-                    a_oBoolColToCheck = GetGobsThatCanDo( Game.m_cGOB_BLDSTATS_FIRESANTIMATTER);
+                    naLauncherKeys = GetGobsThatCanDo( Game.m_cGOB_BLDSTATS_FIRESANTIMATTER);
 
-                    oAttackingSquares = GetMySquares(oAIsIsland, a_oBoolColToCheck);
+                    oAttackingSquares = GetMySquares(oAIsIsland, naLauncherKeys);
 
                     // Only the first armed antimatter launcher fires each round; the break below
                     // ends the loop after one pass.
@@ -603,7 +603,7 @@ public class AI
         object                  e = null;
         DSGobTable              oTable = null;
 
-        ArrayList               naGobsThatCanFireMM = new ArrayList();
+        ArrayList               naGobsThatCanDo = new ArrayList();
 
         oTable = Game.GobFile.GetTable(Game.m_cGOB_BLDSTATS_TABLE);
 
@@ -617,18 +617,18 @@ public class AI
             {
                 nKey = (long)oTable.GetData(Game.m_cGOB_BLDSTATS_BLDKEY_CLMN, (long)x);
 
-                naGobsThatCanFireMM.Add(nKey);
+                naGobsThatCanDo.Add(nKey);
             }
         }
 
-        return naGobsThatCanFireMM;
+        return naGobsThatCanDo;
     }
 
 
     private ArrayList GetListOfPurchaseAbleBuildings()
     {
         long                        nKey = -1;
-        bool                        bCanTBuilt = false;
+        bool                        bCanBeBuilt = false;
         bool                        bFiresAntimatter = false;
         DSGobTable                  oTable = null;
 
@@ -640,11 +640,11 @@ public class AI
         {
             // Antimatter buildings are left out of what the AI buys, so it only has antimatter
             // weapons if they are placed some other way.
-            bCanTBuilt      = (bool)oTable.GetData(Game.m_cGOB_BLDSTATS_CANBEBUILT_CLMN, (long)x);
+            bCanBeBuilt     = (bool)oTable.GetData(Game.m_cGOB_BLDSTATS_CANBEBUILT_CLMN, (long)x);
             bFiresAntimatter= (bool)oTable.GetData(Game.m_cGOB_BLDSTATS_FIRESANTIMATTER, (long)x);
 
             // Hey, this computer can't built Antimatter missles, only let them buy cool stuff.
-            if (bCanTBuilt && !bFiresAntimatter)
+            if (bCanBeBuilt && !bFiresAntimatter)
             {
                 nKey = (long)oTable.GetData(Game.m_cGOB_BLDSTATS_BLDKEY_CLMN, (long)x);
 

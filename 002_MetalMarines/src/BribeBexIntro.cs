@@ -72,17 +72,17 @@ public class BribeBexIntro
 
     public void Render2DAfterForms()
     {
-        Rectangle                   rSrcRect = Rectangle.Empty;
-        LoadedTexture               a_oLd = null;
+        Rectangle                   rFadeRect = Rectangle.Empty;
+        LoadedTexture               oLogoTexture = null;
 
         if (!m_bDoneWithIntro)
         {
-            a_oLd = DSResourceManager.GetGlobalInstance().GetLoadedTexture(m_cBMP_DSMETAL);
+            oLogoTexture = DSResourceManager.GetGlobalInstance().GetLoadedTexture(m_cBMP_DSMETAL);
 
             // Centres the logo by removing half its size from the middle of the screen.
             m_oGraphicsWrapper.RenderTexture2D(m_cBMP_DSMETAL, 
                 System.Drawing.Rectangle.Empty, 
-                new System.Drawing.Rectangle((int)(m_oGraphicsWrapper.ScreenWidth/2-((float)a_oLd.Size.X/2)), (int)(m_oGraphicsWrapper.ScreenHeight/2-((float)a_oLd.Size.Y/2)),0,0), 
+                new System.Drawing.Rectangle((int)(m_oGraphicsWrapper.ScreenWidth/2-((float)oLogoTexture.Size.X/2)), (int)(m_oGraphicsWrapper.ScreenHeight/2-((float)oLogoTexture.Size.Y/2)),0,0), 
                 new Vector2(), 
                 0,
                 0,
@@ -92,10 +92,10 @@ public class BribeBexIntro
             if (m_bFadeStarted)
             {
                 // Covers twice the screen size so the overlay fills the whole view.
-                rSrcRect = new System.Drawing.Rectangle(0,0,m_oGraphicsWrapper.ScreenWidth*2, m_oGraphicsWrapper.ScreenHeight*2);
+                rFadeRect = new System.Drawing.Rectangle(0,0,m_oGraphicsWrapper.ScreenWidth*2, m_oGraphicsWrapper.ScreenHeight*2);
                 m_oGraphicsWrapper.RenderTexture2D(m_cBMP_GREY, 
                     System.Drawing.Rectangle.Empty, 
-                    rSrcRect, 
+                    rFadeRect, 
                     new Vector2(), 
                     0,
                     m_nFadeAmount,

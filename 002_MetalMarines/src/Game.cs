@@ -63,9 +63,9 @@ namespace MetalMarines
 			public static string m_cGOB_BLDSTATS_AABASEBOOST_CLMN = "AA Base Boost";
 			public static string m_cGOB_BLDSTATS_AALOSSPERSQUARE_CLMN = "AA Loss Per Square";
 			public static string m_cGOB_BLDSTATS_RADAREFFECT_CLMN = "Radar Effect";
-			public static string m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE = "GT 1 Square Parent Building Key";
-			public static string m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE = "GT 1 Square Parent Delta X";
-			public static string m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE = "GT 1 Square Parent Delta Y";
+			public static string m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN = "GT 1 Square Parent Building Key";
+			public static string m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN = "GT 1 Square Parent Delta X";
+			public static string m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN = "GT 1 Square Parent Delta Y";
 			public static string m_cGOB_BLDSTATS_FIRESANTIMATTER = "Fires Antimatter";
 			public static string m_cGOB_BLDSTATS_EXPLOSIONRADIUS = "Explosion Radius";
 
@@ -317,7 +317,7 @@ namespace MetalMarines
 			Island oAttackingIsland = null;
 			Island oMyIsland = null;
 			Rectangle[] nsMissleSmokePositions = null;
-			Rectangle nMisslePositionRect, nMMShipPositionRect, nAAShotPositionRect, nAAFirePositionRect, nMisslHitsPosition;
+			Rectangle nMisslePositionRect, nMMShipPositionRect, nAAShotPositionRect, nAAFirePositionRect, nAntiMatterSrcRect;
 			MissleAttack oMissleAttack = null;
 			structAAFire oAAFire;
 			LoadedTexture oTexture = null;
@@ -352,18 +352,18 @@ namespace MetalMarines
 						// dropping texture.
 						if(oMissleAttack.PercentAlongPath < 66)
 						{
-							nMisslHitsPosition = GetSrcRectForAntiMatter(DSMisc.GetRnd(0,1));
-							nMisslHitsPosition.Height = nMisslePositionRect.Height;
+							nAntiMatterSrcRect = GetSrcRectForAntiMatter(DSMisc.GetRnd(0,1));
+							nAntiMatterSrcRect.Height = nMisslePositionRect.Height;
 						}
 						else
-							nMisslHitsPosition = Rectangle.Empty;
+							nAntiMatterSrcRect = Rectangle.Empty;
 						
 
 						if(sMissleGraphicKey.Length > 0)
 						{
 
 							m_oGameEngine.RenderTexture2D(sMissleGraphicKey,
-								nMisslHitsPosition,
+								nAntiMatterSrcRect,
 								nMisslePositionRect,
 								new Vector2(),
 								0,
@@ -995,7 +995,7 @@ namespace MetalMarines
 		public void Advance(double nElapsedTime)
 		{
 			DSSortedList oMissles = null;
-			DSSortedList oAAShotsCloseToTarget = null;
+			DSSortedList oSquaresAlreadyDamaged = null;
 			structAAFire oAAFire;
 			MissleAttack oMissleAttack = null;
 			MMAttack oMetalMarineAttack = null;
@@ -1005,9 +1005,9 @@ namespace MetalMarines
 			Explosion oExplosion = null;
 			Square oTrgtSqr = null;
 			Point[] nSquaresInRadius;
-			string sAAExplosionKey = "";
+			string sAAFireKey = "";
 			string sBldExplosionKey = "";
-			long lCurrentAAShotIdx = -1;
+			long nPercWhereHit = -1;
 			double nTimeToDelayBldExplosion = 0;
 			AI oTrgtIslandsAI = null;
 			AI oSrcIslandsAI = null;
@@ -1072,7 +1072,7 @@ namespace MetalMarines
 				// no impact on the island. In both cases the attack is removed below.
 				if(oMissleAttack.PercentAlongPath > 100)
 				{
-					if(oMissleAttack.GetsHit(ref lCurrentAAShotIdx) == true)
+					if(oMissleAttack.GetsHit(ref nPercWhereHit) == true)
 					{
 						//Should not have missle explosion on island
 					}
@@ -1091,7 +1091,7 @@ namespace MetalMarines
 							sBldExplosionKey = AddExplosion("", oMissleAttack.TargetIslandGlobalID, oMissleAttack.TargetX, oMissleAttack.TargetY, enumExplosionType.Building, false, true);
 						
 						//Damage everything inside the explosion radius
-						oAAShotsCloseToTarget = new DSSortedList();
+						oSquaresAlreadyDamaged = new DSSortedList();
 						oPoint = Point.Empty;
 						bFound = false;
 						int x = 0;
@@ -1102,13 +1102,13 @@ namespace MetalMarines
 							{
 								// Buildings can span several squares. Once any square of a
 								// composite building is hit, every part of that building is
-								// recorded in oAAShotsCloseToTarget, so the building takes damage
+								// recorded in oSquaresAlreadyDamaged, so the building takes damage
 								// only once per impact even when several of its squares are in the
 								// radius. Keys are just a running counter.
 								bFound = false;
-								for(int qIdx = 0; qIdx < oAAShotsCloseToTarget.Count; qIdx++)
+								for(int qIdx = 0; qIdx < oSquaresAlreadyDamaged.Count; qIdx++)
 								{
-									oPoint = (Point)oAAShotsCloseToTarget.GetByIndex(qIdx);
+									oPoint = (Point)oSquaresAlreadyDamaged.GetByIndex(qIdx);
 									if(oTrgtSqr.X == oPoint.X && oTrgtSqr.Y == oPoint.Y)
 										bFound = true;
 								}
@@ -1118,7 +1118,7 @@ namespace MetalMarines
 									DSSortedList oCompositeBldg = oTrgtIsland.GetCompositeBuilding(oTrgtSqr.X, oTrgtSqr.Y);
 									for(int qIdx = 0; qIdx < oCompositeBldg.Count; qIdx ++)
 									{
-										oAAShotsCloseToTarget.Add(x.ToString(), oCompositeBldg.GetByIndex(qIdx));
+										oSquaresAlreadyDamaged.Add(x.ToString(), oCompositeBldg.GetByIndex(qIdx));
 										x ++;
 									}
 
@@ -1179,9 +1179,9 @@ namespace MetalMarines
 						if(oAAFire.m_bLaunchSoundFired == false && oMissleAttack.PercentAlongPath >= (oAAFire.m_nPercToHitAt - 20))
 						{
 							oAAFire.m_bLaunchSoundFired = true;
-							sAAExplosionKey = (string)oMissleAttack.AAFire.GetKey(qAAShot);
+							sAAFireKey = (string)oMissleAttack.AAFire.GetKey(qAAShot);
 							oMissleAttack.AAFire.RemoveAt(qAAShot);
-							oMissleAttack.AAFire.Add(sAAExplosionKey, oAAFire);
+							oMissleAttack.AAFire.Add(sAAFireKey, oAAFire);
 							m_oGameEngine.DirectSound.PlaySound(Game.m_cGOB_SOUND_AALAUNCH);
 						}
 					}
@@ -1223,7 +1223,7 @@ namespace MetalMarines
 					}
 											
 					//If they landed and were away for too long, send a tell to the recipients to send their metal marines home   
-					if(oMetalMarineAttack.Landed == true && (oMetalMarineAttack.PercentAlongPath > 100 || oMetalMarineAttack.PercSinceLastActed > 10))
+					if(oMetalMarineAttack.Landed == true && (oMetalMarineAttack.PercentAlongPath > 100 || oMetalMarineAttack.TimeSinceLastActed > 10))
 					{
 						m_oApp.SendMMHome(oMetalMarineAttack, true);
 						MMAttackIsOver(oMetalMarineAttack.GlobalID, true);
@@ -1342,7 +1342,7 @@ namespace MetalMarines
 			MMIslandForm oMMAttackGUI = null;
 			Island oSrcIsland = null;
 			Square oSrcSqr = null;
-			long pegBetweenStrengths = 0;
+			long nPercWhereHit = 0;
 			double nAngle = 0;
 
 			//Remove the graphic of the attack
@@ -1353,8 +1353,8 @@ namespace MetalMarines
 				//Get location of where to place the explosion
 				if(oMMAttack.Launched == true && oMMAttack.Landed == false)
 				{//They died in transit
-					oMMAttack.GetsHit(ref pegBetweenStrengths);
-					oAttackLocation = GetMMShipScreenPos(oMMAttack, pegBetweenStrengths / 100d, ref nAngle);
+					oMMAttack.GetsHit(ref nPercWhereHit);
+					oAttackLocation = GetMMShipScreenPos(oMMAttack, nPercWhereHit / 100d, ref nAngle);
 					oAttackLocation = new Rectangle(oAttackLocation.X - 20, oAttackLocation.Y + 20, oAttackLocation.Width, oAttackLocation.Height);
 				}
 				else
@@ -1828,8 +1828,8 @@ namespace MetalMarines
 			double nYTrgt = 0;
 			double nXAASrc = 0;
 			double nYAASrc = 0;
-			double nXTrgt_GraphicSpace;
-			double nYTrgt_GraphicSpace;
+			double nYTrgtOddColOffset;
+			double nYAASrcOddColOffset;
 			double nRadAngle = 0;
 			double nRadAngleDiff = 0;
 			double nDist = 0;
@@ -1837,19 +1837,19 @@ namespace MetalMarines
 			int nSqAACanHit = 0;
 
 			nChanceAAHits = 0;
-			nXTrgt_GraphicSpace = 0;
+			nYTrgtOddColOffset = 0;
 			// Odd columns are drawn half a square lower. This puts both squares in pixel space.
 			// For example, column 3, row 2 gives x = 93 and y = 64 + 16 = 80.
 			if(nTargetX % 2 != 0)
-				nXTrgt_GraphicSpace = (float)(Game.m_cSQRH_TRN) / 2f;
+				nYTrgtOddColOffset = (float)(Game.m_cSQRH_TRN) / 2f;
 			nXTrgt = Game.m_cSQRW_TRN / 2f * nTargetX;
-			nYTrgt = Game.m_cSQRH_TRN * nTargetY + nXTrgt_GraphicSpace;
+			nYTrgt = Game.m_cSQRH_TRN * nTargetY + nYTrgtOddColOffset;
 
-			nYTrgt_GraphicSpace = 0;
+			nYAASrcOddColOffset = 0;
 			if(oAASquare.X % 2 != 0)
-				nYTrgt_GraphicSpace = (float)(Game.m_cSQRH_TRN) / 2f;
+				nYAASrcOddColOffset = (float)(Game.m_cSQRH_TRN) / 2f;
 			nXAASrc = Game.m_cSQRW_TRN / 2f * oAASquare.X;
-			nYAASrc = Game.m_cSQRH_TRN * oAASquare.Y + nYTrgt_GraphicSpace;
+			nYAASrc = Game.m_cSQRH_TRN * oAASquare.Y + nYAASrcOddColOffset;
 
 			nRadAngle = DSMath.CalculateRadAngle(nXTrgt, nYAASrc, nXAASrc, nYTrgt);
 			if(oTargetIsland.Direction == 0)
@@ -2543,7 +2543,7 @@ namespace MetalMarines
 		}
 
 		//----------------------------------------------------------------------
-		public static void GetSquareFromScrPos(Island oIsland, Vector2 vScreenPos, ref long nScreenX, ref long nScreenY)
+		public static void GetSquareFromScrPos(Island oIsland, Vector2 vScreenPos, ref long nX, ref long nY)
 		{
 			//Vortex logic x = y2 - y1 / .5
 			//				y = .5(x2 - x1)
@@ -2613,8 +2613,8 @@ namespace MetalMarines
 
 			// Combines the two diagonal strip counts back into the offset column/row layout used
 			// by GetAbsoluteTerrainPosFromSquare.
-			nScreenX = nFoundX * 2 + System.Math.Abs(nFoundX - nFoundY);
-			nScreenY = System.Math.Abs(nFoundX - nFoundY)/ 2;
+			nX = nFoundX * 2 + System.Math.Abs(nFoundX - nFoundY);
+			nY = System.Math.Abs(nFoundX - nFoundY)/ 2;
 		}
 
 		//----------------------------------------------------------------------

@@ -113,11 +113,11 @@ namespace MetalMarines
 
 			for (int i = 0; i < oGobTable.RowCount; i++)
 			{
-				oParentKey = oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE, i);
+				oParentKey = oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN, i);
 				if (oParentKey != null && oParentKey is DBNull == false && (long)oParentKey == nGobBuildingKey)
 				{
-					oPoint = Game.MoveUpRight((long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE, i), nX, nY);
-					oPoint = Game.MoveUpLeft((long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE, i) * -1, oPoint.X, oPoint.Y);
+					oPoint = Game.MoveUpRight((long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN, i), nX, nY);
+					oPoint = Game.MoveUpLeft((long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN, i) * -1, oPoint.X, oPoint.Y);
 					oParts.Add(oPoint.X + "," + oPoint.Y, GetSquare(oPoint.X, oPoint.Y) == null ? null : oGobTable.GetData(Game.m_cGOB_BLDSTATS_BLDKEY_CLMN, i));
 				}
 			}
@@ -187,12 +187,12 @@ namespace MetalMarines
 			if (oSquare == null || oSquare.GobBuildingKey < 0 || oSquare.SquareStatus == enumSquareStatus.Empty)
 				return oSquares;
 
-			oParentKey = Game.GetBldStat(oSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE);
+			oParentKey = Game.GetBldStat(oSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN);
 			if (oParentKey == null || oParentKey is DBNull)
 				return oSquares;
 
-			oParent = Game.MoveUpRight((long)Game.GetBldStat(oSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE) * -1, nX, nY);
-			oParent = Game.MoveUpLeft((long)Game.GetBldStat(oSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE), oParent.X, oParent.Y);
+			oParent = Game.MoveUpRight((long)Game.GetBldStat(oSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN) * -1, nX, nY);
+			oParent = Game.MoveUpLeft((long)Game.GetBldStat(oSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN), oParent.X, oParent.Y);
 
 			oParts = GetSquaresOfBuilding((long)oParentKey, oParent.X, oParent.Y);
 			for (int i = 0; i < oParts.Count; i++)

@@ -42,7 +42,7 @@ namespace MetalMarines
 		private bool m_bLaunched = false;
 		private bool m_bLanded = false;
 		private double m_nPercentAlongPath = 0;
-		private double m_nPercSinceLastActed = 0;
+		private double m_nTimeSinceLastActed = 0;
 		private double m_nLastSent = 0;
 		private long m_nDirection = 0;
 		private long m_nAnimationCell = 0;
@@ -82,7 +82,7 @@ namespace MetalMarines
 				{
 					m_bLanded = true;
 					m_nPercentAlongPath = 0;
-					m_nPercSinceLastActed = 0;
+					m_nTimeSinceLastActed = 0;
 				}
 				return;
 			}
@@ -158,10 +158,10 @@ namespace MetalMarines
 			if(oTarget == null)
 			{
 				if(m_oGame == null || m_oGame.Debug_MMNeverReturnHome == false)
-					m_nPercSinceLastActed += nElapsedTime;
+					m_nTimeSinceLastActed += nElapsedTime;
 				return;
 			}
-			m_nPercSinceLastActed = 0;
+			m_nTimeSinceLastActed = 0;
 
 			if(nBestDist <= Game.m_nLANDCOMBAT_MAXRANGE / 2)
 			{
@@ -231,7 +231,7 @@ namespace MetalMarines
 				m_bLaunched + m_cMMATTACK_SEP +
 				m_bLanded + m_cMMATTACK_SEP +
 				m_nPercentAlongPath + m_cMMATTACK_SEP +
-				m_nPercSinceLastActed + m_cMMATTACK_SEP +
+				m_nTimeSinceLastActed + m_cMMATTACK_SEP +
 				m_nDirection + m_cMMATTACK_SEP +
 				m_nAnimationCell + m_cMMATTACK_SEP +
 				m_bFiring + m_cMMATTACK_SEP +
@@ -261,7 +261,7 @@ namespace MetalMarines
 			m_bLaunched = Convert.ToBoolean(saFields[13]);
 			m_bLanded = Convert.ToBoolean(saFields[14]);
 			m_nPercentAlongPath = Convert.ToDouble(saFields[15]);
-			m_nPercSinceLastActed = Convert.ToDouble(saFields[16]);
+			m_nTimeSinceLastActed = Convert.ToDouble(saFields[16]);
 			m_nDirection = Convert.ToInt64(saFields[17]);
 			m_nAnimationCell = Convert.ToInt64(saFields[18]);
 			m_bFiring = Convert.ToBoolean(saFields[19]);
@@ -359,10 +359,10 @@ namespace MetalMarines
 			get { return m_nPercentAlongPath; }
 			set { m_nPercentAlongPath = value; }
 		}
-		public double PercSinceLastActed
+		public double TimeSinceLastActed
 		{
-			get { return m_nPercSinceLastActed; }
-			set { m_nPercSinceLastActed = value; }
+			get { return m_nTimeSinceLastActed; }
+			set { m_nTimeSinceLastActed = value; }
 		}
 		public double LastSent
 		{

@@ -54,8 +54,8 @@ namespace MetalMarines
 		/// within 300 ms counts as a double click.
 		/// </summary>
 		private DateTime m_dtLastMouseDown = DateTime.MinValue;
-		private long m_dtLastMouseDownX = 0;
-		private long m_dtLastMouseDownY = 0;
+		private long m_nLastMouseDownX = 0;
+		private long m_nLastMouseDownY = 0;
 		private bool m_bFormHasBeenPositioned			= false;
 		private bool m_bDraggingIsland					= false;
 		private Vector2 m_vDragMouseDown				= Vector2.Empty;
@@ -335,8 +335,8 @@ namespace MetalMarines
 			int nTerrainKeyAtSquare					= 0;
 			object nGobVal							= null;
 			long nDraggingBuildingBldKey			= 0;
-			long nScreenX							= 0;
-			long nScreenY							= 0;
+			long nMouseSquareX						= 0;
+			long nMouseSquareY						= 0;
 			bool isHidingBuilding					= false;
 			Island oOurIsland						= null;
 			Island oMyIslandOnTeam					= null;
@@ -429,7 +429,7 @@ namespace MetalMarines
 				if (nStartX % 2 == 1)
 					--nStartX;
 
-				GetSquareFromScrPos(m_oGameEngine.MouseCursor, ref nScreenX, ref nScreenY);
+				GetSquareFromScrPos(m_oGameEngine.MouseCursor, ref nMouseSquareX, ref nMouseSquareY);
 
 				nLapStart = DSMisc.GetQueryPerformanceCounter();
 				nPreTime = nLapStart - nStartTimer;
@@ -758,15 +758,15 @@ namespace MetalMarines
 						// deltas. If no rows match, the single sprite is drawn.
 						for (int i = 0; i < oGobTable.RowCount; i++)
 						{
-							oGobKey = oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE, i);
+							oGobKey = oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN, i);
 							if (oGobKey != null && oGobKey.GetType().ToString() != "System.DBNull")
 							{
 								nMatchingGobKey = (long)oGobKey;
 								if (nMatchingGobKey == nDragingBuildingBldKey)
 								{
 									bBaseAlreadyPlaced = true;
-									nCenterDeltaX = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE, i);
-									nCenterDeltaY = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE, i);
+									nCenterDeltaX = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN, i);
+									nCenterDeltaY = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN, i);
 									nGobKeyForDrag = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_BLDKEY_CLMN, i);
 
 									oCenterSquare = Game.MoveUpRight(nCenterDeltaX, nX, nY);
@@ -906,7 +906,7 @@ namespace MetalMarines
 		// This converts a point on screen (i.e. from mouse coords then sets nX/nY 
 		// to the equivalient x/y for the square.
 		//----------------------------------------------------------------------------------
-		public void GetSquareFromScrPos(Vector2 vScreenPos, ref long nScreenX, ref long nScreenY)
+		public void GetSquareFromScrPos(Vector2 vScreenPos, ref long nX, ref long nY)
 		{
 			Rectangle oVisibleWindowRect			= new Rectangle(0, 0, 0, 0);
 			float skewangle							= 0;
@@ -990,8 +990,8 @@ namespace MetalMarines
 
 			// Converts diamond-axis coordinates back to the zigzag column and row layout used by
 			// the island.
-			nScreenX = nSquareX * 2 + Math.Abs(nSquareX - nSquareY);
-			nScreenY = Math.Abs(nSquareX - nSquareY) / 2;
+			nX = nSquareX * 2 + Math.Abs(nSquareX - nSquareY);
+			nY = Math.Abs(nSquareX - nSquareY) / 2;
 		}
 
 		//----------------------------------------------------------------------------------
@@ -1012,10 +1012,10 @@ namespace MetalMarines
 		{
 			Rectangle oRect						= new Rectangle(0, 0, 0, 0);
 			Rectangle oVisibleWindowRect		= new Rectangle(0, 0, 0, 0);
-			double x							= 0;
-			double mmxHappy						= 0, scaleHorz;
-			double y							= 0;
-			double mmyHappy						= 0, scaleVert;
+			double nMax_X_In_ScrPxl				= 0;
+			double min_Horz_ScrollPos			= 0, scaleHorz;
+			double nMax_Y_In_ScrPxl				= 0;
+			double min_Vert_ScrollPos			= 0, scaleVert;
 			double nHorz						= Game.m_cSQRW_TRN * m_nZoomFactor;
 			double nVert						= Game.m_cSQRH_TRN * m_nZoomFactor;
 			int nWidth							= m_oIsland.Width - 1;
@@ -1026,29 +1026,29 @@ namespace MetalMarines
 
 			// The scroll offset maps the track position onto the part of the map outside the view,
 			// plus half a tile. It is floored so tiles do not shimmer as you scroll.
-			x = nWidth * (nHorz / 2.0) - oVisibleWindowRect.Width;
+			nMax_X_In_ScrPxl = nWidth * (nHorz / 2.0) - oVisibleWindowRect.Width;
 
 			if (m_oHorzScrollBarControl.EndRange - m_oHorzScrollBarControl.PageSize == 0)
 			{
-				mmxHappy = nHorz / 2.0;
+				min_Horz_ScrollPos = nHorz / 2.0;
 			}
 			else
 			{
 				scaleHorz = m_oHorzScrollBarControl.TrackPosition / (float)( m_oHorzScrollBarControl.EndRange - m_oHorzScrollBarControl.PageSize);
-				mmxHappy = x * scaleHorz + nHorz / 2.0;
-				mmxHappy = Math.Floor(mmxHappy);
+				min_Horz_ScrollPos = nMax_X_In_ScrPxl * scaleHorz + nHorz / 2.0;
+				min_Horz_ScrollPos = Math.Floor(min_Horz_ScrollPos);
 			}
 
-			y = nHeight * nVert + nVert / 2.0 - oVisibleWindowRect.Height;
+			nMax_Y_In_ScrPxl = nHeight * nVert + nVert / 2.0 - oVisibleWindowRect.Height;
 			if (m_oVertScrollBarControl.EndRange - m_oVertScrollBarControl.PageSize == 0)
 			{
-				mmyHappy = nVert / 2.0;
+				min_Vert_ScrollPos = nVert / 2.0;
 			}
 			else
 			{
 				scaleVert = m_oVertScrollBarControl.TrackPosition / (float)(m_oVertScrollBarControl.EndRange - m_oVertScrollBarControl.PageSize);
-				mmyHappy = y * scaleVert + nVert / 2.0;
-				mmyHappy = Math.Floor(mmyHappy);
+				min_Vert_ScrollPos = nMax_Y_In_ScrPxl * scaleVert + nVert / 2.0;
+				min_Vert_ScrollPos = Math.Floor(min_Vert_ScrollPos);
 			}
 
 			nOnCenterXRow = 0;
@@ -1058,8 +1058,8 @@ namespace MetalMarines
 				nOnCenterXRow = (float)(nVert / 2.0);
 			}
 
-			oRect.X = (int)Math.Floor(Location.X + m_nUpperLeftX + (nHorz / 2) * nX + m_cBorder_LeftWidth - mmxHappy);
-			oRect.Y = (int)Math.Floor(Location.Y + m_nUpperLeftY + nVert * nY + nOnCenterXRow + m_cBorder_TopWidth - mmyHappy);
+			oRect.X = (int)Math.Floor(Location.X + m_nUpperLeftX + (nHorz / 2) * nX + m_cBorder_LeftWidth - min_Horz_ScrollPos);
+			oRect.Y = (int)Math.Floor(Location.Y + m_nUpperLeftY + nVert * nY + nOnCenterXRow + m_cBorder_TopWidth - min_Vert_ScrollPos);
 			oRect.Width = (int)Math.Floor(Game.m_cSQRW_TRN * m_nZoomFactor);
 			oRect.Height = (int)Math.Floor(Game.m_cSQRH_TRN * m_nZoomFactor);
 
@@ -1172,12 +1172,12 @@ namespace MetalMarines
 			string message						= "";
 			string sPaymentMessage				= "";
 			bool bIsAntiMatter					= false;
-			bool isResearching					= false;
+			bool bFired							= false;
 			bool isDragging						= false;
 			bool bAttackLaunched				= false;
 			bool isBuilding						= false;
-			long nR								= 0;
-			long nC								= 0;
+			long nSquareX						= 0;
+			long nSquareY						= 0;
 			long nBldBeingDragged				= -1;
 			long nGobBuildingKey				= -1;
 			long nCost							= 0;
@@ -1186,7 +1186,7 @@ namespace MetalMarines
 			MMAttack oAttack					= null;
 			MMIslandForm oIslandForm			= null;
 			MMPlaceBaseForm oDragSource			= null;
-			DSSortedList oSquares				= null;
+			DSSortedList oMissleAttacks			= null;
 			DSSortedList oCompositeBld			= null;
 			MissleAttack oMissleAttack			= null;
 			Point oPos							= new Point(0, 0);
@@ -1195,7 +1195,7 @@ namespace MetalMarines
 
 			try
 			{
-				GetSquareFromScrPos(m_oGameEngine.MouseCursor, ref nR, ref nC);
+				GetSquareFromScrPos(m_oGameEngine.MouseCursor, ref nSquareX, ref nSquareY);
 				m_oApp.DSGameEngine.DirectInput.GetKeyboardState(ref aKeyboardState);
 
 				oIslandForm = m_oApp.GetMyIsland();
@@ -1210,9 +1210,9 @@ namespace MetalMarines
 						nBldBeingDragged = MMPurchaseForm.GetDragingPurchase(m_oForms);
 						// Composite buildings mark all their squares as Built. Single-square
 						// buildings mark only their own.
-						m_oIsland.SetSquare(nBldBeingDragged, nR, nC);
+						m_oIsland.SetSquare(nBldBeingDragged, nSquareX, nSquareY);
 
-						oCurrentSquare = m_oIsland.GetSquare(nR, nC);
+						oCurrentSquare = m_oIsland.GetSquare(nSquareX, nSquareY);
 						oCurrentSquare.Strength = (double)Game.GetBldStat(nBldBeingDragged, Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
 
 						oCompositeBld = m_oIsland.GetCompositeBuilding(oCurrentSquare.X, oCurrentSquare.Y);
@@ -1234,17 +1234,17 @@ namespace MetalMarines
 						// Check if its a new terrain being placed.
 						//-------------------------------------------------------------------
 						nGobBuildingKey = MMPlaceTerrainForm.GetDragingTerrain(m_oForms);
-						m_oIsland.GetSquare(nR, nC).SquareType = (int)nGobBuildingKey;
+						m_oIsland.GetSquare(nSquareX, nSquareY).SquareType = (int)nGobBuildingKey;
 					}
 				}
 				else if (MMPlaceBaseForm.IsDragingBasePlacement(m_oForms) && m_oIsland.IsMyIsland())
 				{
 
-					if (m_oIsland.CanBuildOnSquare(Game.m_cGOB_BASE_KEY, nR, nC))
+					if (m_oIsland.CanBuildOnSquare(Game.m_cGOB_BASE_KEY, nSquareX, nSquareY))
 					{
 						oDragSource = ((MMPlaceBaseForm)m_oForms.GetForm(Game.m_cFRM_BASEPLACE));
 						--oDragSource.BasesToPlace;
-						oCurrentSquare = m_oIsland.GetSquare(nR, nC);
+						oCurrentSquare = m_oIsland.GetSquare(nSquareX, nSquareY);
 						oCurrentSquare.SetSquare(Game.m_cGOB_BASE_KEY);
 						m_oGameEngine.DirectSound.PlaySound(Game.m_cGOB_SOUND_BASEPLACE);
 						// Placing the last base finishes base placement for client and host.
@@ -1260,7 +1260,7 @@ namespace MetalMarines
 				{
 					nBldBeingDragged = MMPurchaseForm.GetDragingPurchase(m_oForms);
 					nCost = Convert.ToInt64(Game.GetBldStat(nBldBeingDragged, Game.m_cGOB_BLDSTATS_COST_CLMN));
-					if (m_oIsland.CanBuildOnSquare(nBldBeingDragged, nR, nC) == false)
+					if (m_oIsland.CanBuildOnSquare(nBldBeingDragged, nSquareX, nSquareY) == false)
 					{
 						m_oApp.UpdateStatus(Game.m_cALERT_ACTION + "Unable to build on this square");
 						m_oGameEngine.DirectSound.PlaySound(Game.m_cGOB_SOUND_CANTBUILD);
@@ -1284,9 +1284,9 @@ namespace MetalMarines
 						if (sPaymentMessage.Length > 0)
 							m_oApp.UpdateStatus(Game.m_cALERT_MONEY + sPaymentMessage);
 
-						oCurrentSquare = m_oIsland.GetSquare(nR, nC);
+						oCurrentSquare = m_oIsland.GetSquare(nSquareX, nSquareY);
 						oCurrentSquare.AddScrollingMessage("-$" + nCost, Color.Red);
-						m_oIsland.SetSquare(nBldBeingDragged, nR, nC);
+						m_oIsland.SetSquare(nBldBeingDragged, nSquareX, nSquareY);
 
 						//------------------------------------------------------------------
 						// Send msg saving our island
@@ -1294,7 +1294,7 @@ namespace MetalMarines
 						m_oApp.SendIslandUpdate(m_oIsland);
 					}
 				}
-				else if (nR != m_nDragSourceX || nC != m_nDragSourceY)
+				else if (nSquareX != m_nDragSourceX || nSquareY != m_nDragSourceY)
 				{
 					if (m_oGame.OnSameTeam(m_oIsland, m_oApp.GetMyIsland().Island) == false || m_oIsland == m_oApp.GetMyIsland().Island)
 					{
@@ -1309,18 +1309,18 @@ namespace MetalMarines
 									if (m_oIsland.IsMyIsland() == false || m_oGame.Debug_CanAttackOurselves == true)
 									{
 										bIsAntiMatter = (bool)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_FIRESANTIMATTER) == true;
-										oSquares = m_oGame.AddMissleAttacks(m_oApp.GetMyIsland().Island.GlobalID, oPoint.X, oPoint.Y, m_oIsland.GlobalID, nR, nC, (long)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_NUMSHOTS_CLMN), bIsAntiMatter == false, bIsAntiMatter, (long)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_EXPLOSIONRADIUS), out isResearching, out message);
-										// Here isResearching being false means the attack did not
+										oMissleAttacks = m_oGame.AddMissleAttacks(m_oApp.GetMyIsland().Island.GlobalID, oPoint.X, oPoint.Y, m_oIsland.GlobalID, nSquareX, nSquareY, (long)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_NUMSHOTS_CLMN), bIsAntiMatter == false, bIsAntiMatter, (long)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_EXPLOSIONRADIUS), out bFired, out message);
+										// Here bFired being false means the attack did not
 										// launch, and the message gives the reason.
-										if (isResearching == false)
+										if (bFired == false)
 											m_oApp.UpdateStatus(Game.m_cALERT_ACTION + message);
 										else
 										{
 											oCurrentSquare.FireWeapon();
 
-											for (int j = 0; j < oSquares.Count; j++)
+											for (int j = 0; j < oMissleAttacks.Count; j++)
 											{
-												oMissleAttack = (MissleAttack)oSquares.GetByIndex(j);
+												oMissleAttack = (MissleAttack)oMissleAttacks.GetByIndex(j);
 												m_oApp.SendMMMsg(enumNetMsg.MissleAttack, oMissleAttack.Serialize());
 
 												m_oGame.MissleAttacks.Add(oMissleAttack.GlobalID, oMissleAttack);
@@ -1340,8 +1340,8 @@ namespace MetalMarines
 								if (m_oIsland.IsMyIsland() == false || m_oGame.Debug_CanAttackOurselves == true)
 								{
 									oIslandForm = m_oApp.GetMyIsland();
-									oAttack = m_oGame.AttackWithMetalMarine(m_oApp.GetMyIsland().Island.GlobalID, oPoint.X, oPoint.Y, m_oIsland.GlobalID, nR, nC, oCurrentSquare.MMStrength, (double)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_MMOFFENSE_CLMN), out isResearching, out message);
-									if (isResearching == false)
+									oAttack = m_oGame.AttackWithMetalMarine(m_oApp.GetMyIsland().Island.GlobalID, oPoint.X, oPoint.Y, m_oIsland.GlobalID, nSquareX, nSquareY, oCurrentSquare.MMStrength, (double)Game.GetBldStat(oCurrentSquare.GobBuildingKey, Game.m_cGOB_BLDSTATS_MMOFFENSE_CLMN), out bFired, out message);
+									if (bFired == false)
 										m_oApp.UpdateStatus(Game.m_cALERT_ACTION + message);
 									else
 									{
@@ -1377,9 +1377,9 @@ namespace MetalMarines
 					{
 						if (isDragging == false || nBldBeingDragged != Game.m_cGOB_BASE_KEY)
 						{
-							oPoint = new Point((int)nR, (int)nC);
+							oPoint = new Point((int)nSquareX, (int)nSquareY);
 							m_oApp.SelectedSquares = new DSSortedList();
-							m_oApp.SelectedSquares.Add(nR + "," + nC, oPoint);
+							m_oApp.SelectedSquares.Add(nSquareX + "," + nSquareY, oPoint);
 						}
 					}
 					
@@ -1463,14 +1463,14 @@ namespace MetalMarines
 				m_dtLastMouseDown = DateTime.Now;
 				// A double click needs two presses within 300 ms on the same square. The timer is
 				// then reset so a third press starts over.
-				if (ts.TotalMilliseconds < 300 && m_dtLastMouseDownX == nXSq && m_dtLastMouseDownY == nYSq)
+				if (ts.TotalMilliseconds < 300 && m_nLastMouseDownX == nXSq && m_nLastMouseDownY == nYSq)
 				{
 					dblClick = true;
 					m_dtLastMouseDown = DateTime.MinValue;
 				}
 
-				m_dtLastMouseDownX = nXSq;
-				m_dtLastMouseDownY = nYSq;
+				m_nLastMouseDownX = nXSq;
+				m_nLastMouseDownY = nYSq;
 
 				if (isDragingBuilding == false)
 				{

@@ -26,7 +26,7 @@ namespace MetalMarines
 		}
 		public override void Render()
 		{
-			string sUnusedColor = "";
+			string sTextureKey = "";
 			Rectangle rcSrc, rcDest, rcBorder;
 			// Local copy so the tile being dragged can be hidden without changing the real count.
 			long nStartingBaseCount = m_nBasesLeftToPlace;
@@ -45,7 +45,7 @@ namespace MetalMarines
 			this.DSGraphicsWrapper.RenderRect2D( rcBorder, Color.Gray.ToArgb() );
 
 			// Target is the bases that are left
-			rcSrc = Game.GetSrcRectForBuildingByBuildingKey( Game.m_cGOB_BASE_KEY, 0, ref sUnusedColor );
+			rcSrc = Game.GetSrcRectForBuildingByBuildingKey( Game.m_cGOB_BASE_KEY, 0, ref sTextureKey );
 
 			// Don't show the last instance if we're draging it away...
 			if( MMPlaceBaseForm.IsDragingBasePlacement( m_oForms ) )
@@ -57,7 +57,7 @@ namespace MetalMarines
 				// Tile n sits one building-square height below tile n-1, e.g. the third tile (nX =
 				// 2) starts 2 * m_cSQRH_BLD below the top border.
 				rcDest = new Rectangle( (int)(Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH), (int)(Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH + Game.m_cSQRH_BLD * nX), (int)Game.m_cSQRW_BLD, (int)Game.m_cSQRH_BLD );
-				this.DSGraphicsWrapper.RenderTexture2D( sUnusedColor, rcSrc, rcDest, rcBorder, new Vector2( 0, 0 ), 0, 0, false, Color.White.ToArgb() );
+				this.DSGraphicsWrapper.RenderTexture2D( sTextureKey, rcSrc, rcDest, rcBorder, new Vector2( 0, 0 ), 0, 0, false, Color.White.ToArgb() );
 			}
 
             // Border

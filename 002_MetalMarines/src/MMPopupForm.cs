@@ -214,7 +214,7 @@ namespace MetalMarines
 		private bool CanBuildUp( bool bBuildUp, ref long nBuildupCost )
 		{
 			string sMsg = "";
-			object oBase = null;
+			object oUpgradeTo = null;
 			bool bSomethingToBuildUp = false;
 			long nCost = 0;
 			Point ptDest = new Point(0, 0);
@@ -234,7 +234,7 @@ namespace MetalMarines
 					// This whole thing works by:
 					// 1) Can this square be "buildup" by a type of squarestatus method? If so, get cost
 					// 2) "Reload" the square in the proper dimensions for that new display
-					oBase = Game.GetBldStat( oSqrTarget.GobBuildingKey, Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN );
+					oUpgradeTo = Game.GetBldStat( oSqrTarget.GobBuildingKey, Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN );
 					// This branch runs first, so a firing square that could also upgrade is armed
 					// before it is upgraded.
 					if( oSqrTarget.SquareStatus == enumSquareStatus.Built && (bool)Game.GetBldStat( oSqrTarget.GobBuildingKey, Game.m_cGOB_BLDSTATS_FIRESMM_CLMN ) && oSqrTarget.Armed == false && oSqrTarget.MMIsOverseas == false )
@@ -249,7 +249,7 @@ namespace MetalMarines
 						if( bBuildUp == true )
 							oSqrTarget.SetSquare( WhatIsMyBaseType( oSqrTarget ) );
 					}
-					else if( oBase != null )
+					else if( oUpgradeTo != null )
 					{
 						// Firing squares reach here only if already armed and not overseas;
 						// non-firing squares always upgrade.
@@ -265,7 +265,7 @@ namespace MetalMarines
 							// Do it, buildup!
 							if( bBuildUp == true )
 							{
-								oSqrTarget.SetSquare( (long)oBase );
+								oSqrTarget.SetSquare( (long)oUpgradeTo );
 								oSqrTarget.AddScrollingMessage( "-$" + nCost, Color.Red );
 							}
 						}
@@ -312,7 +312,7 @@ namespace MetalMarines
 		{
 			Square oSqrTarget = null;
 			Point ptSquare = new Point(0,0);
-			double nHealAmt = 0;
+			double nDamageAmt = 0;
 
 			// Loop thru the selected squares and damage them
 			for( int i = 0; i < m_oSquaresClickedOn.Count; i++ )
@@ -322,14 +322,14 @@ namespace MetalMarines
 				oSqrTarget = m_oIslandClickedOn.GetSquare( ptSquare.X, ptSquare.Y );
 
 				// Get your targ heal amt
-				nHealAmt = oSqrTarget.Strength;
+				nDamageAmt = oSqrTarget.Strength;
 
 				// Set something solid in here so we have some damage
-				if( nHealAmt <= 0 )
-					nHealAmt = 10;
+				if( nDamageAmt <= 0 )
+					nDamageAmt = 10;
 
 				// Doit!
-				oSqrTarget.DamageSquare( nHealAmt, m_oIslandClickedOn.GlobalID, "", false );
+				oSqrTarget.DamageSquare( nDamageAmt, m_oIslandClickedOn.GlobalID, "", false );
 			}
 
 			m_oGameEngine.Forms.Remove( Game.m_cFRM_POPUP );
@@ -389,7 +389,7 @@ namespace MetalMarines
 			get { return(m_oGameEngine); }
 			set { m_oGameEngine = value; }
 		}
-		public Island MyIsland
+		public Island IslandClickedOn
 		{
 			get { return (m_oIslandClickedOn); }
 			set { m_oIslandClickedOn = value; }

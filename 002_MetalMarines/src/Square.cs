@@ -84,7 +84,7 @@ namespace MetalMarines
 			Island oIsland,
 			bool bMyIsland)
 		{
-			double nBuildTimeMultiplier = 0;
+			double nBuildTime = 0;
 			double nTimePerFrame = 0;
 			long nNumFrames = 0;
 			string sSoundKey = "";
@@ -166,7 +166,7 @@ namespace MetalMarines
 					}
 
 					// Figure out if the building has been completed, yet or not:
-					nBuildTimeMultiplier = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
+					nBuildTime = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
 
 					// Add the time from the last frame that has elapsed:
 					m_nBuildingProgress += nElapsedTime * nBuildPerSecond;
@@ -175,9 +175,9 @@ namespace MetalMarines
 					// Stage thresholds are fractions of the building's build time; e.g. with build
 					// time 30, progress below 9.9 shows stage 1, below 19.8 stage 2, otherwise
 					// stage 3. RenderBuilding repeats this split and the two must agree.
-					if (m_nBuildingProgress < nBuildTimeMultiplier * .33) {
+					if (m_nBuildingProgress < nBuildTime * .33) {
 						nUndrConstrKeyToSwitchTo = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL1_KEY;
-					} else if (m_nBuildingProgress < nBuildTimeMultiplier * .66) {
+					} else if (m_nBuildingProgress < nBuildTime * .66) {
 						nUndrConstrKeyToSwitchTo = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL2_KEY;
 					} else {
 						nUndrConstrKeyToSwitchTo = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL3_KEY;
@@ -185,7 +185,7 @@ namespace MetalMarines
 
 					// A build time of 0 completes on the first tick, so such buildings never
 					// divide progress into stages.
-					if (m_nBuildingProgress >= nBuildTimeMultiplier || nBuildTimeMultiplier == 0 || m_oGame.Debug_InstantBuild == true) {
+					if (m_nBuildingProgress >= nBuildTime || nBuildTime == 0 || m_oGame.Debug_InstantBuild == true) {
 						// Stop the sound that is playing:
 						if (m_nSoundIndex != -1) {
 							m_oGame.GameEngine.DirectSound.StopPlayingSound(m_sSoundKey, m_nSoundIndex);
@@ -301,15 +301,15 @@ namespace MetalMarines
 			Island oIsland,
 			DSSortedList oGroups)
 		{
-			bool bDonRendering = true;
-			object oBuildingStatus = null;
+			bool bDoRender = true;
+			object oEmptyGraphicKey = null;
 			Rectangle oSrcRect = Rectangle.Empty;
 			DSSortedList oGroup = null;
 			long nEmptyBuildingKey = -1;
 			long nGraphicIndex = -1;
 			long nUndrConstrKeyToSwitch = -1;
 			int nColorValue = 0;
-			double nBuildTimeMultiplier = 0;
+			double nBuildTime = 0;
 			string sTextureKey = "";
 			string sGroup = "";
 
@@ -317,10 +317,10 @@ namespace MetalMarines
 
 			if (SquareStatus == enumSquareStatus.Building)
 			{
-				nBuildTimeMultiplier = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
-				if (m_nBuildingProgress < nBuildTimeMultiplier * .33) {
+				nBuildTime = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
+				if (m_nBuildingProgress < nBuildTime * .33) {
 					nUndrConstrKeyToSwitch = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL1_KEY;
-				} else if (m_nBuildingProgress < nBuildTimeMultiplier * .66) {
+				} else if (m_nBuildingProgress < nBuildTime * .66) {
 					nUndrConstrKeyToSwitch = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL2_KEY;
 				} else {
 					nUndrConstrKeyToSwitch = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL3_KEY;
@@ -333,7 +333,7 @@ namespace MetalMarines
 					  (bool)global::MetalMarines.Game.GetBldStat(GobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_ISARROW_CLMN) == true)
 			{
 				// Determine the src rect to use
-				bDonRendering = m_bArrow_Rendering;
+				bDoRender = m_bArrow_Rendering;
 				nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
 					oIsland.Direction, ref sTextureKey);
@@ -365,15 +365,15 @@ namespace MetalMarines
 			else if (SquareStatus == enumSquareStatus.Built
 				&& m_bArmed == false)
 			{
-				oBuildingStatus = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
+				oEmptyGraphicKey = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
 				// With no empty graphic, an unarmed building is drawn with its own graphic.
-				if (oBuildingStatus == null)
+				if (oEmptyGraphicKey == null)
 				{
 					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				}
 				else
 				{
-					nEmptyBuildingKey = (long)oBuildingStatus;
+					nEmptyBuildingKey = (long)oEmptyGraphicKey;
 					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(nEmptyBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				}
 				oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
@@ -414,7 +414,7 @@ namespace MetalMarines
 
 			if (Rectangle.Empty != oSrcRect)
 			{
-				if (bDonRendering == true)
+				if (bDoRender == true)
 				{
 					// Render the building
 					oDSGraphicsWrapper.RenderTexture2D(sTextureKey, oSrcRect, oTrgRect, oClipRect,
@@ -536,15 +536,15 @@ namespace MetalMarines
 					|| m_nStatus == enumSquareStatus.Built)
 				{
 					// 1. See if we are a subsquare,  if so find our parent (which would be the first of which this Building Key is a Parent)
-					oPrntBuildingKey = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE);
+					oPrntBuildingKey = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN);
 					// We need to check only one of the three points because we're 
 					//    assuming all are filled in or none are filled in
 					if (oPrntBuildingKey != null
 						&& oPrntBuildingKey.GetType().ToString() != "System.DBNull")
 					{
 						nPrntBuildingKey = (long)oPrntBuildingKey;
-						nDeltaX = (long)Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE);
-						nDeltaY = (long)Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE);
+						nDeltaX = (long)Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN);
+						nDeltaY = (long)Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN);
 						// Walks back from this subsquare by its own deltas to the parent's square,
 						// then forward from there by each sibling's deltas, so every square of the
 						// multi-square building gets this square's strength.
@@ -557,7 +557,7 @@ namespace MetalMarines
 						oGobTable = Game.GobFile.GetTable(Game.m_cGOB_BLDSTATS_TABLE);
 						for (long n = 0; n < oGobTable.RowCount; n++)
 						{
-							oPrntBuildingKey = oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE, n);
+							oPrntBuildingKey = oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN, n);
 							if (oPrntBuildingKey != null
 								&& oPrntBuildingKey.GetType().ToString() != "System.DBNull")
 							{
@@ -570,8 +570,8 @@ namespace MetalMarines
 									}
 									bDidParent = true;
 
-									nDeltaX = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE, n);
-									nDeltaY = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE, n);
+									nDeltaX = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN, n);
+									nDeltaY = (long)oGobTable.GetData(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN, n);
 									oPoint = Game.MoveUpRight(nDeltaX, nSquareX, nSquareY);
 									oPoint = Game.MoveUpLeft(nDeltaY * -1, oPoint.X, oPoint.Y);
 

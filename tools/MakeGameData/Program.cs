@@ -132,7 +132,7 @@ namespace MakeGameData
 				Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN, L, Game.m_cGOB_BLDSTATS_BUILDUPCOST_CLMN, L,
 				Game.m_cGOB_BLDSTATS_CANCAMO_CLMN, B, Game.m_cGOB_BLDSTATS_CANBECAMOD_CLMN, B, Game.m_cGOB_BLDSTATS_ISARROW_CLMN, B,
 				Game.m_cGOB_BLDSTATS_AIATTACKS_CLMN, B, Game.m_cGOB_BLDSTATS_INVISIBLE_CLMN, B, Game.m_cGOB_BLDSTATS_VISIBLEINFOW_CLMN, B, Game.m_cGOB_BLDSTATS_CANROTTONOTHING_CLMN, B,
-				Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE, L, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE, L, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE, L);
+				Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN, L, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN, L, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN, L);
 
 			Building(oTable, 0, "Power Plant", "Earns 1 credit a second.", true, 40, 10, 30).Set(Game.m_cGOB_BLDSTATS_MONEYINCOME_CLMN, 1.0).Set(Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN, 14L).Set(Game.m_cGOB_BLDSTATS_BUILDUPCOST_CLMN, 60L);
 			Building(oTable, 1, "Oil Rig", "Pumps 1 fuel a second.", true, 40, 10, 30).Set(Game.m_cGOB_BLDSTATS_FUELINCOM_CLMN, 1.0);
@@ -144,9 +144,9 @@ namespace MakeGameData
 			Building(oTable, 7, "Empty Metal Marine Launcher", "", false, 0, 0, 50);
 			Building(oTable, 8, "Anti-Air Gun", "Shoots down missiles and marine ships that pass within 4 squares.", true, 70, 12, 40).Set(Game.m_cGOB_BLDSTATS_FIRESAA_CLMN, true).Set(Game.m_cGOB_BLDSTATS_AARANGE_CLMN, 4).Set(Game.m_cGOB_BLDSTATS_NUMSHOTS_CLMN, 2L).Set(Game.m_cGOB_BLDSTATS_AABASEBOOST_CLMN, 0.6).Set(Game.m_cGOB_BLDSTATS_AALOSSPERSQUARE_CLMN, 0.05).Set(Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN, 20.0).Set(Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN, 8L);
 			Building(oTable, 9, "Radar", "Makes every anti-air gun on the island more accurate. Build up to hide it under camouflage.", true, 50, 10, 20).Set(Game.m_cGOB_BLDSTATS_RADAREFFECT_CLMN, 0.1).Set(Game.m_cGOB_BLDSTATS_UPGRADETO_CLMN, 13L).Set(Game.m_cGOB_BLDSTATS_BUILDUPCOST_CLMN, 30L);
-			Building(oTable, 10, "Headquarters", "Two squares wide. Earns 2 credits a second.", true, 150, 20, 80).Set(Game.m_cGOB_BLDSTATS_MONEYINCOME_CLMN, 2.0).Set(Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE, 10L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE, 0L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE, 0L);
+			Building(oTable, 10, "Headquarters", "Two squares wide. Earns 2 credits a second.", true, 150, 20, 80).Set(Game.m_cGOB_BLDSTATS_MONEYINCOME_CLMN, 2.0).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN, 10L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN, 0L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN, 0L);
 			Building(oTable, 11, "Base", "Lose every base and you lose the island.", false, 0, 5, 100).Set(Game.m_cGOB_BLDSTATS_SHOWINMAPEDITOR_CLMN, true).Set(Game.m_cGOB_BLDSTATS_MONEYINCOME_CLMN, 1.0).Set(Game.m_cGOB_BLDSTATS_FUELINCOM_CLMN, 0.5);
-			Building(oTable, 12, "Headquarters (East Wing)", "", false, 0, 20, 80).Set(Game.m_cGOB_BLDSTATS_GT1SQAR_PRNTBLDKEY_TABLE, 10L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_TABLE, 1L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_TABLE, 0L);
+			Building(oTable, 12, "Headquarters (East Wing)", "", false, 0, 20, 80).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN, 10L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN, 1L).Set(Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN, 0L);
 			Building(oTable, 13, "Camouflage Net", "Hides the building under it until the net is destroyed.", false, 0, 8, 20).Set(Game.m_cGOB_BLDSTATS_CANCAMO_CLMN, true);
 			Building(oTable, 14, "Power Plant Mk II", "Earns 2.5 credits a second.", false, 0, 10, 40).Set(Game.m_cGOB_BLDSTATS_MONEYINCOME_CLMN, 2.5);
 			Building(oTable, 15, "Under Construction", "", false, 0, 0, 5);
