@@ -99,7 +99,7 @@ namespace MetalMarines
 			Rectangle oSourceRect			= Rectangle.Empty;
 			Rectangle oDestRect				= Rectangle.Empty;
 			Rectangle oStripRectScrPosition = Rectangle.Empty;
-			Rectangle oStripRectSrcPosition = Rectangle.Empty;
+			Rectangle oStripRectTrgPosition = Rectangle.Empty;
 			float nNewSize					= 0;
 			long nSquareX					= 0;
 			long nSquareY					= 0;
@@ -254,18 +254,18 @@ namespace MetalMarines
 				oStripRectScrPosition = new Rectangle((int)(Location.X + Game.m_cBORDER_BEISH_COLORSTRIP_LEFT), (int)(Location.Y + Game.m_cBORDER_BEISH_COLORSTRIP_TOP), (int)Game.m_cBORDER_BEISH_COLORSTRIP_WIDTH, (int)(Size.Y - Game.m_cBORDER_BEISH_COLORSTRIP_TOP - Game.m_cBORDER_BEISH_COLORSTRIP_BOTTOM));
 				// When the bar is not in its default position, the strip's source is shifted up 18
 				// pixels so the tiled art starts at a different point.
-				oStripRectSrcPosition = new Rectangle(oStripRectScrPosition.X, oStripRectScrPosition.Y, oStripRectScrPosition.Width, oStripRectScrPosition.Height);
+				oStripRectTrgPosition = new Rectangle(oStripRectScrPosition.X, oStripRectScrPosition.Y, oStripRectScrPosition.Width, oStripRectScrPosition.Height);
 				if (m_oIsland.BarInDefaultPos == false)
 				{
-					oStripRectSrcPosition.Y -= 18;
-					oStripRectSrcPosition.Height += 18;
+					oStripRectTrgPosition.Y -= 18;
+					oStripRectTrgPosition.Height += 18;
 				}
 				// Two passes: plain strip art in white, then a second cell tinted with the
 				// island's color.
 				oSourceRect = new Rectangle(1, 1, 11, 36);
-				m_oGameEngine.Tile(oSourceRect, oStripRectSrcPosition, oStripRectScrPosition, Game.m_cGOB_MMLAUNCHBAR_TABLE, Color.White.ToArgb());
+				m_oGameEngine.Tile(oSourceRect, oStripRectTrgPosition, oStripRectScrPosition, Game.m_cGOB_MMLAUNCHBAR_TABLE, Color.White.ToArgb());
 				oSourceRect = new Rectangle(13, 1, 11, 36);
-				m_oGameEngine.Tile(oSourceRect, oStripRectSrcPosition, oStripRectScrPosition, Game.m_cGOB_MMLAUNCHBAR_TABLE, m_oIsland.Color);
+				m_oGameEngine.Tile(oSourceRect, oStripRectTrgPosition, oStripRectScrPosition, Game.m_cGOB_MMLAUNCHBAR_TABLE, m_oIsland.Color);
 
 				//---------------------------------------------------------------------
 				// Draw the screw that hides or shows this window
@@ -322,7 +322,7 @@ namespace MetalMarines
 			// cover farther ones. It returns the timing text used for the frame statistics.
 			bool bShowAllIslandsVision				= true;
 			Rectangle oVisibleWindowRect			= new Rectangle(0, 0, 0, 0);
-			Rectangle oStripRectScrPosition			= new Rectangle(0, 0, 0, 0);
+			Rectangle oSquareScrPosition			= new Rectangle(0, 0, 0, 0);
 			Square oSquare							= null;
 			Color oTileColor						= Color.White;
 			long nMin_SquareX_OnScreen				= 0;
@@ -500,8 +500,8 @@ namespace MetalMarines
 								//----------------------------------------------------------------------
 								// Render the actual Terrain of this square
 								//----------------------------------------------------------------------
-								oStripRectScrPosition = GetScrTerrainPosFromSquare(x, j);
-								oSquare.RenderTerrain(DSGraphicsWrapper, oStripRectScrPosition, oVisibleWindowRect, Game.m_cSQRW_TRN, Game.m_cSQRH_TRN, oTileColor, this.Island);
+								oSquareScrPosition = GetScrTerrainPosFromSquare(x, j);
+								oSquare.RenderTerrain(DSGraphicsWrapper, oSquareScrPosition, oVisibleWindowRect, Game.m_cSQRW_TRN, Game.m_cSQRH_TRN, oTileColor, this.Island);
 								++nTerrainRenderCount;
 
 								nLapEnd = DSMisc.GetQueryPerformanceCounter();
@@ -513,9 +513,9 @@ namespace MetalMarines
 								//----------------------------------------------------------------------
 								if (isHidingBuilding == false)
 								{
-									oStripRectScrPosition = GetScrBuildingPosFromSquare(x, j);
+									oSquareScrPosition = GetScrBuildingPosFromSquare(x, j);
 									nLapStart = DSMisc.GetQueryPerformanceCounter();
-									nBldRenderCount += oSquare.RenderBuilding(DSGraphicsWrapper, oStripRectScrPosition, oVisibleWindowRect, Game.m_cSQRW_BLD, Game.m_cSQRH_BLD, oTileColor, this.Island, m_oApp.GroupsOfSelectedSquares);
+									nBldRenderCount += oSquare.RenderBuilding(DSGraphicsWrapper, oSquareScrPosition, oVisibleWindowRect, Game.m_cSQRW_BLD, Game.m_cSQRH_BLD, oTileColor, this.Island, m_oApp.GroupsOfSelectedSquares);
 									nLapEnd = DSMisc.GetQueryPerformanceCounter();
 									nBldRenderTime += nLapEnd - nLapStart;
 								}
@@ -525,7 +525,7 @@ namespace MetalMarines
 								//----------------------------------------------------------------------
 								// Render any scrolling messages
 								//----------------------------------------------------------------------
-								oSquare.RenderScrollingMessage(DSGraphicsWrapper, oStripRectScrPosition, oVisibleWindowRect, Game.m_cSQRW_TRN, Game.m_cSQRH_TRN, this.Island);
+								oSquare.RenderScrollingMessage(DSGraphicsWrapper, oSquareScrPosition, oVisibleWindowRect, Game.m_cSQRW_TRN, Game.m_cSQRH_TRN, this.Island);
 
 
 								//----------------------------------------------------------------------
@@ -533,13 +533,13 @@ namespace MetalMarines
 								//----------------------------------------------------------------------
 								if (m_oGame.Debug_RenderGrid == true)
 								{
-									oStripRectScrPosition = GetScrTerrainPosFromSquare(x, j);
+									oSquareScrPosition = GetScrTerrainPosFromSquare(x, j);
 									nTerrainKeyAtSquare = oSquare.SquareType;
 									// The grid overlay reuses RenderTerrain by swapping in the
 									// grid terrain key for a moment. The real key must be put back
 									// right after, or the square would stay as grid terrain.
 									oSquare.SquareType = Game.m_cGRIDTERRAINKEY;
-									oSquare.RenderTerrain(DSGraphicsWrapper, oStripRectScrPosition, oVisibleWindowRect, Game.m_cSQRW_TRN, Game.m_cSQRH_TRN, Color.White, this.Island);
+									oSquare.RenderTerrain(DSGraphicsWrapper, oSquareScrPosition, oVisibleWindowRect, Game.m_cSQRW_TRN, Game.m_cSQRH_TRN, Color.White, this.Island);
 									oSquare.SquareType = nTerrainKeyAtSquare;
 								}
 

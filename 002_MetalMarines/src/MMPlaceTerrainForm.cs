@@ -27,7 +27,7 @@ namespace MetalMarines
             {
                 base.Render();
 
-                Rectangle rSrc, rFrm;
+                Rectangle rTrg, rFrm;
                 Rectangle rDst = new Rectangle((int)(Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH),
                     (int)(Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH),
                     (int)(Size.X - Game.m_cBORDER_GRAY_LEFTWIDTH - Game.m_cBORDER_GRAY_RIGHTWIDTH),
@@ -50,13 +50,13 @@ namespace MetalMarines
 					nCol = nCurRow % 4;
                     nRow = (int)Math.Floor((double)nCurRow / 4d);
 				
-					rSrc = rFrm;
+					rTrg = rFrm;
 					// Each icon's screen position is its grid cell plus the gray border and the
 					// form's location.
-					rSrc.X = (int)(nCol * rFrm.Width + Game.m_cBORDER_GRAY_LEFTWIDTH + Location.X);
-					rSrc.Y = (int)(nRow * rFrm.Height + Game.m_cBORDER_GRAY_TOPWIDTH + Location.Y);
+					rTrg.X = (int)(nCol * rFrm.Width + Game.m_cBORDER_GRAY_LEFTWIDTH + Location.X);
+					rTrg.Y = (int)(nRow * rFrm.Height + Game.m_cBORDER_GRAY_TOPWIDTH + Location.Y);
 
-					m_oApp.DSGameEngine.RenderTexture2D(sGOBFile, rFrm, rSrc, rDst, new Vector2(0.0f, 0.0f), 0.0d, 0.0d, false, System.Drawing.Color.White.ToArgb());
+					m_oApp.DSGameEngine.RenderTexture2D(sGOBFile, rFrm, rTrg, rDst, new Vector2(0.0f, 0.0f), 0.0d, 0.0d, false, System.Drawing.Color.White.ToArgb());
 				}
 
                 DrawBorder(Game.m_cGOB_GRAYBORDER_UPPERLEFT_TABLE, 

@@ -32,7 +32,7 @@ namespace MetalMarines
             {
                 base.Render();
 
-                Rectangle rSrc, rFrm;
+                Rectangle rTrg, rFrm;
                 Rectangle rDst = new Rectangle(
                     (int)(Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH),
                     (int)(Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH),
@@ -54,9 +54,9 @@ namespace MetalMarines
 						nBldKey = (long)Game.GobFile.GetTable(Game.m_cGOB_BLDSTATS_TABLE).GetData(Game.m_cGOB_BLDSTATS_BLDKEY_CLMN, nCurRow);
 						rFrm = Game.GetSrcRectForBuildingByBuildingKey(nBldKey, 0, ref sGOBFile);
                     				
-						rSrc = rFrm;
-						rSrc.X = (int)(nCol * rFrm.Width + Game.m_cBORDER_GRAY_LEFTWIDTH + Location.X);
-						rSrc.Y = (int)(nRow * rFrm.Height + Game.m_cBORDER_GRAY_TOPWIDTH + Location.Y);
+						rTrg = rFrm;
+						rTrg.X = (int)(nCol * rFrm.Width + Game.m_cBORDER_GRAY_LEFTWIDTH + Location.X);
+						rTrg.Y = (int)(nRow * rFrm.Height + Game.m_cBORDER_GRAY_TOPWIDTH + Location.Y);
 						
 						
 						nColor = Color.White.ToArgb();
@@ -107,8 +107,8 @@ namespace MetalMarines
 						}
 
 						
-						m_oApp.DSGameEngine.RenderTexture2D(sGOBFile, rFrm, rSrc, rDst, new Vector2(0.0f, 0.0f), 0.0d, 0.0d, false, nColor);
-						m_oApp.RenderTextWithShadow(sText, rSrc.X + 15, rSrc.Y, cColor, Color.Black);
+						m_oApp.DSGameEngine.RenderTexture2D(sGOBFile, rFrm, rTrg, rDst, new Vector2(0.0f, 0.0f), 0.0d, 0.0d, false, nColor);
+						m_oApp.RenderTextWithShadow(sText, rTrg.X + 15, rTrg.Y, cColor, Color.Black);
 
 						//Increment Col/Row
 						nCol++;

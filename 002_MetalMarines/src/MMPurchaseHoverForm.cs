@@ -81,7 +81,7 @@ namespace MetalMarines
             {
                 base.Render();
 
-                Rectangle rBldFrm, rBldSrc;
+                Rectangle rBldFrm, rBldTrg;
                 Rectangle rDst = new Rectangle(
 	                (int) (Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH),
 	                (int) (Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH),
@@ -93,11 +93,11 @@ namespace MetalMarines
 				
 	            rBldFrm = Game.GetSrcRectForBuildingByBuildingKey(m_nGobBuildingKey, 0, ref sBuildingGOBFile);
                 
-				rBldSrc = rBldFrm;
-				rBldSrc.X = (int) (Game.m_cBORDER_GRAY_LEFTWIDTH + Location.X + 8);
-				rBldSrc.Y = (int) (Game.m_cBORDER_GRAY_TOPWIDTH + Location.Y);
+				rBldTrg = rBldFrm;
+				rBldTrg.X = (int) (Game.m_cBORDER_GRAY_LEFTWIDTH + Location.X + 8);
+				rBldTrg.Y = (int) (Game.m_cBORDER_GRAY_TOPWIDTH + Location.Y);
  
-                base.DSGraphicsWrapper.RenderTexture2D(sBuildingGOBFile, rBldFrm, rBldSrc, new Vector2(0.0f, 0.0f), 0d, 0d, false, Color.White.ToArgb());
+                base.DSGraphicsWrapper.RenderTexture2D(sBuildingGOBFile, rBldFrm, rBldTrg, new Vector2(0.0f, 0.0f), 0d, 0d, false, Color.White.ToArgb());
 				
 	            // The text goes to the right of the icon; it uses the square height as the offset
 	            // width.
@@ -110,7 +110,7 @@ namespace MetalMarines
 
 
 				nX = Game.m_cBORDER_GRAY_LEFTWIDTH * 2 + Location.X;
-				nY = Game.m_cBORDER_GRAY_TOPWIDTH * 2 + Location.Y + rBldSrc.Height + 15;
+				nY = Game.m_cBORDER_GRAY_TOPWIDTH * 2 + Location.Y + rBldTrg.Height + 15;
 
 				
 				sText = Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_TOOLTIP_CLMN).ToString();
