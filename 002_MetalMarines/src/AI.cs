@@ -119,7 +119,7 @@ public class AI
             // fit.
             m_bHavePlacedBases = true;
 
-            nBasesAdded = (long)oAIsIsland.MaxBasesToPlace - (long)oAIsIsland.GetNumberOfBasesOnIsland() ;
+            nBasesAdded = oAIsIsland.MaxBasesToPlace - oAIsIsland.GetNumberOfBasesOnIsland() ;
 
             // At most 200 random tries, so a crowded island can end with fewer bases than
             // MaxBasesToPlace. Coordinates stay one square in from every edge.
@@ -128,8 +128,8 @@ public class AI
                 if (nBasesAdded <= 0)
                     break;
 
-                long   X = DSMisc.GetRnd(1, (int)(oAIsIsland.Width-2));
-                long   Y = DSMisc.GetRnd(1, (int)(oAIsIsland.Height-2));
+                long   X = DSMisc.GetRnd(1, oAIsIsland.Width-2);
+                long   Y = DSMisc.GetRnd(1, oAIsIsland.Height-2);
 
                 Square   oSquare = oAIsIsland.GetSquare(X,Y);
 
@@ -561,8 +561,8 @@ public class AI
         Square                  oSquare = null;
 
         // Range 1..Width-1, one square wider than base placement uses.
-        nX = DSMisc.GetRnd(1, (int)(oTargetIsland.Width-1));
-        nY = DSMisc.GetRnd(1, (int)(oTargetIsland.Height-1));
+        nX = DSMisc.GetRnd(1, oTargetIsland.Width-1);
+        nY = DSMisc.GetRnd(1, oTargetIsland.Height-1);
 
         oSquare = oTargetIsland.GetSquare(nX, nY);
 

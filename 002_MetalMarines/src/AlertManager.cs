@@ -38,7 +38,7 @@ public class AlertManager
 
         m_oGameEngine = oGameEngine;
 
-        nFontSize = m_oGameEngine.GetFontSize((int)10);
+        nFontSize = m_oGameEngine.GetFontSize(10);
 
         // The font is registered under the name "Arial" in the shared resource manager; that key
         // is also what RenderAfterForms reads back.
@@ -53,7 +53,7 @@ public class AlertManager
         Alert             oAlert = new Alert();
 
         // New alerts start 80% of the way down the screen.
-        oAlert.Y = m_oGameEngine.ScreenHeight * 0.8000000119f;
+        oAlert.Y = m_oGameEngine.ScreenHeight * 0.8f;
         oAlert.Message = sMessage;
         oAlert.ElapsedTime = 0;
 
@@ -112,7 +112,6 @@ public class AlertManager
         Vector3                   oVec3At = new Vector3(0.0f, 0.0f, 0.0f);
         Alert                     oAlert = null;
 
-        Matrix                    oMatrixDefaultWorld = Matrix.Identity;
         int                       nAlpha = 0;
 
 

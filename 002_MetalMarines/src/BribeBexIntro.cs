@@ -82,7 +82,7 @@ public class BribeBexIntro
             // Centres the logo by removing half its size from the middle of the screen.
             m_oGraphicsWrapper.RenderTexture2D(m_cBMP_DSMETAL, 
                 System.Drawing.Rectangle.Empty, 
-                new System.Drawing.Rectangle((int)(m_oGraphicsWrapper.ScreenWidth/2-((float)oLogoTexture.Size.X/2)), (int)(m_oGraphicsWrapper.ScreenHeight/2-((float)oLogoTexture.Size.Y/2)),0,0), 
+                new System.Drawing.Rectangle((int)(m_oGraphicsWrapper.ScreenWidth/2-(oLogoTexture.Size.X/2)), (int)(m_oGraphicsWrapper.ScreenHeight/2-(oLogoTexture.Size.Y/2)),0,0), 
                 new Vector2(), 
                 0,
                 0,

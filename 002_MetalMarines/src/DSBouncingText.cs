@@ -13,13 +13,13 @@ namespace MetalMarines
         /// at either bound.
         /// </summary>
         private double m_nLoadingMsg_XRotateDir = m_cLOADINGMSG_XROTATESPEED;
-        private double m_nLoadingMsg_XRotateAngle = (float )0.0;
+        private double m_nLoadingMsg_XRotateAngle = 0.0;
 
         private double m_nLoadingMsg_YRotateDir = m_cLOADINGMSG_YROTATESPEED;
-        private double m_nLoadingMsg_YRotateAngle = (float )0.0;
+        private double m_nLoadingMsg_YRotateAngle = 0.0;
 
         private double m_nLoadingMsg_ZRotateDir = m_cLOADINGMSG_ZROTATESPEED;
-        private double m_nLoadingMsg_ZRotateAngle = (float )0.0;
+        private double m_nLoadingMsg_ZRotateAngle = 0.0;
 
         private System.Drawing.Color m_oColor = System.Drawing.Color.White;
 

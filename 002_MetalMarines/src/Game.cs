@@ -80,7 +80,7 @@ namespace MetalMarines
 			public static string m_cGOB_TRNSTATS_CANBEDAMAGED_CLMN = "Can Be Damaged";
 
 		public static int m_cDEFAULTTERRAINKEY = 14;
-		public static int m_cGRIDTERRAINKEY = 00;
+		public static int m_cGRIDTERRAINKEY = 0;
 
 			public static string m_cGOB_BUILDINGIMAGE_A_TABLE = "Buildings Image A";
 			public static string m_cGOB_BUILDINGIMAGE_B_TABLE = "Buildings Image B";
@@ -317,7 +317,7 @@ namespace MetalMarines
 			Island oAttackingIsland = null;
 			Island oMyIsland = null;
 			Rectangle[] nsMissleSmokePositions = null;
-			Rectangle nMisslePositionRect, nMMShipPositionRect, nAAShotPositionRect, nAAFirePositionRect, nAntiMatterSrcRect;
+			Rectangle nMisslePositionRect, nMMShipPositionRect, nAAFirePositionRect, nAntiMatterSrcRect;
 			MissleAttack oMissleAttack = null;
 			structAAFire oAAFire;
 			LoadedTexture oTexture = null;
@@ -456,7 +456,7 @@ namespace MetalMarines
 							{
 								
 								//Render AA Fire
-								nGraphicAngleOfAAShot = 1d - (((double)oAAFire.m_nPercToHitAt - (double)oMissleAttack.PercentAlongPath) / 20);
+								nGraphicAngleOfAAShot = 1d - (((double)oAAFire.m_nPercToHitAt - oMissleAttack.PercentAlongPath) / 20);
 								nAAFirePositionRect = GetAAScreenPos(oAAFire, oMissleAttack, nGraphicAngleOfAAShot, ref nGraphicAngleOfAAShot, ref nsMissleSmokePositions);
 								m_oGameEngine.RenderTexture2D(m_cGOB_AAFIREIMG_TABLE,
 									Rectangle.Empty, 
@@ -552,7 +552,7 @@ namespace MetalMarines
 								(oMMAttack.PercentAlongPath <= oAAFire.m_nPercToHitAt || (oMMAttack.PercentAlongPath <= (oAAFire.m_nPercToHitAt - 20) && oAAFire.m_bHits == false)))
 							{
 								//Render AA Fire
-								nGraphicAngleOfAAShot = 1d - (((double)oAAFire.m_nPercToHitAt - (double)oMMAttack.PercentAlongPath) / 20);
+								nGraphicAngleOfAAShot = 1d - (((double)oAAFire.m_nPercToHitAt - oMMAttack.PercentAlongPath) / 20);
 								nAAFirePositionRect = GetAAScreenPos(oAAFire, oMMAttack, nGraphicAngleOfAAShot, ref nGraphicAngleOfAAShot, ref nsMissleSmokePositions);
 								m_oGameEngine.RenderTexture2D(m_cGOB_AAFIREIMG_TABLE,
 									Rectangle.Empty, 
@@ -585,8 +585,7 @@ namespace MetalMarines
 		{
 			long nFrameNum = 0;
 			string sTableName = "";
-			Rectangle nFrame, nExploPositionRect;
-			nFrame = new Rectangle();
+			Rectangle nExploPositionRect;
 			nExploPositionRect = Rectangle.Empty;
 			Rectangle nAnimSrcRect;
 			Explosion oExplosion = null;
@@ -595,7 +594,7 @@ namespace MetalMarines
 			{
 				oExplosion = (Explosion)m_oExplosions.GetByIndex(qExplo);
 
-				if((int)oExplosion.ExplosionType == (int)enumExplosionType.AAShot)//AA
+				if(oExplosion.ExplosionType == enumExplosionType.AAShot)//AA
 				{
 					// Frame index is elapsed time divided by seconds per frame. For example, 0.40
 					// s at 0.15 s per frame is frame 2. Only AA-type explosions are drawn here.
@@ -909,7 +908,6 @@ namespace MetalMarines
 			Point oSourceIslandLocation, oTargetIslandLocation;
 			Rectangle nMissleScreenPos;
 			double nMissleAtHitPosAngle = 0;
-			double nAAAngle = 0;
 			double nSmokeAngle = 0;
 
 			// The AA source is a square on the target island, because defending AA sits on the
@@ -932,9 +930,7 @@ namespace MetalMarines
 						
 			// A quarter turn is added so the AA sprite faces along its flight. The marine version
 			// below leaves it out.
-			nAAAngle = DSMath.CalculateRadAngle(oSourceIslandLocation.X, oSourceIslandLocation.Y, oTargetIslandLocation.X, oTargetIslandLocation.Y) + (Math.PI / 2);
-
-			nAngleOfAA = nAAAngle;
+			nAngleOfAA = DSMath.CalculateRadAngle(oSourceIslandLocation.X, oSourceIslandLocation.Y, oTargetIslandLocation.X, oTargetIslandLocation.Y) + (Math.PI / 2);
 
 
 			oaSmokePositions = new Rectangle[8];
@@ -960,7 +956,6 @@ namespace MetalMarines
 			Point oSourceIslandLocation, oTargetIslandLocation;
 			Rectangle nMMShipScreenPos;
 			double nMMShipAtHitPosAngle = 0;
-			double nAAAngle = 0;
 			double nSmokeAngle = 0;
 	
 			oSourceIslandLocation = GetIslandFormLocation(oMMAttack.TargetIslandGlobalID, oAAFire.m_nSourceX, oAAFire.m_nSourceY);
@@ -973,9 +968,7 @@ namespace MetalMarines
 			oPos = new Rectangle((int)(((oTargetIslandLocation.X - oSourceIslandLocation.X) * nPercToTarget) + oSourceIslandLocation.X),
 				(int)(((oTargetIslandLocation.Y - oSourceIslandLocation.Y) * nPercToTarget) + oSourceIslandLocation.Y), 0, 0);
 
-			nAAAngle = DSMath.CalculateRadAngle(oSourceIslandLocation.X, oSourceIslandLocation.Y, oTargetIslandLocation.X, oTargetIslandLocation.Y);
-
-			nAngleOfAA = nAAAngle;
+			nAngleOfAA = DSMath.CalculateRadAngle(oSourceIslandLocation.X, oSourceIslandLocation.Y, oTargetIslandLocation.X, oTargetIslandLocation.Y);
 
 			oaSmokePositions = new Rectangle[8];
 			double nLen = 0;
@@ -994,7 +987,6 @@ namespace MetalMarines
 		//---------------------------------------------------------------
 		public void Advance(double nElapsedTime)
 		{
-			DSSortedList oMissles = null;
 			DSSortedList oSquaresAlreadyDamaged = null;
 			structAAFire oAAFire;
 			MissleAttack oMissleAttack = null;
@@ -1013,7 +1005,6 @@ namespace MetalMarines
 			AI oSrcIslandsAI = null;
 			AI oAI = null;
 			bool bFound = false;
-			int nPointArrayIdx = 0;
 			Point oPoint = Point.Empty;
 
 			// Order per tick: alerts, then islands and their AIs, then missiles, then marine
@@ -1269,7 +1260,7 @@ namespace MetalMarines
 				// Building explosions last 4 x 0.25 = 1 s. Every other type uses the marine timing
 				// of 7 x 0.25 = 1.75 s, including AA explosions, whose frames are drawn at 0.15 s
 				// each.
-				if((int)oExplosion.ExplosionType == (int)enumExplosionType.Building)
+				if(oExplosion.ExplosionType == enumExplosionType.Building)
 					nTimeToDelayBldExplosion = Game.m_cBLDEXPLO_NUMFRAMES * Game.m_cBLDEXPLO_TIMEPERFRAMES;
 				else
 					nTimeToDelayBldExplosion = Game.m_cMMEXPLO_NUMFRAMES * Game.m_cMMEXPLO_TIMEPERFRAMES;
@@ -1628,7 +1619,6 @@ namespace MetalMarines
 		//---------------------------------------------------------------
 		public bool HaveSharedVision(Island oPlayer1, Island oPlayer2)
 		{
-			bool bReturn = true;
 			bool bVision = false;
 			Island oPlayer1Team = null;
 
@@ -1641,7 +1631,7 @@ namespace MetalMarines
 
 				//Sharing visions on both the requesters end and the give end (no visions for handicaps!)
 				
-				if(oPlayer1 == oPlayer2 || (oPlayer1Team != null && oPlayer1Team.TeamSetup != null && oPlayer1Team.TeamSetup.SharedVision == bReturn))
+				if(oPlayer1 == oPlayer2 || (oPlayer1Team != null && oPlayer1Team.TeamSetup != null && oPlayer1Team.TeamSetup.SharedVision == true))
 					bVision = true;
 				else
 					bVision = false;
@@ -1679,9 +1669,8 @@ namespace MetalMarines
 		public Island GetTeamsIsland(string sGlobalID)
 		{
 			Island oTeam;
-			Island oIsland, oTheirTeam;
+			Island oIsland;
 
-			oTheirTeam = null;
 			oIsland = GetIsland(sGlobalID);
 			// An island that holds a TeamSetup is its own team leader. Otherwise its named leader
 			// is looked up. Returns null when the island has neither.
@@ -1730,7 +1719,6 @@ namespace MetalMarines
 		public void CalculateAAFireForMissles(DSSortedList oMissles)
 		{
 			long nNumShots = 0;
-			long lIdx = 0;
 			long lMissleIdx = 0;
 			long nMissleToGoAt = 0;
 			double nChanceAAHits = 0;
@@ -1852,11 +1840,11 @@ namespace MetalMarines
 			nYAASrc = Game.m_cSQRH_TRN * oAASquare.Y + nYAASrcOddColOffset;
 
 			nRadAngle = DSMath.CalculateRadAngle(nXTrgt, nYAASrc, nXAASrc, nYTrgt);
-			if(oTargetIsland.Direction == 0)
+			if(oTargetIsland.Direction == enumIslandDirection.FacingSouthEast)
 				nRadAngle = nRadAngle + 0.3089307169126103;
-			if(oTargetIsland.Direction == 2)
+			if(oTargetIsland.Direction == enumIslandDirection.FacingNorthWest)
 				nRadAngle = nRadAngle + 0.3089307169126103;
-			if(oTargetIsland.Direction == 3)
+			if(oTargetIsland.Direction == enumIslandDirection.FacingNorthEast)
 				nRadAngle = nRadAngle - 0.5328439215865144;
 
 			// nRadAngleDiff is the AA's angle away from the island's facing direction, which is 45
@@ -2334,8 +2322,8 @@ namespace MetalMarines
 		{
 			Rectangle oRect = new Rectangle(1, 
 								(int)(nAnimationFrame * (m_cSQRH_ANTIMATTER + 1) + 1), 
-								(int)m_cSQRW_ANTIMATTER,
-								(int)m_cSQRH_ANTIMATTER); //1 pixel offset for square selection
+								m_cSQRW_ANTIMATTER,
+								m_cSQRH_ANTIMATTER); //1 pixel offset for square selection
 
 			return oRect;
 		}
@@ -2520,7 +2508,6 @@ namespace MetalMarines
 			float nSlope = 0;
 			float nIslandWidth = oIsland.Width;
 			float nLenOfDiagonalStrip = m_cSQRW_TRN / 2;
-			float nHalfWidthOfScreen = 0;
 			float nIslandHeight = oIsland.Height;
 			float nLenOfVerticalStrip = m_cSQRH_TRN;
 			float nHalfHeightOfScreen = m_cSQRH_TRN / 2;

@@ -117,7 +117,7 @@ namespace MetalMarines
 			bool bReturn = false;
 
 			// Sanity
-			if( oForms.DragAndDropInProgress && oForms.DragAndDropData.GetType().FullName.ToString() == "System.String" && (string)oForms.DragAndDropData == Game.m_cDRAGDROP_BASE )
+			if( oForms.DragAndDropInProgress && oForms.DragAndDropData.GetType().FullName == "System.String" && (string)oForms.DragAndDropData == Game.m_cDRAGDROP_BASE )
 				bReturn = true;
 
 			// Return

@@ -161,7 +161,7 @@ namespace MetalMarines
 			{
 				// Building drags carry an Int64 payload and terrain drags carry a string, so the
 				// payload type tells them apart.
-				if (oForms.DragAndDropData.GetType().FullName.ToString() == "System.String")
+				if (oForms.DragAndDropData.GetType().FullName == "System.String")
 				{
 					sDragType = (string)  oForms.DragAndDropData;
 					if (sDragType.Substring(0, Game.m_cDRAGDROP_TERRAIN.Length) == Game.m_cDRAGDROP_TERRAIN)
@@ -182,7 +182,7 @@ namespace MetalMarines
 
 			if (oForms.DragAndDropInProgress)
 			{
-				if (oForms.DragAndDropData.GetType().FullName.ToString() == "System.String")
+				if (oForms.DragAndDropData.GetType().FullName == "System.String")
 				{
 					sDragType = (string)  oForms.DragAndDropData;
 					// The length check keeps Substring from throwing on a short string and

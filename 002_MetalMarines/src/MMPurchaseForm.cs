@@ -167,12 +167,6 @@ namespace MetalMarines
             m_oApp.SelectedSquares = new DSSortedList();
 			bToReturn = base.OnMouseDown(vMousePosInFormSpace, nButton);
 			
-			Rectangle rRect = new Rectangle(
-                (int)(Location.X + Game.m_cBORDER_GRAY_LEFTWIDTH),
-                (int)(Location.Y + Game.m_cBORDER_GRAY_TOPWIDTH),
-				(int)(Size.X - Game.m_cBORDER_GRAY_LEFTWIDTH + Game.m_cBORDER_GRAY_RIGHTWIDTH),
-				(int)(Size.Y - Game.m_cBORDER_GRAY_TOPWIDTH - Game.m_cBORDER_GRAY_BOTTOMWIDTH));
-
 			
 			
 			nBldKey = GetBldKeyForMousePosInFormSpace(vMousePosInFormSpace);
@@ -337,7 +331,7 @@ namespace MetalMarines
 			if (oForms.DragAndDropInProgress)
 			{
 				// Only an Int64 payload counts as a purchase drag; terrain drags use strings.
-				if (oForms.DragAndDropData.GetType().FullName.ToString() == "System.Int64")
+				if (oForms.DragAndDropData.GetType().FullName == "System.Int64")
 				{
 					nToReturn = (long) oForms.DragAndDropData;
 
@@ -353,7 +347,7 @@ namespace MetalMarines
 
             if (oForms.DragAndDropInProgress)
             {
-                if (oForms.DragAndDropData.GetType().FullName.ToString() == "System.Int64")
+                if (oForms.DragAndDropData.GetType().FullName == "System.Int64")
                 {
                     bToReturn = true;
 

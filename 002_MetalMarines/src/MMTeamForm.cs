@@ -587,7 +587,7 @@ namespace MetalMarines
 					oIsland = (Island) m_oApp.Game.Islands.GetByIndex(i);
 					if(oIsland.AIOwnerGlobalID.Length == 0)
 					{
-						oDPlayer = (DSNetworkPlayer)m_oApp.DSGameEngine.DirectPlay.GetPlayer(oIsland.OwnerSocketID);
+						oDPlayer = m_oApp.DSGameEngine.DirectPlay.GetPlayer(oIsland.OwnerSocketID);
 						if(oIsland.TeamSetup == null && oIsland.GlobalIDOfPlayerWhoseTeamImOn == "" && !oIsland.IsMyIsland())
 						{
 							if(oPopulateThisListWithThem != null)

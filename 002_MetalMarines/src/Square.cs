@@ -44,7 +44,7 @@ namespace MetalMarines
 		private long m_nMMAnimationCell = 0;
 		private double m_nMMTimeSinceAnimationChange = 0;
 		private bool m_bMMIsOverseas = false;
-		private long m_nUnderCamoBuildingKey = global::MetalMarines.Game.m_cCAMO_NOCAMOBUILT;
+		private long m_nUnderCamoBuildingKey = Game.m_cCAMO_NOCAMOBUILT;
 
 		// Used so that we know if this needs to be sent in an update or not.
 		// Set to true if we need to send it in an update, false if we don't need to send it.
@@ -87,7 +87,6 @@ namespace MetalMarines
 			double nBuildTime = 0;
 			double nTimePerFrame = 0;
 			long nNumFrames = 0;
-			string sSoundKey = "";
 			int nSoundIndex = -1;
 
 			// Cleared every tick so a defense can fire at an MM at most once per Advance.
@@ -112,8 +111,8 @@ namespace MetalMarines
 			if (m_nStatus == enumSquareStatus.Built)
 			{
 				// Load the animation info for this building
-				nNumFrames = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_ANIMNUMCELLS_CLMN);
-				nTimePerFrame = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_ANIMCELLDELAY_CLMN);
+				nNumFrames = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_ANIMNUMCELLS_CLMN);
+				nTimePerFrame = (double)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_ANIMCELLDELAY_CLMN);
 
 				// Check to see if my island has been blown up
 				if (m_nStrength <= 0)
@@ -138,7 +137,7 @@ namespace MetalMarines
 					}
 				}
 				else if (m_nGobBuildingKey < 0
-					|| (bool)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_CANROTTONOTHING_CLMN) == true)
+					|| (bool)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_CANROTTONOTHING_CLMN) == true)
 				{
 					SquareStatus = enumSquareStatus.Empty;
 				}
@@ -159,14 +158,13 @@ namespace MetalMarines
 					{
 						// Need to select one:
 						nSoundIndex = DSMisc.GetRnd(0, Game.m_cGOB_SOUND_CONSTRUCTION.Length - 1);
-						sSoundKey = Game.m_cGOB_SOUND_CONSTRUCTION[nSoundIndex];
-						m_sSoundKey = sSoundKey;
+						m_sSoundKey = Game.m_cGOB_SOUND_CONSTRUCTION[nSoundIndex];
 
 						m_nSoundIndex = m_oGame.GameEngine.DirectSound.PlaySound(m_sSoundKey);
 					}
 
 					// Figure out if the building has been completed, yet or not:
-					nBuildTime = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
+					nBuildTime = (double)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
 
 					// Add the time from the last frame that has elapsed:
 					m_nBuildingProgress += nElapsedTime * nBuildPerSecond;
@@ -176,11 +174,11 @@ namespace MetalMarines
 					// time 30, progress below 9.9 shows stage 1, below 19.8 stage 2, otherwise
 					// stage 3. RenderBuilding repeats this split and the two must agree.
 					if (m_nBuildingProgress < nBuildTime * .33) {
-						nUndrConstrKeyToSwitchTo = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL1_KEY;
+						nUndrConstrKeyToSwitchTo = Game.m_cGOB_UNDRCONSTR_LVL1_KEY;
 					} else if (m_nBuildingProgress < nBuildTime * .66) {
-						nUndrConstrKeyToSwitchTo = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL2_KEY;
+						nUndrConstrKeyToSwitchTo = Game.m_cGOB_UNDRCONSTR_LVL2_KEY;
 					} else {
-						nUndrConstrKeyToSwitchTo = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL3_KEY;
+						nUndrConstrKeyToSwitchTo = Game.m_cGOB_UNDRCONSTR_LVL3_KEY;
 					}
 
 					// A build time of 0 completes on the first tick, so such buildings never
@@ -198,11 +196,11 @@ namespace MetalMarines
 						m_nTimeSinceFrameLastChange = 0;
 
 						// Load up the strength of the building, as it is built now:
-						m_nStrength = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
+						m_nStrength = (double)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
 					} else {
 						// Load the animation info for this building
-						nNumFrames = (long)global::MetalMarines.Game.GetBldStat(nUndrConstrKeyToSwitchTo, global::MetalMarines.Game.m_cGOB_BLDSTATS_ANIMNUMCELLS_CLMN);
-						nTimePerFrame = (double)global::MetalMarines.Game.GetBldStat(nUndrConstrKeyToSwitchTo, global::MetalMarines.Game.m_cGOB_BLDSTATS_ANIMCELLDELAY_CLMN);
+						nNumFrames = (long)Game.GetBldStat(nUndrConstrKeyToSwitchTo, Game.m_cGOB_BLDSTATS_ANIMNUMCELLS_CLMN);
+						nTimePerFrame = (double)Game.GetBldStat(nUndrConstrKeyToSwitchTo, Game.m_cGOB_BLDSTATS_ANIMCELLDELAY_CLMN);
 					}
 				}
 			}
@@ -227,11 +225,11 @@ namespace MetalMarines
 			if (SquareStatus == enumSquareStatus.Built && m_bArmed == false)
 			{
 				// This building can be rearmed, lets see if it can:
-				if (global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN) != null)
+				if (Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN) != null)
 				{
 					if (bMyIsland == true)
 					{
-						m_nRearmingProgress += nElapsedTime * (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN);
+						m_nRearmingProgress += nElapsedTime * (double)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_RECHARGEPRCNT_CLMN);
 						if (m_nRearmingProgress >= 100)
 						{
 							m_bArmed = true;
@@ -280,11 +278,11 @@ namespace MetalMarines
 				nColorValue = System.Drawing.Color.White.ToArgb();
 			}
 
-			nTerrainIndex = (int)global::MetalMarines.Game.GetTrnStat(m_nType, global::MetalMarines.Game.m_cGOB_TRNSTATS_GRAPHICINDEX_DIR0_CLMN);
-			Rectangle oSrcRect = global::MetalMarines.Game.GetSrcRectForTerrainType(nTerrainIndex, ref sTextureKey);
+			nTerrainIndex = (int)Game.GetTrnStat(m_nType, Game.m_cGOB_TRNSTATS_GRAPHICINDEX_DIR0_CLMN);
+			Rectangle oSrcRect = Game.GetSrcRectForTerrainType(nTerrainIndex, ref sTextureKey);
 
 			oDSGraphicsWrapper.RenderTexture2D(sTextureKey, oSrcRect, oTrgRect, oClipRect,
-				new Microsoft.DirectX.Vector2(global::MetalMarines.Game.m_cSQRW_TRN / 2, global::MetalMarines.Game.m_cSQRH_TRN / 2),
+				new Microsoft.DirectX.Vector2(Game.m_cSQRW_TRN / 2, Game.m_cSQRH_TRN / 2),
 				0, 0, false,
 				nColorValue);
 		}
@@ -317,24 +315,24 @@ namespace MetalMarines
 
 			if (SquareStatus == enumSquareStatus.Building)
 			{
-				nBuildTime = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
+				nBuildTime = (double)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_BLDTIME_CLMN);
 				if (m_nBuildingProgress < nBuildTime * .33) {
-					nUndrConstrKeyToSwitch = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL1_KEY;
+					nUndrConstrKeyToSwitch = Game.m_cGOB_UNDRCONSTR_LVL1_KEY;
 				} else if (m_nBuildingProgress < nBuildTime * .66) {
-					nUndrConstrKeyToSwitch = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL2_KEY;
+					nUndrConstrKeyToSwitch = Game.m_cGOB_UNDRCONSTR_LVL2_KEY;
 				} else {
-					nUndrConstrKeyToSwitch = global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL3_KEY;
+					nUndrConstrKeyToSwitch = Game.m_cGOB_UNDRCONSTR_LVL3_KEY;
 				}
 				
 				oSrcRect = Game.GetSrcRectForBuildingByBuildingKey(nUndrConstrKeyToSwitch,
 					m_nAnimationFrame, ref sTextureKey);
 			}
 			else if (SquareStatus == enumSquareStatus.Built &&
-					  (bool)global::MetalMarines.Game.GetBldStat(GobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_ISARROW_CLMN) == true)
+					  (bool)Game.GetBldStat(GobBuildingKey, Game.m_cGOB_BLDSTATS_ISARROW_CLMN) == true)
 			{
 				// Determine the src rect to use
 				bDoRender = m_bArrow_Rendering;
-				nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+				nGraphicIndex = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
 					oIsland.Direction, ref sTextureKey);
 			}
@@ -345,19 +343,19 @@ namespace MetalMarines
 				// graphic if it fires MMs.
 				if (m_nMMX != m_nX || m_nMMY != m_nY || m_nMMPosOffsetX != 0 || m_nMMPosOffsetY != 0)
 				{
-					if ((bool)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_FIRESMM_CLMN) == true)
+					if ((bool)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_FIRESMM_CLMN) == true)
 					{
-						nEmptyBuildingKey = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
-						nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(nEmptyBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+						nEmptyBuildingKey = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
+						nGraphicIndex = (long)Game.GetBldStat(nEmptyBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 					}
 					else
 					{
-						nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+						nGraphicIndex = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 					}
 				}
 				else
 				{
-					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+					nGraphicIndex = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				}
 				oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
 					m_nAnimationFrame, ref sTextureKey);
@@ -365,16 +363,16 @@ namespace MetalMarines
 			else if (SquareStatus == enumSquareStatus.Built
 				&& m_bArmed == false)
 			{
-				oEmptyGraphicKey = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
+				oEmptyGraphicKey = Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_EMPTYGRAPHIC_CLMN);
 				// With no empty graphic, an unarmed building is drawn with its own graphic.
 				if (oEmptyGraphicKey == null)
 				{
-					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+					nGraphicIndex = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				}
 				else
 				{
 					nEmptyBuildingKey = (long)oEmptyGraphicKey;
-					nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(nEmptyBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+					nGraphicIndex = (long)Game.GetBldStat(nEmptyBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 				}
 				oSrcRect = Game.GetSrcRectForBuildingByGraphicIndex(nGraphicIndex,
 					m_nAnimationFrame, ref sTextureKey);
@@ -383,7 +381,7 @@ namespace MetalMarines
 				&& m_nGobBuildingKey >= 0)
 			{
 				// Compute the graphic index
-				nGraphicIndex = (long)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
+				nGraphicIndex = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_DIR0GRAPHICINDX_CLMN);
 
 				// Rubble frames -1 to -4 follow strength as it rots: 0 to -30, -30 to -60, -60 to
 				// -100, then below -100.
@@ -418,7 +416,7 @@ namespace MetalMarines
 				{
 					// Render the building
 					oDSGraphicsWrapper.RenderTexture2D(sTextureKey, oSrcRect, oTrgRect, oClipRect,
-						new Microsoft.DirectX.Vector2(global::MetalMarines.Game.m_cSQRW_BLD / 2, global::MetalMarines.Game.m_cSQRH_BLD / 2),
+						new Microsoft.DirectX.Vector2(Game.m_cSQRW_BLD / 2, Game.m_cSQRH_BLD / 2),
 						0, 0, false,
 						nColorValue);
 
@@ -536,15 +534,15 @@ namespace MetalMarines
 					|| m_nStatus == enumSquareStatus.Built)
 				{
 					// 1. See if we are a subsquare,  if so find our parent (which would be the first of which this Building Key is a Parent)
-					oPrntBuildingKey = Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN);
+					oPrntBuildingKey = Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTBLDKEY_CLMN);
 					// We need to check only one of the three points because we're 
 					//    assuming all are filled in or none are filled in
 					if (oPrntBuildingKey != null
 						&& oPrntBuildingKey.GetType().ToString() != "System.DBNull")
 					{
 						nPrntBuildingKey = (long)oPrntBuildingKey;
-						nDeltaX = (long)Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN);
-						nDeltaY = (long)Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN);
+						nDeltaX = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAX_CLMN);
+						nDeltaY = (long)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_GT1SQR_PRNTDELTAY_CLMN);
 						// Walks back from this subsquare by its own deltas to the parent's square,
 						// then forward from there by each sibling's deltas, so every square of the
 						// multi-square building gets this square's strength.
@@ -628,9 +626,9 @@ namespace MetalMarines
 						m_nUnderCamoBuildingKey = Game.m_cCAMO_CAMODESTROYED;
 
 						// Find out the health of the building
-						m_nStrength = (double)global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
+						m_nStrength = (double)Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
 					}
-					else if ((bool)Game.GetTrnStat(SquareType, global::MetalMarines.Game.m_cGOB_TRNSTATS_CANBEDAMAGED_CLMN) == true)
+					else if ((bool)Game.GetTrnStat(SquareType, Game.m_cGOB_TRNSTATS_CANBEDAMAGED_CLMN) == true)
 					{
 						// Turn the square to dust if allowed
 						SquareStatus = enumSquareStatus.Destroyed;
@@ -655,14 +653,14 @@ namespace MetalMarines
 
 			// Placing a camo building over a built one remembers the covered building so
 			// DamageSquare can reveal it.
-			if ((bool)global::MetalMarines.Game.GetBldStat(nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_CANCAMO_CLMN) == true
+			if ((bool)Game.GetBldStat(nGobBuildingKey, Game.m_cGOB_BLDSTATS_CANCAMO_CLMN) == true
 				&& SquareStatus == enumSquareStatus.Built)
 			{
 				m_nUnderCamoBuildingKey = GobBuildingKey;
 			}
 			else
 			{
-				m_nUnderCamoBuildingKey = global::MetalMarines.Game.m_cCAMO_NOCAMOBUILT;
+				m_nUnderCamoBuildingKey = Game.m_cCAMO_NOCAMOBUILT;
 			}
 
 			if (bInstantBuild == false)
@@ -683,7 +681,7 @@ namespace MetalMarines
 			m_bNeedToBeSent = true;
 
 			// Set the strength of the first construction stage, or 0 if it has none:
-			oTmp = global::MetalMarines.Game.GetBldStat(global::MetalMarines.Game.m_cGOB_UNDRCONSTR_LVL1_KEY, global::MetalMarines.Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
+			oTmp = Game.GetBldStat(Game.m_cGOB_UNDRCONSTR_LVL1_KEY, Game.m_cGOB_BLDSTATS_STRENGTH_CLMN);
 			if (oTmp != null)
 			{
 				m_nStrength = (double)oTmp;
@@ -694,7 +692,7 @@ namespace MetalMarines
 			}
 
 			// Set MM Strength:
-			oTmp = global::MetalMarines.Game.GetBldStat(m_nGobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_MMSTRENGTH_CLMN);
+			oTmp = Game.GetBldStat(m_nGobBuildingKey, Game.m_cGOB_BLDSTATS_MMSTRENGTH_CLMN);
 			if (oTmp != null)
 			{
 				m_nMMStrength = (double)oTmp;
@@ -716,7 +714,7 @@ namespace MetalMarines
 		{
 			// Setting Empty through the property also flags the square to be sent.
 			SquareStatus = enumSquareStatus.Empty;
-			UnderCamoBuildingKey = global::MetalMarines.Game.m_cCAMO_NOCAMOBUILT;
+			UnderCamoBuildingKey = Game.m_cCAMO_NOCAMOBUILT;
 			GobBuildingKey = -1;
 
 			// Make sure that the sound system doesn't have this stuck in it:
@@ -965,7 +963,7 @@ namespace MetalMarines
 
 		public long MMGraphicIndex
 		{
-			get { return (long)global::MetalMarines.Game.GetBldStat(GobBuildingKey, global::MetalMarines.Game.m_cGOB_BLDSTATS_MMGRAPHICINDEX_CLMN); }
+			get { return (long)Game.GetBldStat(GobBuildingKey, Game.m_cGOB_BLDSTATS_MMGRAPHICINDEX_CLMN); }
 		}
 
 		/// <summary>

@@ -25,10 +25,9 @@ namespace MetalMarines
 		}
         public string Serialize()
         {
-            string s1 = "";
             // Field order is fuel, credits, vision, departures, name, each followed by the
             // separator, so the record ends with one.
-            s1 = (
+            return (
                 m_nMinFuelSharedPerMinute.ToString() +
                 m_cTEAMSETUP_SEP +
                 m_nMinCreditsSharedPerMinute.ToString() +
@@ -40,7 +39,6 @@ namespace MetalMarines
                 m_sName + 
                 m_cTEAMSETUP_SEP
                 );
-            return s1;
         }
         /// <summary>
         /// Reads fields by position, so the order must match Serialize; a short record throws on
