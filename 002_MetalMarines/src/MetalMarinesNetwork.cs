@@ -9,7 +9,7 @@ using IxtaLia;
 namespace MetalMarines
 {
 	/// <summary>
-	/// Network play, the second part of the application class. From the main menu's network path a
+	/// Network play, on the application class. From the main menu's network path a
 	/// player hosts a game or finds the games at the address set for this machine
 	/// (DPLAY_SEARCH_HOST, 127.0.0.1 unless set) and joins one. The lobby lists the players; the
 	/// host may add computer players and starts the game: StartGame, then FullGameRefresh with
