@@ -846,7 +846,7 @@ namespace IxtaLia
 		{
 			// Our Count Test
 			long lCount						= 0;
-			bool bTestPassed					= false;
+			bool bTestPassed				= false;
 
 			// Count the number of true states
 			// if 20 or more keys are pressed, we must assume the driver failed and returned
