@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using IxtaLia;
@@ -16,6 +17,7 @@ namespace Tests
             public DSGameEngine m_oEngine;
             public List<string> m_oEvents = new List<string>();
             public List<double> m_oAppTimes = new List<double>();
+            public int m_nFramesToRun = 4;
 
             public EngineForm()
             {
@@ -33,7 +35,7 @@ namespace Tests
             {
                 m_oEvents.Add("Move");
                 m_oAppTimes.Add(((DSGameEngineArgs)e).AppTime);
-                if (m_oAppTimes.Count == 4)
+                if (m_oAppTimes.Count == m_nFramesToRun)
                     Close();
             }
         }
@@ -49,6 +51,23 @@ namespace Tests
             Assert.Equal(4, oForm.m_oAppTimes.Count);
             for (int i = 1; i < 4; i++)
                 Assert.True(oForm.m_oAppTimes[i] > oForm.m_oAppTimes[i - 1]);
+        }
+
+        [Fact]
+        public void FrameCapAdvancesAppTimeWithTheClock()
+        {
+            EngineForm oForm = new EngineForm();
+            Stopwatch oClock = Stopwatch.StartNew();
+            List<double> oClockTimes = new List<double>();
+            oForm.m_nFramesToRun = 60;
+            oForm.m_oEngine.MaxFPS = 20;
+            oForm.m_oEngine.FrameMove += (s, e) => oClockTimes.Add(oClock.Elapsed.TotalSeconds);
+
+            oForm.m_oEngine.Run();
+
+            // A ratio within the one run, over the same frames: no absolute time on a noisy machine.
+            double dRatio = (oForm.m_oAppTimes[59] - oForm.m_oAppTimes[0]) / (oClockTimes[59] - oClockTimes[0]);
+            Assert.InRange(dRatio, 0.8, 1.25);
         }
 
         [Fact]

@@ -212,8 +212,10 @@ namespace IxtaLia
 
                     nLimiterCounter = DSMisc.GetQueryPerformanceCounter();
                     // The time actually slept is measured against the counter, not taken from the
-                    // requested delay, and is added to all three clocks.
+                    // requested delay, and is added to all three clocks. The next pass measures from
+                    // after the sleep, so the sleep is not counted twice.
                     dTempTimeHolder = (nLimiterCounter - nRenderCounter) / (double)m_nTicksPerSecond;
+                    nRenderCounter = nLimiterCounter;
 
                     m_dElapsedTime += dTempTimeHolder;
                     m_dElapsedTimeSinceLastFPSCalc += dTempTimeHolder;
