@@ -66,7 +66,8 @@ namespace Tests
             oForm.m_oEngine.Run();
 
             // A ratio within the one run, over the same frames: no absolute time on a noisy machine.
-            double dRatio = (oForm.m_oAppTimes[59] - oForm.m_oAppTimes[0]) / (oClockTimes[59] - oClockTimes[0]);
+            int nLast = oForm.m_nFramesToRun - 1;
+            double dRatio = (oForm.m_oAppTimes[nLast] - oForm.m_oAppTimes[0]) / (oClockTimes[nLast] - oClockTimes[0]);
             Assert.InRange(dRatio, 0.8, 1.25);
         }
 
